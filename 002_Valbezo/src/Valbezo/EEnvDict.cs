@@ -1,0 +1,15 @@
+using Valbezo.Game;
+
+namespace Valbezo
+{
+	namespace Game
+	{
+		public enum EEnvDict
+		{
+			Player,
+			Shop,
+			Options
+		}
+
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Valbezo
+{
+	public interface IWebRequest
+	{
+		void Execute(System.Action<IWebRequest> errorCallback );
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using System;
+
+namespace Valbezo
+{
+	interface LegalTermsVisitor
+	{
+		void Initialize(Action completionAction);
+	}
+}

@@ -1,0 +1,9 @@
+namespace Valbezo
+{
+	public enum ValbezoHttpMethod
+	{
+		DELETE,
+		GET,
+		POST
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Valbezo
+{
+	public delegate void ValbezoOdnoklassnikiDelegate(ValbezoOdnoklassnikiResult result);
+}
