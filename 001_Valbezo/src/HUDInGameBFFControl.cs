@@ -1364,7 +1364,7 @@ public class HUDInGameBFFControl : MonoBehaviour
 		
 		resultScreenScript.ShareButton.isEnabled = scoreManagerCache.HasBeenPromotedThisMission;
 		
-		if (missionDescription.missionType == WaveManager.EMission.E_MISSION_RAIDER || missionDescription.missionType ==  WaveManager.EMission.E_MISSION_TUTO)
+		if (missionDescription.missionType == WaveManager.EMission.E_MISSION_EASY || missionDescription.missionType ==  WaveManager.EMission.E_MISSION_TUTO)
 		{
 			resultScreenScript.MissionDifficulty.text = Valbezo.ValbezoLocManager.GetLocalisation("BriefingMenu_Easy");
 		}

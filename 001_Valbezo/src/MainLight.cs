@@ -4,7 +4,7 @@
  */
 using UnityEngine;
 
-using ValbezoDebug = ValbezoDebug;
+// using ValbezoDebug = ValbezoDebug;
 
 public class MainLight : MonoBehaviour
 {

@@ -9,7 +9,7 @@
 using UnityEngine;
 using System;
 using Valbezo;
-using ValbezoDebug = ValbezoDebug;
+// using ValbezoDebug = ValbezoDebug;
 
 public class MissionVariables : MonoBehaviour {
 	

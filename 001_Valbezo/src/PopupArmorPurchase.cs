@@ -51,7 +51,7 @@ public class PopupArmorPurchase : AbstractValbezoPopup
 
         }
         
-        Valbezo.Shop.ShopEntry shopEntry = Valbezo.Shop.Instance.GetShopItem("ArmorRepairTuto");
+        Valbezo.ShopEntry shopEntry = Valbezo.Shop.Instance.GetShopItem("ArmorRepairTuto");
         if (!shopEntry.DependenciesAreSatisfied(false))
         {
             _tutoObject.SetActive(false);

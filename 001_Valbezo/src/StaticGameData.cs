@@ -142,6 +142,7 @@ public class StaticGameData
 
     // Factor between score and dollar bonus in Hard mode
     public static readonly float scoreToDollarBonusFactorHard = 0.01f;
+    public static readonly float MediumGravityEffectFactor = 1.0f; // HUD air support button tweens (HUDInGameBFFControl)
 
     // Value in method "GetNumberOfDollarGainedFromScore" to pimp up the result
     public static readonly int formulaConstantForLotteryDollarReward = 10;

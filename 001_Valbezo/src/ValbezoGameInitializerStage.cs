@@ -7,7 +7,7 @@
 using UnityEngine;
 using Valbezo;
 
-using ValbezoDebug = ValbezoDebug;
+// using ValbezoDebug = ValbezoDebug;
 
 public class ValbezoGameInitializerStage : AbstractStage
 {

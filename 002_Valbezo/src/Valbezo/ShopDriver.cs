@@ -1,5 +1,5 @@
 using UnityEngine;
-using Shop;
+using EPurchaseResult = Valbezo.Shop.EPurchaseResult;
 
 namespace Valbezo
 {

@@ -49,6 +49,8 @@ namespace Valbezo
 
                 _driver = new UserGameCenterGooglePlayServiceAndroid();
 			}
+			else if (Application.platform != RuntimePlatform.Android)
+				_driver = new UserGameCenterDebug(_current);
 
 			if (_driver == null)
 			{

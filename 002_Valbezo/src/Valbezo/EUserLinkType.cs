@@ -1,0 +1,11 @@
+// How the player of a leaderboard row relates to the local player.
+namespace Valbezo
+{
+	public enum EUserLinkType
+	{
+		Unknown,
+		Me,
+		Friend,
+		Other
+	}
+}

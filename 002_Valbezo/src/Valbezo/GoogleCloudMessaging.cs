@@ -1,0 +1,48 @@
+// Android push-notification driver over the Google Cloud Messaging Java plugin. Off Android there is no plugin: it then accepts every request, as FakePushNotificationDriver does.
+using UnityEngine;
+
+namespace Valbezo
+{
+	public class GoogleCloudMessaging : PushNotificationDriver
+	{
+		private AndroidJavaObject _javaInstance = null;
+
+		public GoogleCloudMessaging()
+		{
+			if (Application.platform == RuntimePlatform.Android)
+			{
+				using (AndroidJavaClass javaClass = new AndroidJavaClass("com.valbezo.pushnotification.GoogleCloudMessagingPlugin"))
+				{
+					_javaInstance = javaClass.CallStatic<AndroidJavaObject>("instance");
+				}
+			}
+		}
+
+		/// <summary>
+		/// Registers the device for push notifications (or not, when register is false).
+		/// </summary>
+		public bool Initialize(bool register)
+		{
+			if (_javaInstance != null)
+			{
+				ValbezoDebug.Log("[GoogleCloudMessaging] JNI call initialize register=" + register);
+				return _javaInstance.Call<bool>("initialize", register);
+			}
+			return true;
+		}
+
+		public void EnableNotification(bool enable)
+		{
+			if (_javaInstance != null)
+			{
+				ValbezoDebug.Log("[GoogleCloudMessaging] JNI call enableNotification " + enable);
+				_javaInstance.Call("enableNotification", enable);
+			}
+		}
+
+		public bool CanToggleNotifications
+		{
+			get { return BuildConfigVariables.Instance.GetVariableAsBool("com.valbezo.pushnotification"); }
+		}
+	}
+}

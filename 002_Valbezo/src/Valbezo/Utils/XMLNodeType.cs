@@ -1,0 +1,8 @@
+namespace Valbezo.Utils
+{
+	public enum XMLNodeType
+	{
+		ELEMENT,
+		CHARDATA
+	}
+}

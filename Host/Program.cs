@@ -1,0 +1,29 @@
+// The start: builds the boot scene, then runs frames and reads the player's typed commands.
+using System;
+using UnityEngine;
+
+namespace ValbezoHost
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			Boot.Start();
+			Console.WriteLine("[Host] Started. Commands: click PATH | touch X,Y [X,Y ...] | release | key NAME | wait SECONDS | screen | quit");
+			string line;
+			while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				if (!Commands.Execute(line))
+				{
+					break;
+				}
+			}
+			if (Engine.QuitRequested)
+			{
+				Engine.Frame();
+				Console.WriteLine("[Host] Application.Quit");
+			}
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,38 @@
+// Stand-in for UnityEngine's Rect (engine not available here).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Rect
+	{
+		float _x, _y, _width, _height;
+
+		public Rect(float x, float y, float width, float height) { _x = x; _y = y; _width = width; _height = height; }
+		public Rect(Vector2 position, Vector2 size) { _x = position.x; _y = position.y; _width = size.x; _height = size.y; }
+
+		public float x { get { return _x; } set { _x = value; } }
+		public float y { get { return _y; } set { _y = value; } }
+		public float width { get { return _width; } set { _width = value; } }
+		public float height { get { return _height; } set { _height = value; } }
+		public Vector2 position { get { return new Vector2(_x, _y); } set { _x = value.x; _y = value.y; } }
+		public Vector2 size { get { return new Vector2(_width, _height); } set { _width = value.x; _height = value.y; } }
+		public Vector2 center { get { return new Vector2(_x + _width / 2f, _y + _height / 2f); } set { _x = value.x - _width / 2f; _y = value.y - _height / 2f; } }
+		public Vector2 min { get { return new Vector2(xMin, yMin); } set { xMin = value.x; yMin = value.y; } }
+		public Vector2 max { get { return new Vector2(xMax, yMax); } set { xMax = value.x; yMax = value.y; } }
+		public float xMin { get { return _x; } set { float old = xMax; _x = value; _width = old - _x; } }
+		public float yMin { get { return _y; } set { float old = yMax; _y = value; _height = old - _y; } }
+		public float xMax { get { return _width + _x; } set { _width = value - _x; } }
+		public float yMax { get { return _height + _y; } set { _height = value - _y; } }
+
+		public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
+		public bool Contains(Vector3 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
+
+		public static bool operator ==(Rect a, Rect b) { return a._x == b._x && a._y == b._y && a._width == b._width && a._height == b._height; }
+		public static bool operator !=(Rect a, Rect b) { return !(a == b); }
+		public override bool Equals(object other) { return other is Rect && this == (Rect)other; }
+		public override int GetHashCode() { return _x.GetHashCode() ^ (_width.GetHashCode() << 2) ^ (_y.GetHashCode() >> 2) ^ (_height.GetHashCode() >> 1); }
+		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", _x, _y, _width, _height); }
+	}
+}

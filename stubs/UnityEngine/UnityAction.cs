@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine.Events (engine not available here).
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+}

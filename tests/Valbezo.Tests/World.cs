@@ -1,0 +1,43 @@
+// Test support: a fresh engine, a fresh save folder and the game's static singletons back to their start values.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Valbezo.Tests
+{
+	public static class World
+	{
+		/// Destroys every object, points VALBEZO_DATA at a new empty folder (or the given one) and
+		/// resets the statics of the game, NGUI and the host, as a new process would have them.
+		public static string Fresh(string dataFolder = null)
+		{
+			Engine.Reset();
+			dataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "valbezo-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dataFolder);
+			Environment.SetEnvironmentVariable("VALBEZO_DATA", dataFolder);
+			foreach (Assembly assembly in new[] { typeof(global::ValbezoDebug).Assembly, typeof(UIPanel).Assembly, typeof(ValbezoHost.Boot).Assembly })
+			{
+				foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+				{
+					foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (!field.IsLiteral && !field.IsInitOnly)
+						{
+							field.SetValue(null, null);
+						}
+					}
+					if (type.TypeInitializer != null)
+					{
+						type.TypeInitializer.Invoke(null, null);
+					}
+				}
+			}
+			return dataFolder;
+		}
+	}
+}
