@@ -102,7 +102,7 @@ public class DebugConsoleCheats : MonoBehaviour, IDebugConsoleModule
 		string moneyName = Shop.Instance.MoneyName;
 		Shop shop = Shop.Instance;
 		ShopEntry entry = shop.GetShopEntry(moneyName);
-		long? money = args[0] as long?;
+		long? money = long.Parse(args[0].ToString());
 		int parsedmoney = (int)money.Value;
 		bool result = entry.Give(parsedmoney);
 		ValbezoDebug.Log("Shop.FreeMoney() returned: " + result+" for "+money.Value);

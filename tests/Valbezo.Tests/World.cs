@@ -3,6 +3,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -33,11 +35,24 @@ namespace Valbezo.Tests
 					}
 					if (type.TypeInitializer != null)
 					{
-						type.TypeInitializer.Invoke(null, null);
+						RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+						RunStaticConstructorAgain(type);
 					}
 				}
 			}
 			return dataFolder;
+		}
+
+		/// The runtime runs a static constructor once; its body is called again through its code pointer.
+		static void RunStaticConstructorAgain(Type type)
+		{
+			DynamicMethod method = new DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+			ILGenerator il = method.GetILGenerator();
+			il.Emit(OpCodes.Ldc_I8, (long)type.TypeInitializer.MethodHandle.GetFunctionPointer());
+			il.Emit(OpCodes.Conv_I);
+			il.EmitCalli(OpCodes.Calli, CallingConventions.Standard, null, Type.EmptyTypes, null);
+			il.Emit(OpCodes.Ret);
+			method.Invoke(null, null);
 		}
 	}
 }

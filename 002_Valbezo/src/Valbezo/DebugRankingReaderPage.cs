@@ -24,7 +24,7 @@ namespace Valbezo
 				ValbezoDebug.LogError("[UserGameCenterDebug] RankingFilter.Span is not All, feature not supported, should not be here. Assuming All.");
 			}
 
-			if (rankingFilter.Population == ERankingReaderPopulationFilter.WorldTop || rankingFilter.Population == ERankingReaderPopulationFilter.Unknown)
+			if (rankingFilter.Population == ERankingReaderPopulationFilter.WorldTop || rankingFilter.Population == ERankingReaderPopulationFilter.WorldAroundMe || rankingFilter.Population == ERankingReaderPopulationFilter.Unknown)
 			{
 				uint tempRank = 0;
 				foreach (UserGameCenterFakeRankings.User user in ranking.LeaderboardScores)
@@ -64,7 +64,7 @@ namespace Valbezo
 				ValbezoDebug.LogError("[UserGameCenterDebug] Unknown population filter " + rankingFilter.Population);
 			}
 
-			if (rankingFilter.Population == ERankingReaderPopulationFilter.Unknown || rankingFilter.Population == ERankingReaderPopulationFilter.FriendsAroundMe)
+			if (rankingFilter.Population == ERankingReaderPopulationFilter.Unknown || rankingFilter.Population == ERankingReaderPopulationFilter.WorldAroundMe || rankingFilter.Population == ERankingReaderPopulationFilter.FriendsAroundMe)
 			{
 				int selfPosition = _filteredRanking.FindIndex( (RankingRow row) => { return row.userLinkType == EUserLinkType.Me; } );
 
@@ -108,7 +108,7 @@ namespace Valbezo
 		{
 			get
 			{
-				return Mathf.Max(_desiredPageSize, _ranking.LeaderboardScores.Count);
+				return Mathf.Min(_desiredPageSize, _filteredRanking.Count - _offsetInRanking);
 			}
 		}
 
