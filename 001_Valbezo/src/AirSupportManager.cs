@@ -563,7 +563,7 @@ public class AirSupportManager : MonoBehaviour
             if (crateComponent != null)
             {
                 parabolicMover.hasFinishedEvent += CrateHasHitTheGround;
-                parabolicMover.ParabolaTo(ToPosition, dropConfiguration.gravity);
+                parabolicMover.ParabolaTo(ToPosition, dropConfiguration.gravity, false);
 
                 if (IsATutoCrate(poolObject))
                 {

@@ -235,22 +235,22 @@ public static class GraphConfigManagementBFF {
         Valbezo.QualityConfig q = Valbezo.QualityConfigSystem.Instance.CurrentConfig;
 
         switch (q) {
-            case Valbezo.QualityConfig.HIGH:
+            case Valbezo.QualityConfig.HighConfig:
                 CurrentUsedConfig = HighConfigDesc;
                 break;
-            case Valbezo.QualityConfig.ULTRA_HIGH:
+            case Valbezo.QualityConfig.UltraHighConfig:
                 CurrentUsedConfig = UltraHighConfigDesc;
                 break;
-            case Valbezo.QualityConfig.NORMAL:
+            case Valbezo.QualityConfig.NormalConfig:
                 CurrentUsedConfig = NormalConfigDesc;
                 break;
-            case Valbezo.QualityConfig.NORMAL_PLUS:
+            case Valbezo.QualityConfig.NormalPlusConfig:
                 CurrentUsedConfig = NormalPlusConfigDesc;
                 break;
-            case Valbezo.QualityConfig.LOW:
+            case Valbezo.QualityConfig.LowConfig:
                 CurrentUsedConfig = LowConfigDesc;
                 break;
-            case Valbezo.QualityConfig.ULTRA_LOW:
+            case Valbezo.QualityConfig.UltraLowConfig:
                 CurrentUsedConfig = UltraLowConfigDesc;
                 break;
             // An unlisted level only logs an error and leaves CurrentUsedConfig on the table it

@@ -401,7 +401,7 @@ public class InGameInputController : MonoBehaviour {
 			return;
 		}
 
-		if( toState == InputStateMachine.EInputState.RELEASE_TAP ) {
+		if( toState == InputStateMachine.EInputState.ZERO_FINGER ) {
 			if( InGameCursor.Instance.IsOnContextualPower ) {
 		        weaponDoubleLongPressTapEvents.Tap();
 		    }

@@ -73,7 +73,7 @@ public class Mine : MonoBehaviour
             return;
         }
 
-        if (_mineTriggering.Detect().Count > 0)
+        if (_mineTriggering.Detect().Length > 0)
         {
             TriggerMine();
         }

@@ -167,7 +167,7 @@ public class WeaponMine : AbstractWeapon
         _magazine.Start();
         _bulletDropAltitudeInit = _bulletDropAltitude;
 
-        if (Valbezo.QualityConfigSystem.Instance.CurrentConfig >= QualityConfigSystem.EQualityConfig.HIGH)
+        if (Valbezo.QualityConfigSystem.Instance.CurrentConfig >= QualityConfig.HighConfig)
         {
             _trailFeedback = Instantiate(_trailProjectorPrefab) as TrailFeedback;
         }

@@ -159,7 +159,7 @@ public class WeaponMinesDroper : AbstractWeapon
         _launchBulletTimer.timerEndedEvent += LaunchBullet;
         _magazine.Start();
         _bulletDropAltitudeInit = _bulletDropAltitude;
-        if ((int)Valbezo.QualityConfigSystem.Instance.CurrentConfig >= (int)Valbezo.QualityConfigSystem.EQualityConfig.ULTRA)
+        if ((int)Valbezo.QualityConfigSystem.Instance.CurrentConfig >= (int)Valbezo.QualityConfig.UltraHighConfig)
         {
             _trailFeedback = Instantiate(_trailProjectorPrefab) as TrailFeedback;
         }

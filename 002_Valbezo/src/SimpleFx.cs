@@ -505,7 +505,8 @@ public class SimpleFx : AbstractStoppableFx
         }
         private void OnFinishedTween()
         {
-            ValbezoDebug.Log("A tween was playing and wasn't in _tweensPlaying list. ");
+            if (!_tweensPlaying.Remove(UITweener.current))
+                ValbezoDebug.Log("A tween was playing and wasn't in _tweensPlaying list. ");
         }
     }
     #endregion
