@@ -26,11 +26,15 @@ namespace ValbezoHost
 			}
 		}
 
-		/// Points Resources at the project's data folders and runs the first frame.
+		/// Points Resources at the project's data folders, registers the scenes, loads the first one
+		/// (MainMenu, which boots the stage tree) and runs the first frame.
 		public static void Start()
 		{
 			Engine.AddResourcesFolder(Path.Combine(Root, "001_Valbezo", "Resources"));
 			Engine.AddResourcesFolder(Path.Combine(Root, "002_Valbezo", "Resources"));
+			MainMenuScene.CreatePrefabs();
+			Engine.RegisterScene("MainMenu", MainMenuScene.Build);
+			Engine.StartScene("MainMenu");
 			Engine.Frame();
 		}
 	}

@@ -1,0 +1,60 @@
+using System;
+using UnityEngine;
+using Valbezo;
+using ValbezoHost;
+using Xunit;
+
+namespace Valbezo.Tests
+{
+	public class StartTests
+	{
+		const string Popup = "UIRoot/Camera/Anchor_Popup/COPPAPopup/";
+
+		// Runs frames (at most 10 s) until found returns an object.
+		static GameObject RunUntil(Func<GameObject> found)
+		{
+			for (int i = 0; i < 300 && found() == null; i++)
+			{
+				Engine.Frame();
+			}
+			return found();
+		}
+
+		// The title panel once it is shown and its slide is over.
+		static GameObject Title()
+		{
+			MainMenuScreenBFF menu = UnityEngine.Object.FindObjectOfType(typeof(MainMenuScreenBFF)) as MainMenuScreenBFF;
+			return menu != null && !NavigationManager.IsSwitching ? menu.gameObject : null;
+		}
+
+		[Fact]
+		public void FirstStartAsksTheAgeThenShowsTheTitleAndTheNextStartDoesNotAsk()
+		{
+			string folder = World.Fresh();
+			Boot.Start();
+			Assert.NotNull(RunUntil(() => Commands.Find(Popup + "Button_Yes")));
+			Assert.Null(Title());
+			Assert.True(Commands.Click(Popup + "Button_Yes"));
+			Assert.NotNull(RunUntil(Title));
+			Assert.True(LegalTermsSystem.Instance.AgeCriteriaMet);
+			Assert.True(ValbezoGame.IsInitialized);
+
+			World.Fresh(folder);
+			Boot.Start();
+			Assert.NotNull(RunUntil(() => Title() ?? Commands.Find(Popup + "Button_Yes")));
+			Assert.NotNull(Title());
+		}
+
+		[Fact]
+		public void AnsweringNoQuitsWhenTheBuildSaysSo()
+		{
+			World.Fresh();
+			Boot.Start();
+			Assert.NotNull(RunUntil(() => Commands.Find(Popup + "Button_No")));
+			Assert.True(BuildConfigVariables.Instance.GetVariableAsBool("valbezo.legalterms.forcequitonno"));
+			Commands.Click(Popup + "Button_No");
+			Assert.True(Engine.QuitRequested);
+			Assert.False(LegalTermsSystem.Instance.IsAgeCriteriaSet);
+		}
+	}
+}
