@@ -18,9 +18,15 @@ namespace ValbezoHost
 					break;
 				}
 			}
-			if (Engine.QuitRequested)
+			bool gameQuit = Engine.QuitRequested;
+			if (!gameQuit)
 			{
-				Engine.Frame();
+				// The player closes the game: the scripts get OnApplicationQuit (the game saves), as on a device.
+				Application.Quit();
+			}
+			Engine.Frame();
+			if (gameQuit)
+			{
 				Console.WriteLine("[Host] Application.Quit");
 			}
 			return 0;

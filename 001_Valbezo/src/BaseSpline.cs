@@ -66,16 +66,6 @@ public class BaseSpline : MonoBehaviour
 	private List<Vector3> _samples = null;
 	private List<float> _distances = null;
 
-	public Vector3[] Points
-	{
-		get { return _points; }
-		set
-		{
-			_points = value;
-			_samples = null;
-		}
-	}
-
 	public float Length
 	{
 		get

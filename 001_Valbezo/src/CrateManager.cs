@@ -46,10 +46,6 @@ public class CrateManager : MonoBehaviour
 		{
 			return null;
 		}
-		if (TerrainManager.Instance != null)
-		{
-			position.y = TerrainManager.Instance.SampleHeight(position);
-		}
 		go.transform.position = position;
 		crate.InitToIdle(pattern);
 		crate.InitToPopping();

@@ -17,7 +17,6 @@ public class OrderedPoolWrapper
 	public GameObject Prefab
 	{
 		get { return _pool.Prefab; }
-		set { _pool.Prefab = value; }
 	}
 
 	public void Start(GameObject parent, Pool.Initializer onCreate, Pool.Initializer onGet, Pool.Initializer onDispose)

@@ -45,18 +45,6 @@ public class Pool
 		set { _autoDisposablePool = value; }
 	}
 
-	public int InitialSize
-	{
-		get { return _initialSize; }
-		set { _initialSize = value; }
-	}
-
-	public bool CanGrow
-	{
-		get { return _canGrow; }
-		set { _canGrow = value; }
-	}
-
 	public void Start(GameObject parent, Initializer onCreate, Initializer onGet, Initializer onDispose)
 	{
 		Start(parent, BasicInstanciatorFunction, onCreate, onGet, onDispose);

@@ -55,13 +55,11 @@ public class ValbezoPath : MonoBehaviour
 	public ValbezoPath[] NextPaths
 	{
 		get { return _nextPaths; }
-		set { _nextPaths = value; _distancesToZone.Clear(); }
 	}
 
 	public DestinationZone[] ShootZones
 	{
 		get { return _shootZones; }
-		set { _shootZones = value; _distancesToZone.Clear(); GiveIdsToZones(); }
 	}
 
 	public ValbezoPathType PathType
@@ -80,7 +78,7 @@ public class ValbezoPath : MonoBehaviour
 	{
 		_allPaths.Remove(this);
 		_distancesToZone.Clear();
-		if (ThisPathHasBeenDestroyed != null && !InGameScene.IsExitingInGame)
+		if (ThisPathHasBeenDestroyed != null && InGameScene.IsInGame)
 		{
 			ThisPathHasBeenDestroyed(this);
 		}

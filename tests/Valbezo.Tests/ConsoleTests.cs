@@ -88,9 +88,7 @@ namespace Valbezo.Tests
 			Assert.False(UserGameCenter.Instance.IsSignedIn());
 		}
 
-		// Passes once DebugConsoleCheats.cs is built (it needs WaveManager, MissionVariables, LoadingSceneManager,
-		// AbstractWeapon and WarGoodiesManager): drop the Skip with its <Compile Remove> line.
-		[Fact(Skip = "DebugConsoleCheats.cs is not in the build yet")]
+		[Fact]
 		public void WithTheSwitchOnCheatsChangeTheSavedGradeAndMoney()
 		{
 			string folder = World.Fresh();
