@@ -34,6 +34,7 @@ namespace ValbezoHost
 			Engine.AddResourcesFolder(Path.Combine(Root, "002_Valbezo", "Resources"));
 			MainMenuScene.CreatePrefabs();
 			Engine.RegisterScene("MainMenu", MainMenuScene.Build);
+			BattlefieldScene.Register();
 			Engine.StartScene("MainMenu");
 			Engine.Frame();
 		}

@@ -1,6 +1,7 @@
-// The "MainMenu" scene and its prefabs: the boot stages, the UI root with its camera, the title screen, the top banner and
-// the popup anchor. The stage tree lives in this scene (the title panel it slides in is a scene object): each load boots
-// it again, ValbezoGameInitializerStage runs the start-up once per process and afterwards only shows the menu.
+// The "MainMenu" scene and its prefabs: the boot stages, the UI root with its camera (and the menu music), the title
+// screen, the top banner, the shop's screens (ShopScreens), the other menu screens (MenuScreens) and the popup anchor.
+// The stage tree lives in this scene (the title panel it slides in is a scene object): each load boots it again,
+// ValbezoGameInitializerStage runs the start-up once per process and afterwards only shows the menu.
 using System;
 using UnityEngine;
 using Valbezo;
@@ -13,25 +14,31 @@ namespace ValbezoHost
 		static GameObject _valbezoGamePrefab;
 		static COPPAPopup _coppaPopupPrefab;
 		static GameObject _bannerAdsPrefab;
+		static GameObject _planeAndCamPrefab;
 
 		/// The assets the scene refers to.
 		public static void CreatePrefabs()
 		{
+			_planeAndCamPrefab = Engine.CreatePrefab(CreatePlaneAndCam);
 			_valbezoGamePrefab = Engine.CreatePrefab(CreateValbezoGame);
 			_coppaPopupPrefab = Engine.CreatePrefab(CreateCoppaPopup);
 			_bannerAdsPrefab = Engine.CreatePrefab(() => new GameObject("BannerAds"));
+			MenuScreens.CreatePrefabs();
 		}
 
 		public static void Build()
 		{
 			GameObject uiRoot = Child(null, "UIRoot", typeof(UIRoot), typeof(NavigationManager));
-			GameObject camera = Child(uiRoot, "Camera", typeof(Camera), typeof(UICamera), typeof(AudioSource));
+			GameObject camera = Child(uiRoot, "Camera", typeof(Camera), typeof(UICamera), typeof(AudioSource), typeof(MusicManager));
 			AudioSource music = camera.GetComponent<AudioSource>();
 			music.clip = new AudioClip("Music_MainMenu", 120f);
 			music.loop = true;
 			UIPanel title = CreateTitle(camera);
 			Set(uiRoot.GetComponent<NavigationManager>(), "_topBanner", CreateTopBanner(camera));
+			ShopScreens.Build(camera, _valbezoGamePrefab);
+			MenuScreens.Build(uiRoot.GetComponent<NavigationManager>(), title.GetComponent<MainMenuScreenBFF>());
 			Child(camera, "Anchor_Popup", typeof(AnchorPopup));
+			Child(null, "ControllersInputManager", typeof(ControllersInputManager));
 
 			GameObject boot = Child(null, "Boot", typeof(StageBootStrap));
 			SubStageStageByChildren stages = Child<SubStageStageByChildren>(boot, "Stages");
@@ -91,14 +98,19 @@ namespace ValbezoHost
 			Set(banner, "_xpWon", Child(panel, "Label_XpWon", typeof(UILabel), typeof(TweenScale)).GetComponent<UILabel>());
 			Set(banner, "_profileName", Label(panel, "Label_ProfileName", null));
 			Set(banner, "_profilePict", Child<UITexture>(panel, "Texture_Profile"));
+			Button(panel, "Button_Cash", panel, "CashClick", null);
 			banner.offerButton = Button(panel, "Button_FreeCoins", null, null, null).GetComponent<UIButton>();
+			WatchVideo freeCoins = banner.offerButton.gameObject.AddComponent<WatchVideo>();
+			banner.offerButton.gameObject.AddComponent<UIButtonMessage>().functionName = "OnWatchVideoClick";
+			Set(freeCoins, "_toBeSetInactiveIfNoFreeCoins", freeCoins.gameObject);
 			Set(banner, "_promoButton", Button(panel, "Button_Promo", null, null, null).GetComponent<UIButton>());
 			Set(banner, "_bannerAds", _bannerAdsPrefab);
 			return panel.GetComponent<UIPanel>();
 		}
 
-		// The persistent game object, created once by ValbezoGameInitializerStage; the loading screen and the coins
-		// popups live with it, as they must stay unique and reachable in every scene.
+		// The persistent game object, created once by ValbezoGameInitializerStage; the loading screen, the coins popups, the
+		// next mission's variables, the bunker's armour and the managers told of each return from a mission live with it,
+		// as they must stay unique and reachable in every scene.
 		static GameObject CreateValbezoGame()
 		{
 			GameObject game = Child(null, "ValbezoGame", typeof(ValbezoGame));
@@ -107,8 +119,22 @@ namespace ValbezoHost
 			loading._root = screen.GetComponent<UIRoot>();
 			loading._loadingText = Label(screen, "Label_Loading", "Menu_Loading");
 			loading._slider = Child<UISlider>(screen, "Slider_Loading");
+			Set(loading, "_RenderTextForCam", new RenderTexture(1280, 720, 16));
+			Set(loading, "_PrefabPlaneAndCam", _planeAndCamPrefab);
+			Child(game, "MissionVariables", typeof(MissionVariables));
+			Child(game, "InterstitialManager", typeof(InterstitialManager));
+			Child(game, "GiftItemManager", typeof(GiftItemManager));
+			Child(game, "ShieldManager", typeof(ShieldManager));
 			Child(game, "CoinsPopupManager", typeof(CoinsPopupManager));
 			return game;
+		}
+
+		// Where the loading screen shows the game camera's picture when the quality level renders it to a texture.
+		static GameObject CreatePlaneAndCam()
+		{
+			GameObject planeAndCam = Child(null, "PlaneAndCam", typeof(Camera));
+			Child(planeAndCam, "Plane", typeof(MeshRenderer));
+			return planeAndCam;
 		}
 
 		// The age question: yes / no buttons answer through COPPAPopup.OnClickYes / OnClickNo.

@@ -107,6 +107,7 @@ public class LeaderboardsScreen : MonoBehaviour {
                 }
 
                 _loading.transform.localPosition = new Vector3(0, -((_UIGrid.transform.childCount - 1) * 100), 0);
+                nextPageToLoad = -1; // ReadRankingPage has no page index: each call answers the same page
             } 
             else
                 nextPageToLoad = -1;

@@ -437,6 +437,7 @@ public class MainMenuScreenBFF : MonoBehaviour
 		RefreshXboxButtons();
 
 		NavigationManager.SetActiveState(socialBar.transform, true);
+		socialBar.UpdateSocialBar();
 		Valbezo.GooglePlusSystem.Instance.DisplayPlus();
 	}
 

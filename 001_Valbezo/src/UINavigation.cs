@@ -1,6 +1,7 @@
 /*
  * A navigation button: a tap switches from _Source to _Destination with _TransitionType through the
- * NavigationManager. A null _Source means the screen shown last; a null _Destination goes back in
+ * NavigationManager. A null _Source, or one not shown (a tab of the navigation bar pointed at the map
+ * while another screen is shown), means the screen shown last; a null _Destination goes back in
  * the navigation historic. The screens rewrite these fields as the player moves around (the back
  * button of the map leads to the title screen, the option button leaves from the current screen).
  * The back key taps the active exit button (_isExitButton) whose collider is enabled.
@@ -16,7 +17,8 @@ public class UINavigation : MonoBehaviour
 
 	void OnClick()
 	{
-		ValbezoDebug.Log("[UINavigation] " + name + ": " + (_Source != null ? _Source.name : "current screen") + " -> " + (_Destination != null ? _Destination.name : "back"));
-		NavigationManager.LaunchSwitchStatic(_Source, _Destination, _TransitionType);
+		UIPanel source = (_Source != null && _Source.gameObject.activeInHierarchy) ? _Source : null;
+		ValbezoDebug.Log("[UINavigation] " + name + ": " + (source != null ? source.name : "current screen") + " -> " + (_Destination != null ? _Destination.name : "back"));
+		NavigationManager.LaunchSwitchStatic(source, _Destination, _TransitionType);
 	}
 }

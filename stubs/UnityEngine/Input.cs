@@ -44,6 +44,13 @@ namespace UnityEngine
 				touches.Add(new Touch { fingerId = i, position = pos, deltaPosition = delta, deltaTime = Time.deltaTime, tapCount = 1, phase = phase });
 			}
 			_touches = touches.ToArray();
+			// As a mobile player simulates the mouse with touches: the first finger is the pointer, one button per finger down.
+			int down = touches.FindAll(t => t.phase != TouchPhase.Ended).Count;
+			if (_touches.Length > 0)
+			{
+				_mouse = _touches[0].position;
+				for (int b = 0; b < 3; b++) _mouseNow[b] = _mouseHeld[b] || down > b;
+			}
 			_fingers.Clear();
 			_fingers.AddRange(_wantTouches);
 		}

@@ -1,0 +1,180 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Valbezo;
+using ValbezoHost;
+using Xunit;
+
+namespace Valbezo.Tests
+{
+	public class MenuTests
+	{
+		const string Camera = "UIRoot/Camera/";
+
+		// A player past the age question, the tutorials and today's daily gift, who won the first mission.
+		const string Save = "{\"2\":{\"AgeCriteriaMet\":true},\"0\":{\"hasLaunchedGame\":true,\"SplashFirstStart\":false,"
+			+ "\"hasFinishTuto1\":true,\"hasFinishTuto2\":true,\"hasFinishTuto3\":true,\"hasFinishTutoUpgrade\":true,"
+			+ "\"Map_01E_MISSION_EASY\":true,\"DailyGiftDay1Given\":1,\"DailyGiftStartDate\":\"@Now@\"}}";
+
+		// Starts the program with that save and runs it until the title screen is shown.
+		static string StartAtTitle()
+		{
+			string folder = World.Fresh();
+			File.WriteAllText(Path.Combine(folder, "usersettings.json"), Save.Replace("@Now@", DateTime.Now.ToBinary().ToString()));
+			Boot.Start();
+			Run(2f);
+			Assert.NotNull(Commands.Find(Camera + "Panel_Title/Button_Play"));
+			return folder;
+		}
+
+		static void Run(float seconds)
+		{
+			Commands.Wait(seconds);
+		}
+
+		static void Tap(string path)
+		{
+			Assert.True(Commands.Click(Camera + path), path);
+			Run(1f);
+		}
+
+		static void Back()
+		{
+			Engine.PressKey(KeyCode.Escape);
+			Run(1f);
+		}
+
+		static string Text(string path)
+		{
+			return Commands.Find(Camera + path).GetComponent<UILabel>().text;
+		}
+
+		[Fact]
+		public void ScreensSwitchBackReturnsAndBackOnTheTitleQuitsOnYes()
+		{
+			StartAtTitle();
+			Assert.Null(Commands.Find(Camera + "Panel_Title/SocialBar/Button_Facebook"));
+			Tap("Panel_Title/Button_Options");
+			Assert.NotNull(Commands.Find(Camera + "Panel_Options"));
+			Assert.Null(Commands.Find(Camera + "Panel_Title"));
+			Tap("Panel_Options/Button_About");
+			Assert.Null(Commands.Find(Camera + "Panel_Options"));
+			Back();
+			Back();
+			Assert.NotNull(Commands.Find(Camera + "Panel_Title"));
+			Assert.Null(Commands.Find(Camera + "Panel_Options"));
+
+			Back();
+			Assert.Equal("Do you want to quit the game?", Text("Anchor_Popup/PopupConfirmExitGame/Label_Desc"));
+			Back();
+			Assert.Null(Commands.Find(Camera + "Anchor_Popup/PopupConfirmExitGame"));
+			Assert.False(Engine.QuitRequested);
+			Back();
+			Tap("Anchor_Popup/PopupConfirmExitGame/Button_Yes");
+			Assert.True(Engine.QuitRequested);
+		}
+
+		[Fact]
+		public void PlayShowsTheMapFromTheSavedWinsTheBriefRefusesHardAndStartLoadsTheMission()
+		{
+			StartAtTitle();
+			Tap("Panel_Title/Button_Play");
+			MapMenuScreenBFF map = UnityEngine.Object.FindObjectOfType(typeof(MapMenuScreenBFF)) as MapMenuScreenBFF;
+			UIMapMission[] tiles = map.GetComponentsInChildren<UIMapTileBFF>();
+			Assert.Equal(21, tiles.Length);
+			Assert.Equal(UIMapMission.EMapTileState.Finished, tiles[0].CurrentState);
+			Assert.Equal(UIMapMission.EMapTileState.CurrentSelected, tiles[1].CurrentState);
+			Assert.All(tiles.Skip(2), tile => Assert.Equal(UIMapMission.EMapTileState.Closed, tile.CurrentState));
+			Assert.Equal("Mission 2", Text("Panel_Map/Anchor_Recap/Panel_Recap/Label_StartMission"));
+
+			Tap("Panel_Map/Map_Europe(Clone)/Map_02a");
+			Assert.Null(Commands.Find(Camera + "Panel_Map"));
+			Assert.Equal("Mission 2", Text("Panel_Brief/Label_MapTitle"));
+			Assert.Equal("---", Text("Panel_Brief/Label_HighScore"));
+			Tap("Panel_Brief/Button_Hard");
+			Assert.Equal("Hard mode locked", Text("Anchor_Popup/SimpleTextPopup/Label_Title"));
+			Assert.Equal(WaveManager.EMission.E_MISSION_EASY, MissionVariables.Instance.nextMission);
+			Tap("Anchor_Popup/SimpleTextPopup/Button_Ok");
+
+			Assert.True(Commands.Click(Camera + "Panel_Brief/Button_Start"));
+			Assert.Equal("Map_02a", LoadingSceneManager.CurrentLevelName);
+			Assert.NotNull(Commands.Find("ValbezoGame(Clone)/LoadingSceneManager/LoadingScreen"));
+		}
+
+		[Fact]
+		public void OptionsVolumeAndControlsSideAreAppliedAndSavedOnLeaving()
+		{
+			string folder = StartAtTitle();
+			Tap("Panel_Title/Button_Options");
+			Tap("Panel_Options/Button_MusicPlus");
+			Tap("Panel_Options/Button_HudControl");
+			Assert.Equal("Right", Text("Panel_Options/Button_HudControl"));
+			Assert.Equal(0.55f, Commands.Find(Camera).GetComponent<AudioSource>().volume, 3);
+			Back();
+			string saved = File.ReadAllText(Path.Combine(folder, "usersettings.json"));
+			Assert.Contains("\"MusicVolume\":0.55", saved);
+			Assert.Contains("\"ScreenControl\":\"Right\"", saved);
+		}
+
+		[Fact]
+		public void AchievementsMarkTheUnlockedOnesAndTheLeaderboardFillsFromTheDesktopGameCentre()
+		{
+			World.Fresh();
+			BuildConfigVariables.Instance.SetOverrideVariable("valbezo.game.debug.leaderboard000", "E_LEADERBOARD_CAMPAIGN_EASY");
+			string folder = Environment.GetEnvironmentVariable("VALBEZO_DATA");
+			File.WriteAllText(Path.Combine(folder, "usersettings.json"), Save.Replace("@Now@", DateTime.Now.ToBinary().ToString()).Replace("\"hasLaunchedGame\"", "\"E_ACHIEVEMENT_02\":true,\"hasLaunchedGame\""));
+			Boot.Start();
+			Run(2f);
+			Tap("Panel_Title/Button_Play");
+			Tap("Panel_NavigationBar/Button_Cup");
+			UIPanel profile = Commands.Find(Camera + "Panel_Profile").GetComponent<UIPanel>();
+			Transform screens = profile.transform.parent;
+
+			// What the profile opens when the game centre has no screens of its own.
+			NavigationManager.LaunchSwitchStatic(profile, screens.Find("Panel_Achievements").GetComponent<UIPanel>(), ETransitionType.None);
+			Run(0.1f);
+			Assert.Equal(new[] { "Locked", "Unlocked", "Locked" }, new[] { "01", "02", "03" }.Select(n => Commands.Find(Camera + "Panel_Achievements/Grid/Line_1/Achievement_" + n).GetComponentsInChildren<UILabel>().Last().text));
+			Assert.Equal(12, Commands.Find(Camera + "Panel_Achievements/Grid").GetComponentsInChildren<UILabel>().Count(l => l.text == "Locked" || l.text == "Unlocked"));
+			Back();
+
+			LeaderboardsScreen leaderboards = screens.Find("Panel_Leaderboards").GetComponent<LeaderboardsScreen>();
+			leaderboards.setTitle(ELeaderboardsBFF.E_LEADERBOARD_CAMPAIGN_EASY);
+			NavigationManager.LaunchSwitchStatic(profile, leaderboards.GetComponent<UIPanel>(), ETransitionType.None);
+			Run(0.1f);
+			Assert.Equal("Easy leaderboard", Text("Panel_Leaderboards/Label_Title"));
+			UILabel[] ranks = Commands.Find(Camera + "Panel_Leaderboards/Panel_Sliding/Grid").GetComponentsInChildren<UILabel>().Where(l => l.name == "Label_Rank").ToArray();
+			Assert.Equal(10, ranks.Length);
+			Assert.Equal(ranks.Length, ranks.Select(r => r.text).Distinct().Count());
+		}
+
+		[Fact]
+		public void AboutOpensTheLegalPagesAndTheCreditsRollTheXmlEntries()
+		{
+			StartAtTitle();
+			Tap("Panel_Title/Button_Options");
+			Tap("Panel_Options/Button_About");
+			StringWriter output = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(output);
+			try
+			{
+				Tap("Panel_About/Button_Eula");
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.Contains("OpenURL https://publisher.example/eula", output.ToString());
+
+			Tap("Panel_About/Button_Credits");
+			GameObject scroll = Commands.Find(Camera + "Panel_Credits/Panel_Scroll");
+			Assert.Equal(new[] { "Credits", "Development", "The development team", "Publishing", "The publisher", "All trademarks are the property of their respective owners." }, scroll.GetComponentsInChildren<UILabel>().Select(l => l.text));
+			float y = scroll.transform.localPosition.y;
+			Run(1f);
+			Assert.True(scroll.transform.localPosition.y > y);
+			Back();
+			Assert.NotNull(Commands.Find(Camera + "Panel_About"));
+		}
+	}
+}
