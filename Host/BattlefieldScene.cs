@@ -94,7 +94,7 @@ namespace ValbezoHost
 			loot.rewards.Add(new CratePattern.Reward { rewardType = CratePattern.ERewardType.REWARD_TYPE_DOLLARS, amount = 15, weight = 3f });
 			loot.rewards.Add(new CratePattern.Reward { rewardType = CratePattern.ERewardType.REWARD_TYPE_HEALTH, amount = 100, weight = 1f });
 			_trooperPrefab = Engine.CreatePrefab(() => CreateEnemy("PFB_Trooper", Character.ECharacterType.E_CHAR_TYPE_TROOPER, HittableArmorType.E_INFANTRY, 30, 10, 20f,
-				new DamageProperties(AmmoType.E_BULLET, 50, 60), 3f, new LootProperties(loot, 50f)));
+				new DamageProperties(AmmoType.E_BULLET, 100, 120), 3f, new LootProperties(loot, 50f)));
 			_tankPrefab = Engine.CreatePrefab(() => CreateEnemy("PFB_Tank", Character.ECharacterType.E_CHAR_TYPE_TANK, HittableArmorType.E_ARMOR, 200, 50, 8f,
 				new DamageProperties(AmmoType.E_EXPLOSIVE, 40, 40), 5f, new LootProperties(loot, 100f)));
 			_cratePrefab = Engine.CreatePrefab(CreateCrate);
@@ -196,7 +196,7 @@ namespace ValbezoHost
 		}
 
 		// The gesture input (the game camera's InGameInputController and the state machine) and the no-shoot feedbacks
-		// the weapons read; the weapons themselves are issue 9's.
+		// the weapons read (MissionWeapons adds the weapons).
 		static void GestureInput(GameObject camera)
 		{
 			Set(camera.AddComponent<InGameInputController>(), "_targetPrefab", _targetPrefab);

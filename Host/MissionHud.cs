@@ -1,6 +1,5 @@
 // The battlefield HUD's weapon slots, score widgets and buttons, and the pause panel's buttons, added to the HUD the battlefield
 // builds (HUDInGameBFFControl reads them as the scene's inspector would give them).
-using System;
 using UnityEngine;
 using static ValbezoHost.SceneKit;
 

@@ -1,5 +1,7 @@
 // The battlefield's weapons: the WeaponInstantiator with the weapon prefabs (blank art: each prefab holds only the components and serialized fields the weapons' code reads).
-using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using static ValbezoHost.SceneKit;
 
@@ -8,7 +10,8 @@ namespace ValbezoHost
 	public static class MissionWeapons
 	{
 		// Built once per process (the host's statics are reset with the world in tests).
-		static GameObject _simpleRifle, _shotGun, _mortar, _machinegun, _napalm, _noShootFx;
+		static GameObject _simpleRifle, _shotGun, _mortar, _machinegun, _napalm, _noShootFx, _fx, _detection;
+		static GameObject[] _airDrops;
 
 		/// The loadout: WeaponInstantiator spawns the equipped weapon of each gesture on Awake (the gesture input and the
 		/// no-shoot feedbacks are the battlefield's; the weapons play those feedbacks as SimpleFx).
@@ -24,6 +27,40 @@ namespace ValbezoHost
 			Set(weapons, "_mortar", _mortar);
 			Set(weapons, "_machinegun", _machinegun);
 			Set(weapons, "_napalm", _napalm);
+			AirSupport();
+		}
+
+		// The air support: planes fly over the drop zones (crates in front of the bunker, bombs on the shoot zone) and
+		// drop crates (ammo, health, dollars) or bombs (explosive, napalm).
+		static void AirSupport()
+		{
+			AirSupportManager air = Child<AirSupportManager>(null, "AirSupportManager");
+			Child(Child(air.gameObject, "Planes", typeof(SimpleMover)), "Plane", typeof(SimpleFx));
+			Set(air, "_pilotSound", new List<AudioClip> { new AudioClip("Pilot_Radio", 1f) });
+			Set(air, "crateAndBombPoolList", _airDrops.Select(prefab => new Pool { Prefab = prefab, AutoDisposablePool = true }).ToList());
+			foreach (string pool in new[] { "_explosionBombPool", "_explosionNapalmPool", "_napalmPool" })
+			{
+				SetPool(air, pool, _fx);
+			}
+			SetPool(air, "_detectionPool", _detection);
+			string[] configs = { "AmmoCrateConfig", "HealthCrateConfig", "NormalCrateConfig" };
+			CratePattern.ERewardType[] rewards = { CratePattern.ERewardType.REWARD_TYPE_AMMO, CratePattern.ERewardType.REWARD_TYPE_HEALTH, CratePattern.ERewardType.REWARD_TYPE_DOLLARS };
+			for (int i = 0; i < configs.Length; i++)
+			{
+				CratePattern pattern = ScriptableObject.CreateInstance<CratePattern>();
+				pattern.rewards.Add(new CratePattern.Reward { rewardType = rewards[i], amount = rewards[i] == CratePattern.ERewardType.REWARD_TYPE_DOLLARS ? 50 : 100, weight = 1f });
+				Set(air.GetType().GetField(configs[i], BindingFlags.Instance | BindingFlags.NonPublic).GetValue(air), "pattern", pattern);
+			}
+			DropZone("DropZone_Crates", AirSupportDropZone.EDropZoneType.E_DROP_ZONE_TYPE_CRATES, 60f);
+			DropZone("DropZone_Bombs", AirSupportDropZone.EDropZoneType.E_DROP_ZONE_TYPE_BOMBS, 40f);
+		}
+
+		static void DropZone(string name, AirSupportDropZone.EDropZoneType type, float z)
+		{
+			AirSupportDropZone zone = Child<AirSupportDropZone>(null, name);
+			zone.transform.position = new Vector3(0f, 0f, z);
+			zone.dropZoneType = type;
+			zone.size = new Vector2(15f, 15f);
 		}
 
 		static void CreatePrefabs()
@@ -34,9 +71,11 @@ namespace ValbezoHost
 			}
 			Engine.CreatePrefab(() =>
 			{
-				GameObject fx = Fx("PFB_FX_Blank");
+				GameObject fx = _fx = Fx("PFB_FX_Blank");
 				_noShootFx = Fx("PFB_FX_NoShoot");
-				GameObject detection = Detection("PFB_OBJ_AreaDetection");
+				GameObject detection = _detection = Detection("PFB_OBJ_AreaDetection");
+				_airDrops = new[] { Crate("PFB_OBJ_CrateAmmo"), Crate("PFB_OBJ_CrateHealth"), Crate("PFB_OBJ_CrateNormal"),
+					new GameObject("PFB_PWR_AirSupport_Explosive"), new GameObject("PFB_PWR_AirSupport_Napalm") };
 
 				GameObject bullet = new GameObject("PFB_PWR_Bullet", typeof(PowerProjectileDirectionnal));
 				_simpleRifle = new GameObject("PFB_PWR_SimpleRifle", typeof(WeaponSimpleRifle));
@@ -90,6 +129,17 @@ namespace ValbezoHost
 		static GameObject Fx(string name)
 		{
 			return new GameObject(name, typeof(SimpleFx));
+		}
+
+		// A crate: opened by one hit once on the ground.
+		static GameObject Crate(string name)
+		{
+			GameObject go = new GameObject(name, typeof(Crate), typeof(BoxCollider));
+			go.layer = LayerMask.NameToLayer("Hittable");
+			go.GetComponent<Crate>().hitPointProperties.maxHitPoint = 1;
+			go.GetComponent<Crate>().scoreProperties.participateInScore = false;
+			Set(go.GetComponent<Crate>(), "_crateObject", Child(go, "Crate"));
+			return go;
 		}
 
 		static GameObject Detection(string name)

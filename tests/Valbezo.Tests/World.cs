@@ -19,6 +19,7 @@ namespace Valbezo.Tests
 		public static string Fresh(string dataFolder = null)
 		{
 			Engine.Reset();
+			UnityEngine.Random.seed = 1;
 			dataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "valbezo-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dataFolder);
 			Environment.SetEnvironmentVariable("VALBEZO_DATA", dataFolder);
