@@ -14,7 +14,7 @@ using static ValbezoHost.SceneKit;
 
 namespace ValbezoHost
 {
-	public static class BattlefieldScene
+	public static partial class BattlefieldScene
 	{
 		const string Patterns = "Assets/001_Valbezo/Resources/Waves/WavePatterns/";
 
@@ -193,6 +193,7 @@ namespace ValbezoHost
 			CreateHud();
 			MissionWeapons.Build();
 			MissionHud.Build();
+			MissionTutorials.Build(mapName);
 		}
 
 		// The gesture input (the game camera's InGameInputController and the state machine) and the no-shoot feedbacks
@@ -258,143 +259,6 @@ namespace ValbezoHost
 		static WaveManager.WavePatternCategory Category(string category, Character.ECharacterType type)
 		{
 			return new WaveManager.WavePatternCategory(Patterns + category, false) { characterType = type };
-		}
-
-		// ---------------- the HUD (as far as a mission needs it to end) ----------------
-
-		static void CreateHud()
-		{
-			GameObject root = Child(null, "UI Root (HUD)", typeof(UIRoot), typeof(NavigationManager));
-			Camera hudCamera = Child<Camera>(root, "Camera_HUD");
-			hudCamera.gameObject.AddComponent<UICamera>();
-			UIAnchor anchor = Child<UIAnchor>(hudCamera.gameObject, "Anchor_Panels");
-			Child(hudCamera.gameObject, "Anchor_Popup", typeof(AnchorPopup));
-			GameObject go = Child(hudCamera.gameObject, "HUD", typeof(HUDInGameBFFControl), typeof(HUDInGameOnScreenIcons));
-			HUDInGameBFFControl hud = go.GetComponent<HUDInGameBFFControl>();
-			hud.Camera_HUD = hudCamera;
-			hud.refAnchorForPanels = anchor;
-			hud.permanentPanel = Child<UIPanel>(go, "Panel_Permanent");
-			hud.scoreHud = new ScoreHUD();
-			hud.scoreHud.scorePoint = Label(hud.permanentPanel.gameObject, "Label_Score", null);
-			hud.scoreHud.dollarAmount = Label(hud.permanentPanel.gameObject, "Label_Dollars", null);
-			hud.scoreHud.missionTimer = Label(hud.permanentPanel.gameObject, "Label_Timer", null);
-			hud.scoreLabelsPool = new Pool { Prefab = _hudLabelPrefab };
-			hud.coinLabelsPool = new Pool { Prefab = _hudLabelPrefab };
-			hud.scoreTweenStartPositionOffsets = new List<Vector3> { Vector3.zero };
-			hud.dollarTweenStartPositionOffsets = new List<Vector3> { Vector3.zero };
-			hud.rescueTeamButton = Button(go, "Button_RescueTeam", go, "EndRescueTeam", null);
-			Set(hud, "_rescueTeamFillSprite", Child<UISprite>(hud.rescueTeamButton, "Sprite_Fill"));
-			hud.rescueTeam_skipButton = Button(go, "Button_SkipCutscene", go, "OnSkipCutscene", null);
-			Button(hud.permanentPanel.gameObject, "Button_Pause", go, "PauseButtonClick", null);
-			hud.upgradePanel = _upgradePanel;
-			hud.weaponPanel = _weaponPanel;
-			hud.airSupportPanel = _airSupportPanel;
-			hud.bannerTop = _bannerTop;
-			hud.pausePanel = _pausePanel;
-			hud.resultScreenPanel = _resultPanel;
-			Blanks(hud, go);
-			HUDInGameOnScreenIcons icons = go.GetComponent<HUDInGameOnScreenIcons>();
-			foreach (string pool in new[] { "_crateAmmoPool", "_crateDollarsPool", "_crateHealthPool", "_crateWarGoodyPool" })
-			{
-				Set(icons, pool, new Pool { Prefab = _fxPrefab });
-			}
-			foreach (string pool in new[] { "_redIconPool", "_yellowIconPool" })
-			{
-				OrderedPoolWrapper icon = new OrderedPoolWrapper();
-				Set(icon, "_pool", new Pool { Prefab = _iconPrefab });
-				Set(icons, pool, icon);
-			}
-			Blanks(icons, go);
-		}
-
-		// The panels the HUD instantiates; saved inactive, each is woken when the HUD shows it.
-		static void CreateHudPanels()
-		{
-			_upgradePanel = Engine.CreatePrefab(() => Panel("Panel_Upgrade", typeof(UpgradeScreenBFF)));
-			_weaponPanel = Engine.CreatePrefab(() => Panel("Panel_Weapons", typeof(WeaponPanelBFF)));
-			_airSupportPanel = Engine.CreatePrefab(() => Panel("Panel_AirSupport", typeof(AirSupportPanelBFF)));
-			_bannerTop = Engine.CreatePrefab(CreateBannerTop);
-			_pausePanel = Engine.CreatePrefab(() =>
-			{
-				UIPanel panel = Panel("Panel_Pause", typeof(BriefPanelBFF));
-				panel.GetComponent<BriefPanelBFF>().surrenderButton = Button(panel.gameObject, "Button_Surrender", null, null, null);
-				return panel;
-			});
-			_medalPopup = Engine.CreatePrefab(CreateMedalPopup);
-			_resultPanel = Engine.CreatePrefab(CreateResultPanel);
-		}
-
-		static UIPanel Panel(string name, Type screen)
-		{
-			GameObject go = Child(null, name, typeof(UIPanel), screen);
-			go.SetActive(false);
-			return go.GetComponent<UIPanel>();
-		}
-
-		static UIPanel CreateBannerTop()
-		{
-			UIPanel panel = Panel("Panel_TopBanner", typeof(TopBannerScreenEvents));
-			TopBannerScreenEvents banner = panel.GetComponent<TopBannerScreenEvents>();
-			Set(banner, "_xpBar", Child(panel.gameObject, "Sprite_XpBar", typeof(UISprite), typeof(FillTween)).GetComponent<UISprite>());
-			Set(banner, "_xpStats", Counter(panel.gameObject, "Label_XpStats"));
-			Set(banner, "_xpWon", Child(panel.gameObject, "Label_XpWon", typeof(UILabel), typeof(TweenScale)).GetComponent<UILabel>());
-			Set(banner, "_bannerAds", Child(panel.gameObject, "BannerAds"));
-			Blanks(banner, panel.gameObject);
-			return panel;
-		}
-
-		// The result screen: the labels, sprites and buttons ResultPanelBFF finds by name; the counters count up.
-		static UIPanel CreateResultPanel()
-		{
-			UIPanel panel = Panel("Panel_Result", typeof(ResultPanelBFF));
-			GameObject go = panel.gameObject;
-			foreach (string name in new[] { "Label_MissionTitle", "Label_Difficulty", "Label_TimeTitleD", "Label_TimeCountD", "Label_BunkerStatusTitle",
-				"Label_BunkerStatusGoal", "Label_EnemiesGoal", "Label_ScoreGoal", "Label_HighScoreTitle", "Label_HighScoreCount" })
-			{
-				Label(go, name, null);
-			}
-			foreach (string name in new[] { "Label_BunkerStatusCount", "Label_EnemiesCount", "Label_ScoreCount", "Label_MoneyWon", "Label_MoneyWonBonus" })
-			{
-				Counter(go, name);
-			}
-			foreach (string name in new[] { "Sprite_BonusGold", "Sprite_x2", "SlicedSprite_ScoreBackground", "Sprite_Check", "SlicedSprite_Dollar",
-				"SlicedSprite_ServiceCross", "SlicedSprite_ServiceCrossNo", "SlicedSprite_ServiceStar", "SlicedSprite_ServiceStarNo",
-				"SlicedSprite_SoldierMedal", "SlicedSprite_SoldierMedalNo", "Sprite_MissionTitleBG" })
-			{
-				Child<UISprite>(go, name);
-			}
-			Label(Button(go, "Button_Action", go, "OnActionClick", null), "Label", null);
-			Button(go, "Button_Navigation", go, "ToMenuClick", "Menu_Map");
-			Button(go, "Button_ShareScore", go, "OnShareScoreClick", null);
-			ResultPanelBFF result = go.GetComponent<ResultPanelBFF>();
-			result.serviceCrossButton = Button(go, "Button_ServiceCross", go, "OnServiceCrossClick", null).GetComponent<BoxCollider>();
-			result.serviceStarButton = Button(go, "Button_ServiceStar", go, "OnServiceStarClick", null).GetComponent<BoxCollider>();
-			result.soldierMedalButton = Button(go, "Button_SoldierMedal", go, "OnSoldierMedalClick", null).GetComponent<BoxCollider>();
-			Set(result, "_medalPopup", _medalPopup);
-			Set(result, "_newMedalPopup", _medalPopup);
-			Blanks(result, go);
-			return panel;
-		}
-
-		// The medal popup of the result screen: its OK button shows after a second and goes on with the counting.
-		static PopupMedalBFF CreateMedalPopup()
-		{
-			PopupMedalBFF popup = Child<PopupMedalBFF>(null, "PopupMedal");
-			GameObject ok = Button(popup.gameObject, "Button_Ok", popup.gameObject, "OnClickOK", "Menu_Ok");
-			ok.SetActive(false);
-			Set(popup, "_buttonOkGameObject", ok);
-			Set(popup, "titleLabel", Label(popup.gameObject, "Label_Title", null));
-			Set(popup, "descLabel", Label(popup.gameObject, "Label_Desc", null));
-			Blanks(popup, popup.gameObject);
-			return popup;
-		}
-
-		// A label whose number counts up (TextCounter).
-		static UILabel Counter(GameObject parent, string name)
-		{
-			UILabel label = Label(parent, name, null);
-			label.gameObject.AddComponent<TextCounter>().CounterLabel = label;
-			return label;
 		}
 
 		// Gives each null serialized engine or NGUI object field of target (and of its nested [Serializable] fields,

@@ -196,7 +196,7 @@ namespace ValbezoHost
 			return upgrade;
 		}
 
-		static UIPanel CreateAirSupport(GameObject camera)
+		internal static UIPanel CreateAirSupport(GameObject camera)
 		{
 			GameObject panel = Child(camera, "Panel_AirSupport", typeof(UIPanel), typeof(AirSupportPanelBFF));
 			panel.SetActive(false);
