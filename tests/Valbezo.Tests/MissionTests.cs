@@ -10,32 +10,7 @@ namespace Valbezo.Tests
 	// Missions on the host's battlefield, from the program's start.
 	public class MissionTests
 	{
-		const string Popup = "UIRoot/Camera/Anchor_Popup/COPPAPopup/";
 		const string Result = "UI Root (HUD)/Camera_HUD/Anchor_Panels/Panel_Result(Clone)/";
-
-		// Runs frames (at most `seconds` of game time) until done() holds.
-		static bool RunUntil(Func<bool> done, float seconds)
-		{
-			for (int i = 0; i < seconds * 30 && !done(); i++)
-			{
-				Engine.Frame();
-			}
-			return done();
-		}
-
-		// The start: the age question answered, the title shown.
-		static void StartToTitle(string folder = null)
-		{
-			World.Fresh(folder);
-			Boot.Start();
-			// The age question is asked on the first start only.
-			if (RunUntil(() => Commands.Find(Popup + "Button_Yes") != null || UnityEngine.Object.FindObjectOfType<MainMenuScreenBFF>() != null, 10f)
-				&& Commands.Find(Popup + "Button_Yes") != null)
-			{
-				Commands.Click(Popup + "Button_Yes");
-			}
-			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<MainMenuScreenBFF>() != null && !NavigationManager.IsSwitching, 10f));
-		}
 
 		static bool MissionReady()
 		{
@@ -63,17 +38,17 @@ namespace Valbezo.Tests
 		[Fact]
 		public void EnemiesShootTheShieldFirstKillsScoreCratesPayAndTheWinIsSaved()
 		{
-			StartToTitle();
+			World.StartToTitle();
 			UnityEngine.Random.seed = 8;
 			LoadingSceneManager.StartLoadingLevel("Map_02b");
-			Assert.True(RunUntil(MissionReady, 10f));
+			Assert.True(World.RunUntil(MissionReady, 10f));
 			Bunker bunker = Bunker.Instance;
-			Assert.True(RunUntil(() => bunker.shieldPointProperties.hitPoint < ShieldManager.maxBunkerShieldHp, 60f));
+			Assert.True(World.RunUntil(() => bunker.shieldPointProperties.hitPoint < ShieldManager.maxBunkerShieldHp, 60f));
 			Assert.Equal(bunker.hitPointProperties.maxHitPoint, bunker.hitPointProperties.hitPoint);
 
 			int money = Shop.Instance.CurrentMoney, points = 0, dollars = 0;
 			Crate.RewardHasBeenEarnedEvent += (crate, type, amount) => dollars += type == CratePattern.ERewardType.REWARD_TYPE_DOLLARS ? amount : 0;
-			Assert.True(RunUntil(() =>
+			Assert.True(World.RunUntil(() =>
 			{
 				foreach (Character enemy in Enemies())
 				{
@@ -90,27 +65,27 @@ namespace Valbezo.Tests
 			Assert.Equal(points, ScoreManager.Instance.NbPoints);
 			Assert.Equal(money + dollars, Shop.Instance.CurrentMoney);
 
-			Assert.True(RunUntil(() => ResultButtonReady("Button_Action"), 30f));
+			Assert.True(World.RunUntil(() => ResultButtonReady("Button_Action"), 30f));
 			Assert.True(ScoreManager.MissionIsWon("Map_02b", WaveManager.EMission.E_MISSION_EASY));
 			Assert.Equal(2 * points, ScoreManager.HighScore("Map_02b", WaveManager.EMission.E_MISSION_EASY));
 			Assert.Equal(money + dollars + ScoreManager.Instance.NbBonusDollarsEarnedThisMission, Shop.Instance.CurrentMoney);
 			Commands.Click(Result + "Button_Action");
-			Assert.True(RunUntil(() => Commands.Find("UIRoot") != null && WaveManager.Instance == null, 10f));
+			Assert.True(World.RunUntil(() => Commands.Find("UIRoot") != null && WaveManager.Instance == null, 10f));
 		}
 
 		[Fact]
 		public void TheFirstMissionLostSavesTheShieldWhichRegeneratesWithTime()
 		{
 			string folder = World.Fresh();
-			StartToTitle(folder);
+			World.StartToTitle(folder);
 			Commands.Click("UIRoot/Camera/Panel_Title/Button_Play");
-			Assert.True(RunUntil(MissionReady, 10f));
+			Assert.True(World.RunUntil(MissionReady, 10f));
 			Assert.Equal("Map_01", LoadingSceneManager.CurrentLevelName);
-			Assert.True(RunUntil(() => WaveManager.Instance.MissionIsFinished, 300f));
+			Assert.True(World.RunUntil(() => WaveManager.Instance.MissionIsFinished, 300f));
 			Assert.False(Bunker.Instance.IsAlive);
-			Assert.True(RunUntil(() => ResultButtonReady("Button_Navigation"), 30f));
+			Assert.True(World.RunUntil(() => ResultButtonReady("Button_Navigation"), 30f));
 			Commands.Click(Result + "Button_Navigation");
-			Assert.True(RunUntil(() => Commands.Find("UIRoot") != null && WaveManager.Instance == null, 10f));
+			Assert.True(World.RunUntil(() => Commands.Find("UIRoot") != null && WaveManager.Instance == null, 10f));
 			Assert.False(ScoreManager.MissionIsWon("Map_01", WaveManager.EMission.E_MISSION_EASY));
 			Assert.Equal(0, ShieldManager.Instance.CurrentShieldHp);
 
@@ -120,7 +95,7 @@ namespace Valbezo.Tests
 			DateTime saved = DateTime.FromBinary(long.Parse(date)).AddMinutes(-50);
 			UserSettingsSystem.CurrentSave.SetStoredValue(EEnvDict.E_ENV_DICT_LOCAL_SHARED_SETTINGS, "bunkerShieldDate", saved.ToBinary().ToString());
 			UserSettingsSystem.Instance.Save();
-			StartToTitle(folder);
+			World.StartToTitle(folder);
 			Assert.Equal(2 * ShieldManager.healAmount, ShieldManager.Instance.CurrentShieldHp);
 		}
 	}

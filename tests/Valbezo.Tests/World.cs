@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using ValbezoHost;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,6 +15,8 @@ namespace Valbezo.Tests
 {
 	public static class World
 	{
+		const string CoppaPopup = "UIRoot/Camera/Anchor_Popup/COPPAPopup/";
+
 		/// Destroys every object, points VALBEZO_DATA at a new empty folder (or the given one) and
 		/// resets the statics of the game, NGUI and the host, as a new process would have them.
 		public static string Fresh(string dataFolder = null)
@@ -42,6 +45,30 @@ namespace Valbezo.Tests
 				}
 			}
 			return dataFolder;
+		}
+
+		// Runs frames (at most `seconds` of game time) until done() holds.
+		public static bool RunUntil(Func<bool> done, float seconds)
+		{
+			for (int i = 0; i < seconds * 30 && !done(); i++)
+			{
+				Engine.Frame();
+			}
+			return done();
+		}
+
+		// The start: the age question answered, the title shown.
+		public static void StartToTitle(string folder = null)
+		{
+			Fresh(folder);
+			Boot.Start();
+			// The age question is asked on the first start only.
+			if (RunUntil(() => Commands.Find(CoppaPopup + "Button_Yes") != null || UnityEngine.Object.FindObjectOfType<MainMenuScreenBFF>() != null, 10f)
+				&& Commands.Find(CoppaPopup + "Button_Yes") != null)
+			{
+				Commands.Click(CoppaPopup + "Button_Yes");
+			}
+			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<MainMenuScreenBFF>() != null && !NavigationManager.IsSwitching, 10f));
 		}
 
 		/// The runtime runs a static constructor once; its body is called again through its code pointer.
