@@ -2,6 +2,7 @@
 // instantiates (upgrade, weapons, air support, top banner, pause, result screen) and the result screen's medal popup.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using static ValbezoHost.SceneKit;
 
@@ -9,6 +10,8 @@ namespace ValbezoHost
 {
 	public static partial class BattlefieldScene
 	{
+		static GameObject _redIconPrefab, _yellowIconPrefab;
+
 		static void CreateHud()
 		{
 			GameObject root = Child(null, "UI Root (HUD)", typeof(UIRoot), typeof(NavigationManager));
@@ -31,7 +34,9 @@ namespace ValbezoHost
 			hud.dollarTweenStartPositionOffsets = new List<Vector3> { Vector3.zero };
 			hud.rescueTeamButton = Button(go, "Button_RescueTeam", go, "EndRescueTeam", null);
 			Set(hud, "_rescueTeamFillSprite", Child<UISprite>(hud.rescueTeamButton, "Sprite_Fill"));
+			// The skip button shows during the rescue countdown only.
 			hud.rescueTeam_skipButton = Button(go, "Button_SkipCutscene", go, "OnSkipCutscene", null);
+			hud.rescueTeam_skipButton.SetActive(false);
 			Button(hud.permanentPanel.gameObject, "Button_Pause", go, "PauseButtonClick", null);
 			hud.upgradePanel = _upgradePanel;
 			hud.weaponPanel = _weaponPanel;
@@ -45,11 +50,12 @@ namespace ValbezoHost
 			{
 				Set(icons, pool, new Pool { Prefab = _fxPrefab });
 			}
-			foreach (string pool in new[] { "_redIconPool", "_yellowIconPool" })
+			// The border arrows: red for an enemy shooting from outside the view, yellow for one walking there.
+			foreach (string colour in new[] { "red", "yellow" })
 			{
 				OrderedPoolWrapper icon = new OrderedPoolWrapper();
-				Set(icon, "_pool", new Pool { Prefab = _iconPrefab });
-				Set(icons, pool, icon);
+				Set(icon, "_pool", new Pool { Prefab = colour == "red" ? _redIconPrefab : _yellowIconPrefab });
+				Set(icons, "_" + colour + "IconPool", icon);
 			}
 			Blanks(icons, go);
 		}
@@ -67,6 +73,8 @@ namespace ValbezoHost
 				panel.GetComponent<BriefPanelBFF>().surrenderButton = Button(panel.gameObject, "Button_Surrender", null, null, null);
 				return panel;
 			});
+			_redIconPrefab = Engine.CreatePrefab(() => Child(null, "PFB_Icon_RedArrow", typeof(UISprite)));
+			_yellowIconPrefab = Engine.CreatePrefab(() => Child(null, "PFB_Icon_YellowArrow", typeof(UISprite)));
 			_medalPopup = Engine.CreatePrefab(CreateMedalPopup);
 			_resultPanel = Engine.CreatePrefab(CreateResultPanel);
 		}
@@ -119,6 +127,19 @@ namespace ValbezoHost
 			result.soldierMedalButton = Button(go, "Button_SoldierMedal", go, "OnSoldierMedalClick", null).GetComponent<BoxCollider>();
 			Set(result, "_medalPopup", _medalPopup);
 			Set(result, "_newMedalPopup", _medalPopup);
+			// The tutorials' weapon popups are sent a medal popup's seven arguments (title, text, medal, earned, objective,
+			// then the object and function to call back on OK).
+			Set(result, "_bernardLaGachettePopup", _medalPopup);
+			Set(result, "_dedeLaBraisePopup", _medalPopup);
+			// One popup per rank reached (from the second), shown at a promotion.
+			Set(result, "_levelUpPopups", StaticGameData.levels.Skip(1).Select((level, i) => (AbstractValbezoPopup)LevelUpPopup(level, i + 1)).ToArray());
+			Set(result, "_levelUpPromo", PromoPopup("PopupLevelUpPromo"));
+			Set(result, "_retryPromo", PromoPopup("PopupRetryPromo"));
+			Set(result, "_raterPopup", RaterPopup());
+			UIPanel dollarBox = Child<UIPanel>(go, "Panel_DollarBoxFree");
+			dollarBox.gameObject.SetActive(false);
+			Set(result, "_dollarBoxFree", dollarBox);
+			Set(result, "_warGoodiesPopup", StaticGameData.warGoodyCollections.Select(c => (AbstractValbezoPopup)WarGoodyPopup(c.Name)).ToArray());
 			Blanks(result, go);
 			return panel;
 		}
@@ -133,6 +154,60 @@ namespace ValbezoHost
 			Set(popup, "titleLabel", Label(popup.gameObject, "Label_Title", null));
 			Set(popup, "descLabel", Label(popup.gameObject, "Label_Desc", null));
 			Blanks(popup, popup.gameObject);
+			return popup;
+		}
+
+		// The promotion: the new rank's insignia, its title and text, OK.
+		static SimpleTextPopup LevelUpPopup(ScoreManager.Level level, int index)
+		{
+			SimpleTextPopup popup = Child(null, "PopupLevelUp_" + index, typeof(UIPanel), typeof(SimpleTextPopup)).GetComponent<SimpleTextPopup>();
+			GameObject go = popup.gameObject;
+			Child<UISprite>(go, "Sprite_Rank").spriteName = level.levelSpriteName;
+			Label(go, "Label_Rank", level.levelKeyLoc);
+			popup.titleLabel = Label(go, "Label_Title", null);
+			popup.descLabel = Label(go, "Label_Desc", null);
+			Button(go, "Button_Ok", go, "OnClickOK", "Menu_Ok");
+			return popup;
+		}
+
+		// An offer (after a promotion or before a retry): a shop entry at a temporary price with Buy, the armoury, OK.
+		static PopupLevelUpPromo PromoPopup(string name)
+		{
+			PopupLevelUpPromo popup = Child(null, name, typeof(UIPanel), typeof(PopupLevelUpPromo)).GetComponent<PopupLevelUpPromo>();
+			GameObject go = popup.gameObject;
+			PromoItem item = Child<PromoItem>(go, "PromoItem");
+			foreach (string label in new[] { "Label_Title", "Label_SubTitle", "Label_Desc" })
+			{
+				Label(item.gameObject, label, null);
+			}
+			GameObject price = Child(item.gameObject, "Price", typeof(PromoMenuSerializedPriceEntry));
+			Set(price.GetComponent<PromoMenuSerializedPriceEntry>(), "_priceLabel", Label(price, "Label_Price", null));
+			Button(price, "Button_Buy", price, "OnBuyButtonClick", "Menu_Buy");
+			Set(item, "entries", new List<SerializedPriceEntry> { price.GetComponent<SerializedPriceEntry>() });
+			Set(popup, "_promoItem", item);
+			Button(go, "Button_Armory", go, "OnClickArmory", null);
+			Button(go, "Button_Ok", go, "OnClickOk", "Menu_Ok");
+			return popup;
+		}
+
+		// A war goody won: its collection, its name, how much of the collection is owned; OK.
+		static PopupWarGoodyBFF WarGoodyPopup(string collection)
+		{
+			PopupWarGoodyBFF popup = Child(null, "PopupWarGoody_" + collection, typeof(UIPanel), typeof(PopupWarGoodyBFF)).GetComponent<PopupWarGoodyBFF>();
+			foreach (string label in new[] { "Collection", "WarGoody", "Count" })
+			{
+				Set(popup, "_" + char.ToLower(label[0]) + label.Substring(1) + "Label", Label(popup.gameObject, "Label_" + label, null));
+			}
+			Button(popup.gameObject, "Button_Ok", popup.gameObject, "OnClickOK", "Menu_Ok");
+			return popup;
+		}
+
+		// Asks once to rate the game: Yes opens the store's page.
+		static RaterPopupBFF RaterPopup()
+		{
+			RaterPopupBFF popup = Child(null, "RaterPopup", typeof(UIPanel), typeof(RaterPopupBFF)).GetComponent<RaterPopupBFF>();
+			Button(popup.gameObject, "Button_Yes", popup.gameObject, "OnClickYes", "Menu_Yes");
+			Button(popup.gameObject, "Button_No", popup.gameObject, "OnClickNo", "Menu_No");
 			return popup;
 		}
 

@@ -1,7 +1,8 @@
 // The battlefield: one small blank scene registered under every map name (DESIGN §4). Enemies spawn at a spawn point,
-// walk one path to the shoot zones in front of the bunker and fire at it; the managers a mission reads, a camera, and
-// the HUD only as far as a mission needs it to end (result screen back to the menu). The wave patterns are data under
-// Resources/Waves/WavePatterns, imported here as the assets WaveManager loads.
+// walk one path to the shoot zones in front of the bunker and fire at it; the managers a mission reads, a camera, the
+// props (MissionProps), and the HUD only as far as a mission needs it (armour gauge, the rescue team's continue, result
+// screen back to the menu). The wave patterns are data under Resources/Waves/WavePatterns, imported here as the assets
+// WaveManager loads.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -95,8 +96,8 @@ namespace ValbezoHost
 			loot.rewards.Add(new CratePattern.Reward { rewardType = CratePattern.ERewardType.REWARD_TYPE_HEALTH, amount = 100, weight = 1f });
 			_trooperPrefab = Engine.CreatePrefab(() => CreateEnemy("PFB_Trooper", Character.ECharacterType.E_CHAR_TYPE_TROOPER, HittableArmorType.E_INFANTRY, 30, 10, 20f,
 				new DamageProperties(AmmoType.E_BULLET, 100, 120), 3f, new LootProperties(loot, 50f)));
-			_tankPrefab = Engine.CreatePrefab(() => CreateEnemy("PFB_Tank", Character.ECharacterType.E_CHAR_TYPE_TANK, HittableArmorType.E_ARMOR, 200, 50, 8f,
-				new DamageProperties(AmmoType.E_EXPLOSIVE, 40, 40), 5f, new LootProperties(loot, 100f)));
+			_tankPrefab = Engine.CreatePrefab(() => CreateTank(CreateEnemy("PFB_Tank", Character.ECharacterType.E_CHAR_TYPE_TANK, HittableArmorType.E_ARMOR, 200, 50, 8f,
+				new DamageProperties(AmmoType.E_EXPLOSIVE, 40, 40), 5f, new LootProperties(loot, 100f))));
 			_cratePrefab = Engine.CreatePrefab(CreateCrate);
 			_fxPrefab = Engine.CreatePrefab(() => Child(null, "PFB_FX", typeof(SimpleFx)));
 			_iconPrefab = Engine.CreatePrefab(() => Child(null, "PFB_Icon", typeof(UISprite)));
@@ -104,6 +105,16 @@ namespace ValbezoHost
 			_hudLabelPrefab = Engine.CreatePrefab(() => Child(null, "PFB_HUDLabel", typeof(UILabel), typeof(TweenAlpha), typeof(TweenScale), typeof(TweenPosition)));
 			_targetPrefab = Engine.CreatePrefab(() => new GameObject("Target") { tag = "Target" });
 			CreateHudPanels();
+			MissionProps.CreatePrefabs();
+		}
+
+		// The tank's turret aims at the bunker; its tracks' fx plays while it walks.
+		static GameObject CreateTank(GameObject go)
+		{
+			go.AddComponent<SimpleFx>();
+			go.AddComponent<TankSimpleFXStarter>();
+			Set(go.AddComponent<TankTurretTargeter>(), "_turret", Child(go, "Turret"));
+			return go;
 		}
 
 		// An enemy: Character first (its Awake disables the controllers before they are enabled), its three
@@ -177,9 +188,10 @@ namespace ValbezoHost
 			SpawnPoint spawn = Child<SpawnPoint>(null, "SpawnPoint");
 			spawn.transform.position = new Vector3(0f, 0f, 220f);
 			Set(spawn, "_startPath", path);
+			MissionProps.Build(_fxPrefab, path);
 
 			CreateWaveManager(mapName);
-			Child(null, "ScoreManager", typeof(ScoreManager));
+			CreateScoreManager();
 			Set(Child<CrateManager>(null, "CrateManager"), "_cratePool", new Pool { Prefab = _cratePrefab });
 			Child(null, "FXManager", typeof(FXManager));
 			AudioManager audio = Child<AudioManager>(null, "AudioManager");
@@ -194,6 +206,43 @@ namespace ValbezoHost
 			MissionWeapons.Build();
 			MissionHud.Build();
 			MissionTutorials.Build(mapName);
+			RescueTeamContinue();
+			ShieldGauge();
+		}
+
+		// Kills in a quick streak raise the multiplier (x2 from 3 kills, up to x5), which lasts a while after the streak.
+		static void CreateScoreManager()
+		{
+			ScoreManager score = Child<ScoreManager>(null, "ScoreManager");
+			Set(score, "killStreakThresholds", new List<int> { 3, 6, 10, 15 });
+			((GameplayTimer)Get(score, "killStreakTimer")).TimerDuration = 2f;
+			((GameplayTimer)Get(score, "multiplierTimer")).TimerDuration = 4f;
+			Set(score, "_multipliersSounds", Enumerable.Range(2, 4).Select(i => new AudioClip("Multiplier_x" + i, 1f)).ToArray());
+		}
+
+		// The HUD's rescue button is the continue's price tag: tapped, it buys the rescue team (150 dollars) and calls it.
+		static void RescueTeamContinue()
+		{
+			GameObject button = UnityEngine.Object.FindObjectOfType<HUDInGameBFFControl>().rescueTeamButton;
+			RescueTeamSerializedPriceItemBFF price = button.AddComponent<RescueTeamSerializedPriceItemBFF>();
+			Set(price, "_shopEntryName", "RescueTeam");
+			Set(price, "_priceLabel", Label(button, "Label_Price", null));
+			UIButtonMessage message = button.GetComponent<UIButtonMessage>();
+			message.target = button;
+			message.functionName = "OnTryToBuyRescueTeam";
+		}
+
+		// The armour gauge on the HUD: the shield, what the next repair brings, the time to it, and the repair popup's button.
+		static void ShieldGauge()
+		{
+			HUDInGameBFFControl hud = UnityEngine.Object.FindObjectOfType<HUDInGameBFFControl>();
+			ShieldGaugeDisplayer gauge = Child<ShieldGaugeDisplayer>(hud.permanentPanel.gameObject, "ShieldGauge");
+			Set(gauge, "_shieldHpGauge", Child<UISprite>(gauge.gameObject, "Sprite_Shield"));
+			Set(gauge, "_shieldHpGaugeAfterHeal", Child<UISprite>(gauge.gameObject, "Sprite_ShieldAfterHeal"));
+			Set(gauge, "_shieldTimer", Label(gauge.gameObject, "Label_ShieldTimer", null));
+			Set(gauge, "_shieldWarning", new List<UISprite> { Child<UISprite>(gauge.gameObject, "Sprite_ShieldWarning") });
+			Set(gauge, "_shieldRepairPopupButton", Button(gauge.gameObject, "Button_ShieldRepair", null, "LaunchPopup", null).GetComponent<UIButtonMessage>());
+			Set(gauge, "_shieldRepairPopup", Get(hud, "_bunkerShieldPopup"));
 		}
 
 		// The gesture input (the game camera's InGameInputController and the state machine) and the no-shoot feedbacks
@@ -219,6 +268,8 @@ namespace ValbezoHost
 			bunker.__temporaryStartPoint = Child(go, "StartPoint").transform;
 			bunker.hitPointProperties = new HittableProperties { maxHitPoint = 500, armorType = HittableArmorType.E_STRUCTURE };
 			bunker.shieldPointProperties = new HittableProperties { maxHitPoint = ShieldManager.maxBunkerShieldHp, armorType = HittableArmorType.E_STRUCTURE };
+			bunker.hitPointProperties.ResetHitPoint();
+			bunker.shieldPointProperties.ResetHitPoint();
 			Set(bunker, "destructionClip1", new AudioClip("Bunker_Destruction01", 2f));
 			Set(bunker, "destructionClip2", new AudioClip("Bunker_Destruction02", 2f));
 		}
@@ -241,6 +292,9 @@ namespace ValbezoHost
 		{
 			WaveManager waves = Child<WaveManager>(null, "WaveManager");
 			Set(waves.GetComponent<CharacterPoolManager>(), "_characterPools", new List<Pool> { new Pool { Prefab = _trooperPrefab }, new Pool { Prefab = _tankPrefab } });
+			// After the bunker's fall the rescue team can be called for 8 seconds; once called, the enemies freeze 3 seconds.
+			((GameplayTimer)Get(waves, "_rescueTeamTimer")).TimerDuration = 8f;
+			((GameplayTimer)Get(waves, "_freezeAfterContinue")).TimerDuration = 3f;
 			foreach (WaveManager.MissionDescription mission in waves.missions)
 			{
 				bool hard = mission.missionType == WaveManager.EMission.E_MISSION_HARD;
@@ -259,6 +313,20 @@ namespace ValbezoHost
 		static WaveManager.WavePatternCategory Category(string category, Character.ECharacterType type)
 		{
 			return new WaveManager.WavePatternCategory(Patterns + category, false) { characterType = type };
+		}
+
+		// A serialized field's value (public or private, declared on the type or a base type).
+		static object Get(object target, string field)
+		{
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null)
+				{
+					return f.GetValue(target);
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
 		}
 
 		// Gives each null serialized engine or NGUI object field of target (and of its nested [Serializable] fields,

@@ -1,5 +1,6 @@
 // The battlefield HUD's weapon slots, score widgets and buttons, and the pause panel's buttons, added to the HUD the battlefield
 // builds (HUDInGameBFFControl reads them as the scene's inspector would give them).
+using System.Linq;
 using UnityEngine;
 using static ValbezoHost.SceneKit;
 
@@ -8,6 +9,11 @@ namespace ValbezoHost
 	public static class MissionHud
 	{
 		static PopupConfirm _confirmPopup;
+		static PopupConfirmExitGame _exitGamePopup;
+		static PopupTutoBFF[] _helpPopups;
+		static PopupFreeAirSupportGiftBFF _giftPopup;
+		static PopupArmorPurchase _armorPopup;
+		static UIPanel _airSupportPanel;
 
 		// The HUD's slot per weapon: its field and the slot's name.
 		static readonly string[,] Slots =
@@ -40,27 +46,116 @@ namespace ValbezoHost
 			score.newHighScore = Replace(score.newHighScore, Label(panel, "Label_NewHighScore", null));
 			score.cup = Replace(score.cup, Child<UISprite>(panel, "Sprite_Cup"));
 			score.noCup = Replace(score.noCup, Child<UISprite>(panel, "Sprite_NoCup"));
+			// The multiplier: "xN" while a kill streak lasts, and its splash played once (hidden when its tweens end).
+			UILabel combo = Label(panel, "Label_Combo", null);
+			combo.text = "Combo";
+			combo.gameObject.SetActive(false);
+			score.multiplierCombo = Replace(score.multiplierCombo, combo);
+			for (int m = 2; m <= 5; m++)
+			{
+				UILabel multiplier = Label(panel, "Label_Multiplier" + m, null);
+				multiplier.text = "x" + m;
+				multiplier.gameObject.SetActive(false);
+				GameObject splash = Child(panel, "Sprite_MultiplierSplash" + m, typeof(UISprite), typeof(TweenScale), typeof(TweenAlpha));
+				splash.SetActive(false);
+				Set(score, "multiplier" + m, Replace((UIWidget)Get(score, "multiplier" + m), multiplier));
+				Set(score, "multiplier" + m + "Splash", Replace((UIWidget)Get(score, "multiplier" + m + "Splash"), splash.GetComponent<UISprite>()));
+			}
 			if (hud.pausePanel.GetComponent<BriefPanelBFF>().playButton == null)
 			{
 				Engine.CreatePrefab(() => PausePanel(hud.pausePanel));
 			}
-			_confirmPopup = _confirmPopup ?? Engine.CreatePrefab(ConfirmPopup);
+			if (_confirmPopup == null)
+			{
+				Engine.CreatePrefab(CreatePopups);
+			}
 			hud.PopupConfirmSurrender = hud.PopupConfirmSurrender ?? _confirmPopup;
+			hud.PopupConfirmExitGame = hud.PopupConfirmExitGame ?? _exitGamePopup;
+			hud.freeAirSupportPopup = hud.freeAirSupportPopup ?? _giftPopup;
+			string[] helps = { "_helpTapPopup", "_helpLongPressPopup", "_helpDoubleLongPressPopup", "_helpDoubleSlidePopup" };
+			for (int i = 0; i < helps.Length; i++)
+			{
+				Set(hud, helps[i], _helpPopups[i]);
+			}
+			Set(hud, "_bunkerShieldPopup", _armorPopup);
+			// The air support screen the HUD opens: the shop's air supports, each bought or called from its item.
+			_airSupportPanel = _airSupportPanel ?? Engine.CreatePrefab(() => ShopScreens.CreateAirSupport(null));
+			hud.airSupportPanel = _airSupportPanel;
 			if (UnityEngine.Object.FindObjectOfType<AnchorPopup>() == null)
 			{
 				Child(hud.Camera_HUD.gameObject, "Anchor_Popup", typeof(AnchorPopup));
 			}
 		}
 
-		// The yes/no question (surrender): Yes sends the asked function to the asked object.
-		static PopupConfirm ConfirmPopup()
+		// The HUD's popups: the yes/no questions (surrender; leaving the game from an unloseable tutorial), the gestures'
+		// help, the free air support gift, the armour purchase.
+		static PopupConfirm CreatePopups()
 		{
-			GameObject go = Child(null, "PopupConfirm", typeof(UIPanel), typeof(PopupConfirm));
-			PopupConfirm popup = go.GetComponent<PopupConfirm>();
-			popup.titleLabel = Label(go, "Label_Title", null);
-			popup.descLabel = Label(go, "Label_Desc", null);
-			popup.yesButton = Button(go, "Button_Yes", go, "OnClickYes", "Menu_Yes").GetComponent<UIButtonMessage>();
+			_confirmPopup = ConfirmPopup<PopupConfirm>("PopupConfirm");
+			_exitGamePopup = ConfirmPopup<PopupConfirmExitGame>("PopupConfirmExitGame");
+			_helpPopups = new[] { "Tap", "LongPress", "DoubleLongPress", "DoubleSlide" }.Select(HelpPopup).ToArray();
+			_giftPopup = GiftPopup();
+			_armorPopup = ArmorPopup();
+			return _confirmPopup;
+		}
+
+		// Yes sends the asked function to the asked object (PopupConfirm) or quits (PopupConfirmExitGame); No closes.
+		static T ConfirmPopup<T>(string name) where T : AbstractValbezoPopup
+		{
+			GameObject go = Child(null, name, typeof(UIPanel), typeof(T));
+			T popup = go.GetComponent<T>();
+			Set(popup, "titleLabel", Label(go, "Label_Title", null));
+			Set(popup, "descLabel", Label(go, "Label_Desc", null));
+			GameObject yes = Button(go, "Button_Yes", go, "OnClickYes", "Menu_Yes");
+			if (popup is PopupConfirm)
+			{
+				Set(popup, "yesButton", yes.GetComponent<UIButtonMessage>());
+			}
 			Button(go, "Button_No", go, "OnClickNo", "Menu_No");
+			return popup;
+		}
+
+		// A gesture's help: how to fire with the mouse, a touch screen or a pad (the one in use shows); OK after a second.
+		static PopupTutoBFF HelpPopup(string gesture)
+		{
+			GameObject go = Child(null, "PopupHelp" + gesture, typeof(UIPanel), typeof(PopupTutoBFF));
+			PopupTutoBFF popup = go.GetComponent<PopupTutoBFF>();
+			GameObject ok = Button(go, "Button_Ok", go, "OnClickOK", "Menu_Ok");
+			ok.SetActive(false);
+			Set(popup, "_buttonOk", ok.GetComponent<UIButton>());
+			foreach (string input in new[] { "Mouse", "Touch", "Pad" })
+			{
+				Set(popup, "_specific" + input + "InputChild", Label(go, "Label_Help" + input, null).gameObject);
+			}
+			return popup;
+		}
+
+		// The free air support given on a map that gives one to a player who has none: its icon shows.
+		static PopupFreeAirSupportGiftBFF GiftPopup()
+		{
+			PopupFreeAirSupportGiftBFF popup = Child(null, "PopupFreeAirSupportGift", typeof(UIPanel), typeof(PopupFreeAirSupportGiftBFF)).GetComponent<PopupFreeAirSupportGiftBFF>();
+			GameObject go = popup.gameObject;
+			Set(popup, "titleLabel", Label(go, "Label_Title", null));
+			Set(popup, "descLabel", Label(go, "Label_Desc", null));
+			foreach (string icon in new[] { "Explosive", "Burn", "Ammo", "Health", "Supplies" })
+			{
+				Set(popup, "airSupport" + icon, Child<UISprite>(go, "Sprite_AirSupport" + icon));
+			}
+			Button(go, "Button_Ok", go, "OnClickOK", "Menu_Ok");
+			return popup;
+		}
+
+		// The armour repair: its price and Buy (the tutorial's free repair or the paid one), OK.
+		static PopupArmorPurchase ArmorPopup()
+		{
+			PopupArmorPurchase popup = Child(null, "PopupArmorPurchase", typeof(UIPanel), typeof(PopupArmorPurchase)).GetComponent<PopupArmorPurchase>();
+			GameObject go = popup.gameObject;
+			Set(popup, "_buttonOk", Button(go, "Button_Ok", go, "OnClickOK", "Menu_Ok").GetComponent<UIButton>());
+			Set(popup, "_tutoObject", Label(go, "Label_Tuto", null).gameObject);
+			Set(popup, "_inAppObject", Label(go, "Label_InApp", "ArmorPopup_MoreInTime").gameObject);
+			GameObject price = Child(go, "Price", typeof(ArmorRepairSerializedPriceEntry));
+			Set(price.GetComponent<ArmorRepairSerializedPriceEntry>(), "_priceLabel", Label(price, "Label_Price", null));
+			Button(price, "Button_Buy", price, "OnBuyButtonClick", "Menu_Buy");
 			return popup;
 		}
 
@@ -77,6 +172,12 @@ namespace ValbezoHost
 			weapon.WeaponLoadingBarBackground = Child<UISprite>(slot, "Sprite_LoadingBarBackground");
 			weapon.WeaponLoadingBar = Child<UISprite>(slot, "Sprite_LoadingBar");
 			return weapon;
+		}
+
+		// A public field's value (the score HUD's widgets by name).
+		static object Get(object target, string field)
+		{
+			return target.GetType().GetField(field).GetValue(target);
 		}
 
 		// The widget that takes the place of a blank one: the blank's object goes.

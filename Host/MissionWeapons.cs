@@ -10,7 +10,7 @@ namespace ValbezoHost
 	public static class MissionWeapons
 	{
 		// Built once per process (the host's statics are reset with the world in tests).
-		static GameObject _simpleRifle, _shotGun, _mortar, _machinegun, _napalm, _noShootFx, _fx, _detection;
+		static GameObject _simpleRifle, _shotGun, _mortar, _grenade, _machinegun, _flamethrower, _napalm, _bombtrail, _mineDropper, _noShootFx, _fx, _detection, _rangeDot;
 		static GameObject[] _airDrops;
 
 		/// The loadout: WeaponInstantiator spawns the equipped weapon of each gesture on Awake (the gesture input and the
@@ -25,9 +25,21 @@ namespace ValbezoHost
 			Set(weapons, "_simpleRifle", _simpleRifle);
 			Set(weapons, "_shotGun", _shotGun);
 			Set(weapons, "_mortar", _mortar);
+			Set(weapons, "_grenade", _grenade);
 			Set(weapons, "_machinegun", _machinegun);
+			Set(weapons, "_flamethrower", _flamethrower);
 			Set(weapons, "_napalm", _napalm);
+			Set(weapons, "_bombtrail", _bombtrail);
+			Set(weapons, "_mineDropper", _mineDropper);
 			AirSupport();
+			// The ring of dots around the bunker showing the weapons' range (it blinks at a shot out of range).
+			RangeFeedback range = Child<RangeFeedback>(UnityEngine.Object.FindObjectOfType<Bunker>().gameObject, "RangeFeedback_Long");
+			Set(range, "_eRange", RangeData.ERange.E_RANGE_LONG);
+			Set(range, "_dotPrefab", _rangeDot);
+			Set(range, "_blinkingCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.25f, 1f), new Keyframe(0.5f, 0f), new Keyframe(0.75f, 1f), new Keyframe(1f, 0f)));
+			// The camera's cutscene of the map, played when the mission ends (the bunker's fall or the victory).
+			string cutscene = "CutScene" + LoadingSceneManager.CurrentLevelName;
+			UnityEngine.Object.FindObjectOfType<CameraController>().GetComponent<Animation>().AddClip(new AnimationClip(cutscene, 6f), cutscene);
 		}
 
 		// The air support: planes fly over the drop zones (crates in front of the bunker, bombs on the shoot zone) and
@@ -77,6 +89,10 @@ namespace ValbezoHost
 				_airDrops = new[] { Crate("PFB_OBJ_CrateAmmo"), Crate("PFB_OBJ_CrateHealth"), Crate("PFB_OBJ_CrateNormal"),
 					new GameObject("PFB_PWR_AirSupport_Explosive"), new GameObject("PFB_PWR_AirSupport_Napalm") };
 
+				_rangeDot = new GameObject("PFB_FX_RangeDot");
+				GameObject dot = new GameObject("Dot", typeof(MeshRenderer));
+				dot.GetComponent<MeshRenderer>().material = new Material((Shader)null);
+				dot.transform.parent = _rangeDot.transform;
 				GameObject bullet = new GameObject("PFB_PWR_Bullet", typeof(PowerProjectileDirectionnal));
 				_simpleRifle = new GameObject("PFB_PWR_SimpleRifle", typeof(WeaponSimpleRifle));
 				SetPool(_simpleRifle.GetComponent<WeaponSimpleRifle>(), "_bulletPool", bullet);
@@ -89,40 +105,89 @@ namespace ValbezoHost
 
 				GameObject shell = new GameObject("PFB_PWR_MortarShell", typeof(PowerProjectileParabolic));
 				Set(shell.GetComponent<PowerProjectileParabolic>(), "_functionPrefab", new GameObject("PFB_Parabola", typeof(ParabolicFunction)).GetComponent<ParabolicFunction>());
-				_mortar = new GameObject("PFB_PWR_Mortar", typeof(WeaponMortar));
-				SetPool(_mortar.GetComponent<WeaponMortar>(), "_projectilePool", shell);
-				SetPool(_mortar.GetComponent<WeaponMortar>(), "_explosionPool", fx);
-				SetPool(_mortar.GetComponent<WeaponMortar>(), "_explosionDetectionPool", detection);
+				_mortar = Parabolic<WeaponMortar>("PFB_PWR_Mortar", shell);
 				SetPool(_mortar.GetComponent<WeaponMortar>(), "_explosiveDamageAdditionalFx", fx);
+				_grenade = Parabolic<WeaponGrenade>("PFB_PWR_Grenade", shell);
 
-				_machinegun = new GameObject("PFB_PWR_MachineGun", typeof(WeaponMachineGun));
-				WeaponMachineGun gun = _machinegun.GetComponent<WeaponMachineGun>();
-				Set(gun, "_longPressLoadingFeedbackPrefab", Fx("PFB_FX_MachineGunLoading"));
-				Set(gun, "_movingFeedbackPrefab", Fx("PFB_FX_MachineGunZone").GetComponent<SimpleFx>());
-				Set(gun, "_soundFxPrefab", Fx("PFB_FX_MachineGunSound").GetComponent<SimpleFx>());
-				Set(gun, "_noVisibilityProjector", new GameObject("PFB_FX_NoVisibilityProjector", typeof(Projector)));
-				GameObject inputCollider = new GameObject("PFB_OBJ_ZoneInputCollider", typeof(SphereCollider));
-				inputCollider.layer = LayerMask.NameToLayer("ContextualPower");
-				Set(gun, "_inputColliderPrefab", inputCollider);
-				GameObject zone = new GameObject("PFB_OBJ_ZoneDetection", typeof(SphereCollider), typeof(BooleanTriggerAreaDetection));
-				zone.GetComponent<SphereCollider>().isTrigger = true;
-				Set(gun, "_booleanDetectionPrefab", zone);
-				SetPool(gun, "_zoneDetectionPool", detection);
+				_machinegun = Zone<WeaponMachineGun>("PFB_PWR_MachineGun");
+				_flamethrower = Zone<WeaponFlamethrower>("PFB_PWR_Flamethrower");
+				SetPool(_flamethrower.GetComponent<WeaponFlamethrower>(), "_firePool", fx);
 
-				_napalm = new GameObject("PFB_PWR_Napalm", typeof(WeaponNapalm));
-				WeaponNapalm napalm = _napalm.GetComponent<WeaponNapalm>();
-				GameObject plane = Fx("PFB_OBJ_NapalmPlane");
-				new GameObject("Helico", typeof(Animation)).transform.parent = plane.transform;
-				Set(napalm, "_planePrefab", plane);
-				Set(napalm, "_trailProjectorPrefab", ProjectorTrail());
-				Set(napalm, "_trailDecalPrefab", DecalTrail());
-				SetPool(napalm, "_bombsPool", new GameObject("PFB_PWR_NapalmBomb", typeof(PowerProjectileDirectionnal)));
-				SetPool(napalm, "_explosionPool", fx);
-				SetPool(napalm, "_explosionDetectionPool", detection);
-				SetPool(napalm, "_firePool", fx);
-				SetPool(napalm, "_fireDetectionPool", detection);
+				_napalm = TrailDrop<WeaponNapalm>("PFB_PWR_Napalm", "_bombsPool", new GameObject("PFB_PWR_NapalmBomb", typeof(PowerProjectileDirectionnal)));
+				SetPool(_napalm.GetComponent<WeaponNapalm>(), "_firePool", fx);
+				SetPool(_napalm.GetComponent<WeaponNapalm>(), "_fireDetectionPool", detection);
+				_bombtrail = TrailDrop<WeaponBombTrail>("PFB_PWR_BombTrail", "_bombsPool", new GameObject("PFB_PWR_Bomb", typeof(PowerProjectileDirectionnal)));
+				SetPool(_bombtrail.GetComponent<WeaponBombTrail>(), "_upgradedDamageExplosionFxPool", fx);
+				_mineDropper = TrailDrop<WeaponMinesDroper>("PFB_PWR_MineDropper", "_minesPool", Mine());
+				SetPool(_mineDropper.GetComponent<WeaponMinesDroper>(), "_explosionDecalPool", fx);
+				SetPool(_mineDropper.GetComponent<WeaponMinesDroper>(), "_upgradedDamageExplosionFxPool", fx);
 				return _simpleRifle;
 			});
+		}
+
+		// A long-press weapon: its shell flies an arc, the explosion's effect and area detection.
+		static GameObject Parabolic<T>(string name, GameObject shell) where T : WeaponParabolicExplosive
+		{
+			GameObject go = new GameObject(name, typeof(T));
+			SetPool(go.GetComponent<T>(), "_projectilePool", shell);
+			SetPool(go.GetComponent<T>(), "_explosionPool", _fx);
+			SetPool(go.GetComponent<T>(), "_explosionDetectionPool", _detection);
+			return go;
+		}
+
+		// A two-finger long-press zone weapon: loading and zone feedbacks, the input collider the held zone follows, the
+		// boolean detection (auto fire) and the zone's area detection.
+		static GameObject Zone<T>(string name) where T : WeaponSlideZone
+		{
+			GameObject go = new GameObject(name, typeof(T));
+			T gun = go.GetComponent<T>();
+			Set(gun, "_longPressLoadingFeedbackPrefab", Fx(name + "Loading"));
+			Set(gun, "_movingFeedbackPrefab", Fx(name + "Zone").GetComponent<SimpleFx>());
+			Set(gun, "_soundFxPrefab", Fx(name + "Sound").GetComponent<SimpleFx>());
+			Set(gun, "_noVisibilityProjector", new GameObject("PFB_FX_NoVisibilityProjector", typeof(Projector)));
+			GameObject inputCollider = new GameObject("PFB_OBJ_ZoneInputCollider", typeof(SphereCollider));
+			inputCollider.layer = LayerMask.NameToLayer("ContextualPower");
+			Set(gun, "_inputColliderPrefab", inputCollider);
+			GameObject zone = new GameObject("PFB_OBJ_ZoneDetection", typeof(SphereCollider), typeof(BooleanTriggerAreaDetection));
+			zone.GetComponent<SphereCollider>().isTrigger = true;
+			Set(gun, "_booleanDetectionPrefab", zone);
+			SetPool(gun, "_zoneDetectionPool", _detection);
+			return go;
+		}
+
+		// A two-finger slide weapon (WeaponTrailDrop or the mine dropper, same serialized names): the plane with its
+		// helicopter animation, the trail feedbacks, what it drops, the explosions and their area detection.
+		static GameObject TrailDrop<T>(string name, string dropPool, GameObject drop) where T : AbstractWeapon
+		{
+			GameObject go = new GameObject(name, typeof(T));
+			T weapon = go.GetComponent<T>();
+			GameObject plane = Fx(name + "Plane");
+			new GameObject("Helico", typeof(Animation)).transform.parent = plane.transform;
+			Set(weapon, "_planePrefab", plane);
+			Set(weapon, "_trailProjectorPrefab", ProjectorTrail());
+			Set(weapon, "_trailDecalPrefab", DecalTrail());
+			SetPool(weapon, dropPool, drop);
+			SetPool(weapon, "_explosionPool", _fx);
+			SetPool(weapon, "_explosionDetectionPool", _detection);
+			return go;
+		}
+
+		// A mine: it spins down to the ground, lands, blinks and goes off when an enemy walks into its trigger (or when
+		// its time is up).
+		static GameObject Mine()
+		{
+			GameObject go = new GameObject("PFB_PWR_Mine", typeof(PowerProjectileDirectionnalWithRotation), typeof(Mine), typeof(MeshRenderer), typeof(Animation));
+			go.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null) };
+			go.GetComponent<Animation>().clip = new AnimationClip("Landing", 0.5f);
+			GameObject trigger = Detection("Trigger");
+			trigger.GetComponent<SphereCollider>().radius = 4f;
+			trigger.transform.parent = go.transform;
+			Mine mine = go.GetComponent<Mine>();
+			Set(mine, "_mineTriggering", trigger.GetComponent<TriggersAreaDetection>());
+			Set(mine, "_mineRenderer", go.GetComponent<MeshRenderer>());
+			Set(mine, "_animation", go.GetComponent<Animation>());
+			Set(mine, "_mineBlinkFrequencyCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+			return go;
 		}
 
 		/// A blank effect: a SimpleFx with nothing to play ends on its next frame.

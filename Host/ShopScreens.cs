@@ -236,7 +236,10 @@ namespace ValbezoHost
 			panel.SetActive(false);
 			PromoMenuScreen promo = panel.GetComponent<PromoMenuScreen>();
 			Label(panel, "Label_Title", "Menu_OffersTitle");
-			Navigation(panel, "Button_Back", null, "Menu_Back");
+			// Back returns through the history (the back key taps it), leaving from this screen.
+			UINavigation back = Navigation(panel, "Button_Back", null, "Menu_Back");
+			back._Source = panel.GetComponent<UIPanel>();
+			back._isExitButton = true;
 			UIPanel dots = Child<UIPanel>(panel, "Panel_Dots");
 			GameObject scroll = Child(panel, "ScrollView", typeof(UIPanel), typeof(UIScrollView), typeof(SlidingPanelPagedButtons));
 			SlidingPanelPagedButtons pages = scroll.GetComponent<SlidingPanelPagedButtons>();

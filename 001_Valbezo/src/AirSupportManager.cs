@@ -565,7 +565,7 @@ public class AirSupportManager : MonoBehaviour
                 parabolicMover.hasFinishedEvent += CrateHasHitTheGround;
                 parabolicMover.ParabolaTo(ToPosition, dropConfiguration.gravity, false);
 
-                if (IsATutoCrate(poolObject))
+                if (!IsATutoCrate(poolObject))
                 {
                     activeCrates.AddLast(crateComponent);
                     if (activeCrates.Count > maxNumberOfActiveCrate)

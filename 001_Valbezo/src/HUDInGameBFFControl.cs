@@ -599,7 +599,7 @@ public class HUDInGameBFFControl : MonoBehaviour
 		NavigationManager.SetActiveState(_airSupportMenuPanel.transform, false);
 		
 		_bannerTop = Instantiate(bannerTop) as UIPanel;
-		NavigationManager.SetActiveState(bannerTop.transform, false);
+		NavigationManager.SetActiveState(_bannerTop.transform, false);
 		_bannerTop.name="BannerTop";
 		_bannerTop.transform.parent = refAnchorForPanels.transform;
         _bannerTop.transform.localScale = Vector3.one;

@@ -1,6 +1,6 @@
 /*
  * Hit points of something that can be damaged (enemies, props, the bunker and its shield) and
- * the armour that weighs each kind of ammunition. The hit points never go below zero.
+ * the armour that weighs each kind of ammunition. The hit points stay between zero and their maximum.
  */
 using UnityEngine;
 
@@ -15,7 +15,7 @@ public class HittableProperties
 	public int hitPoint
 	{
 		get { return _hitPoint; }
-		set { _hitPoint = Mathf.Max(0, value); }
+		set { _hitPoint = Mathf.Clamp(value, 0, maxHitPoint); }
 	}
 
 	public float HitPointRatio

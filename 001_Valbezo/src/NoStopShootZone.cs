@@ -81,8 +81,4 @@ public class NoStopShootZone : DestinationZone
             Gizmos.DrawCube(nextPathPosition, Vector3.one);
         }
     }
-
-    void Start()
-    {
-    }
 }

@@ -57,6 +57,11 @@ public abstract class WeaponParabolicExplosive : AbstractWeapon
 		set { _projectileFlyingTime = value; }
 	}
 
+	protected float LoadingTime
+	{
+		set { _loadingDuration = value; }
+	}
+
 	protected void UpgradeExplosionSize()
 	{
 		_explosionRadius = _upgradedExplosionRadius;
@@ -223,7 +228,7 @@ public abstract class WeaponParabolicExplosive : AbstractWeapon
 		return true;
 	}
 
-	private void Explosion(Vector3 position)
+	protected void Explosion(Vector3 position)
 	{
 		GameObject explosion = _explosionPool.GetInstance();
 		if(explosion != null)

@@ -18,10 +18,13 @@ namespace Valbezo.Tests
 			+ "\"Map_01E_MISSION_EASY\":true,\"DailyGiftDay1Given\":1,\"DailyGiftStartDate\":\"@Now@\"}}";
 
 		// Starts the program with that save and runs it until the title screen is shown.
-		static string StartAtTitle()
+		static string StartAtTitle(string save = Save, string folder = null)
 		{
-			string folder = World.Fresh();
-			File.WriteAllText(Path.Combine(folder, "usersettings.json"), Save.Replace("@Now@", DateTime.Now.ToBinary().ToString()));
+			folder = World.Fresh(folder);
+			if (save != null)
+			{
+				File.WriteAllText(Path.Combine(folder, "usersettings.json"), save.Replace("@Now@", DateTime.Now.ToBinary().ToString()));
+			}
 			Boot.Start();
 			Run(2f);
 			Assert.NotNull(Commands.Find(Camera + "Panel_Title/Button_Play"));
@@ -175,6 +178,84 @@ namespace Valbezo.Tests
 			Assert.True(scroll.transform.localPosition.y > y);
 			Back();
 			Assert.NotNull(Commands.Find(Camera + "Panel_About"));
+		}
+
+		static bool Hint(string name)
+		{
+			return Commands.Find(Camera + "TutoMenu/Panel_Tuto_" + name) != null;
+		}
+
+		[Fact]
+		public void TheMenuHintsLeadThroughTheMapAndTheRifleUpgradeUntilDone()
+		{
+			// After the two tutorial missions, as the game saves them: the map hint, then the brief's; no daily gift meanwhile.
+			StartAtTitle("{\"2\":{\"AgeCriteriaMet\":true},\"0\":{\"hasLaunchedGame\":true,\"SplashFirstStart\":false,\"hasFinishTuto1\":true,\"hasFinishTuto2\":true,"
+				+ "\"Map_01E_MISSION_EASY\":true,\"Map_02aE_MISSION_EASY\":true}}");
+			Tap("Panel_Title/Button_Play");
+			Assert.True(Hint("MAP"));
+			Assert.False(Commands.Find(Camera + "Panel_NavigationBar/Button_Weapons").GetComponent<UIButton>().isEnabled);
+			Assert.Null(Commands.Find(Camera + "Anchor_Popup/PopupDailyGift"));
+			Tap("Panel_Map/Map_Europe(Clone)/Map_02b");
+			Assert.False(Hint("MAP"));
+			Assert.True(Hint("BRIEF"));
+			Assert.True(Commands.Click(Camera + "Panel_Brief/Button_Start"));
+			Assert.False(Hint("BRIEF"));
+			Assert.Equal("Map_02b", LoadingSceneManager.CurrentLevelName);
+
+			// Once the map tutorial is over (hasFinishTuto3: read by the game, written by no file of it): map -> weapons -> rifle upgrade.
+			string folder = StartAtTitle(Save.Replace("\"hasFinishTutoUpgrade\":true,", "").Replace("}}", "},\"1\":{\"Dollars\":300,\"PowerRifle\":1}}"));
+			Tap("Panel_Title/Button_Play");
+			Assert.True(Hint("MAP_TO_WEAPON"));
+			Tap("Panel_NavigationBar/Button_Weapons");
+			Assert.False(Hint("MAP_TO_WEAPON"));
+			Assert.True(Hint("WEAPON_TO_UPGRADE"));
+			Tap("Panel_Weapons/Item_PowerRifle/Button_Action");
+			Assert.False(Hint("WEAPON_TO_UPGRADE"));
+			Tap("Panel_Upgrade/Upgrade1/Button_Buy");
+			Tap("Panel_NavigationBar/Button_Back");
+			Assert.True(Hint("BACK_TO_MAP"));
+			Assert.True(Commands.Find(Camera + "Panel_NavigationBar/Button_Weapons").GetComponent<UIButton>().isEnabled);
+			UserSettingsSystem.Instance.Save();
+
+			// Done: no hint any more.
+			StartAtTitle(null, folder);
+			Tap("Panel_Title/Button_Play");
+			Assert.False(Commands.Find(Camera + "TutoMenu").GetComponentsInChildren<UIPanel>().Any());
+		}
+
+		[Fact]
+		public void TheTopBannerShowsMoneyAndRankFreeCoinsHaveNoVideoAndInterstitialsFollowTheMissions()
+		{
+			StartAtTitle(Save.Replace("}}", "},\"1\":{\"Dollars\":1234}}").Replace("\"hasLaunchedGame\"", "\"totalXp\":12,\"playerLevelIndex\":1,\"hasLaunchedGame\""));
+			Tap("Panel_Title/Button_Play");
+			Assert.Equal(new[] { "1234", "Private", "12", " / 30" }, new[] { "Money", "Grade", "XpStats", "XpThreshold" }.Select(l => Text("Panel_TopBanner/Label_" + l)));
+			Assert.Equal(0.4f, Commands.Find(Camera + "Panel_TopBanner/Sprite_XpBar").GetComponent<UISprite>().fillAmount, 3);
+			// No rewarded video on this platform: the free-coins button is not shown.
+			Assert.Null(Commands.Find(Camera + "Panel_TopBanner/Button_FreeCoins"));
+
+			// Back from each mission the interstitial manager decides: every second mission once the tutorials are over.
+			StringWriter log = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(log);
+			try
+			{
+				for (int i = 0; i < 2; i++)
+				{
+					Tap("Panel_Map/Anchor_Recap/Panel_Recap/Button_Start");
+					Tap("Panel_Brief/Button_Start");
+					Run(3f);
+					// What the mission HUD's quit and the result screen's menu button call.
+					LoadingSceneManager.StartLoadingLevel("MainMenu");
+					Run(3f);
+					Assert.NotNull(Commands.Find(Camera + "Panel_Map"));
+				}
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			string[] ads = log.ToString().Split('\n').Where(l => l.StartsWith("[Ads] ") && !l.Contains("Banner")).Select(l => l.Trim()).ToArray();
+			Assert.Equal(new[] { "[Ads] Back from in game", "[Ads] Mission is not pair", "[Ads] Back from in game", "[Ads] Show interstitial after end tuto and for pair missions" }, ads);
 		}
 	}
 }

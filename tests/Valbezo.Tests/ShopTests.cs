@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Valbezo;
 using ValbezoHost;
@@ -113,6 +116,123 @@ namespace Valbezo.Tests
 			Assert.True(Shop.Instance.GetGameItem("PowerRifleDamageImproved").IsOwned);
 			Assert.NotNull(Commands.Find("UIRoot/Camera/Panel_Upgrade/Upgrade1/Sprite_Owned"));
 			Assert.Null(Commands.Find("UIRoot/Camera/Panel_Upgrade/Upgrade1/Button_Buy"));
+		}
+
+		// What the gifts can be: money and the five air supports.
+		static readonly string[] Gifts = { "Dollars", StaticGameData.airSupportSupplies, StaticGameData.airSupportFieldRepair, StaticGameData.airSupportAmmoRecovery, StaticGameData.airSupportAreaBombing, StaticGameData.airSupportIncendiaryBombing };
+
+		static int[] Owned()
+		{
+			return Gifts.Select(g => Shop.Instance.GetGameItem(g).OwnedCount).ToArray();
+		}
+
+		// Opens the lottery popup's box if it is one, closes it, and tells which gift grew.
+		static string OpenLottery(int[] before)
+		{
+			Commands.Click(Popups + "PopupLottery/Button_Open");
+			if (Commands.Find(Popups + "PopupLottery") != null)
+			{
+				Commands.Click(Popups + "PopupLottery/Button_Open");
+			}
+			Commands.Wait(0.5f);
+			Assert.Null(Commands.Find(Popups + "PopupLottery"));
+			int[] after = Owned();
+			return Assert.Single(Gifts.Where((g, i) => after[i] > before[i]));
+		}
+
+		// A player past the tutorials and the first mission: Play opens the map, and the map the daily gift.
+		static string StartOnMap(string folder)
+		{
+			if (folder == null)
+			{
+				folder = World.Fresh();
+				File.WriteAllText(Path.Combine(folder, "usersettings.json"), "{\"2\":{\"AgeCriteriaMet\":true},\"0\":{\"hasLaunchedGame\":true,\"SplashFirstStart\":false,"
+					+ "\"hasFinishTuto1\":true,\"hasFinishTuto2\":true,\"hasFinishTuto3\":true,\"hasFinishTutoUpgrade\":true,\"Map_01E_MISSION_EASY\":true}}");
+			}
+			World.StartToTitle(folder);
+			Commands.Click("UIRoot/Camera/Panel_Title/Button_Play");
+			Commands.Wait(2f);
+			Assert.NotNull(Commands.Find("UIRoot/Camera/Panel_Map"));
+			return folder;
+		}
+
+		static void SaveStartedDaysAgo(string folder, int days)
+		{
+			string path = Path.Combine(folder, "usersettings.json");
+			File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), "\"DailyGiftStartDate\":\"-?\\d+\"", "\"DailyGiftStartDate\":\"" + DateTime.Now.AddDays(-days).ToBinary() + "\""));
+		}
+
+		[Fact]
+		public void TheDailyGiftIsGivenOnceADayOverFiveDays()
+		{
+			string folder = StartOnMap(null);
+			string gift = Popups + "PopupDailyGift/";
+			Assert.Equal("MainMenu_DailyBonus_Today", Commands.Find(gift + "Day1/Sprite_Background").GetComponent<UISprite>().spriteName);
+			int[] before = Owned();
+			Commands.Click(gift + "Button_Accept");
+			OpenLottery(before);
+			UserSettingsSystem.Instance.Save();
+			Assert.Contains("\"DailyGiftDay1Given\":1", File.ReadAllText(Path.Combine(folder, "usersettings.json")));
+
+			// The same day: no gift.
+			StartOnMap(folder);
+			Assert.Null(Commands.Find(gift));
+			UserSettingsSystem.Instance.Save();
+
+			// The next day: day 2 is today's, day 1 is marked given.
+			SaveStartedDaysAgo(folder, 1);
+			StartOnMap(folder);
+			Assert.Equal("MainMenu_DailyBonus_Today", Commands.Find(gift + "Day2/Sprite_Background").GetComponent<UISprite>().spriteName);
+			Assert.True(Commands.Find(gift + "Day1/Sprite_Check").GetComponent<UISprite>().enabled);
+			before = Owned();
+			Commands.Click(gift + "Button_Accept");
+			OpenLottery(before);
+			UserSettingsSystem.Instance.Save();
+
+			// Five days on, the cycle starts again from day 1, today.
+			SaveStartedDaysAgo(folder, 5);
+			StartOnMap(folder);
+			Assert.Equal("MainMenu_DailyBonus_Today", Commands.Find(gift + "Day1/Sprite_Background").GetComponent<UISprite>().spriteName);
+			Assert.False(Commands.Find(gift + "Day1/Sprite_Check").GetComponent<UISprite>().enabled);
+		}
+
+		[Fact]
+		public void PriceEntriesBuyTheirEntryAndDoWhatFollows()
+		{
+			// The big lottery of the air support screen opens at once and gives its gift.
+			Start(1000);
+			NavigationManager.LaunchSwitchStatic(ShopScreens.WeaponPanel, ShopScreens.AirSupportPanel, ETransitionType.None);
+			Commands.Wait(0.2f);
+			Commands.Click("UIRoot/Camera/Panel_AirSupport/Item_BigLottery/Button_Buy");
+			Assert.Equal(800, Shop.Instance.CurrentMoney);
+			Assert.Equal(0, Shop.Instance.GetGameItem("BigLottery").OwnedCount);
+			Assert.Equal("Big lottery box", Text(Popups + "PopupLottery/Label_Title"));
+			OpenLottery(Owned());
+
+			// An offer bought with game money: owned, paid, and leaving the offers tells a purchase was made.
+			Shop.Instance.GetShopItem(Shop.Instance.MoneyName).Give(2500);
+			int money = Shop.Instance.CurrentMoney;
+			Commands.Click("UIRoot/Camera/Panel_TopBanner/Button_Promo");
+			Commands.Wait(1f);
+			PromoItem offer = ShopScreens.PromoPanel.GetComponentsInChildren<PromoItem>().Single(p => p.transform.Find("Label_Title").GetComponent<UILabel>().text == "Auto repair");
+			Assert.Equal("2500", offer.transform.Find("Price/Label_Price").GetComponent<UILabel>().text);
+			UICamera.Notify(offer.transform.Find("Price/Button_Buy").gameObject, "OnClick", null);
+			Engine.Frame();
+			Assert.True(Shop.Instance.GetGameItem("ArmorAutoRepairItem").IsOwned);
+			Assert.Equal(money - 2500, Shop.Instance.CurrentMoney);
+			TextWriter console = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try
+			{
+				Commands.Click("UIRoot/Camera/Panel_Promo/Button_Back");
+				Commands.Wait(1f);
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.Contains("[Analytics] offerMenuLeaveWithPurchase", log.ToString());
 		}
 	}
 }
