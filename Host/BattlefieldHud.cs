@@ -191,7 +191,7 @@ namespace ValbezoHost
 		}
 
 		// A war goody won: its collection, its name, how much of the collection is owned; OK.
-		static PopupWarGoodyBFF WarGoodyPopup(string collection)
+		internal static PopupWarGoodyBFF WarGoodyPopup(string collection)
 		{
 			PopupWarGoodyBFF popup = Child(null, "PopupWarGoody_" + collection, typeof(UIPanel), typeof(PopupWarGoodyBFF)).GetComponent<PopupWarGoodyBFF>();
 			foreach (string label in new[] { "Collection", "WarGoody", "Count" })

@@ -29,7 +29,11 @@ namespace ValbezoHost
 			}
 			if (mapName == "Map_01" || mapName == "Map_02a")
 			{
-				TutoWaves(mapName);
+				TutoWaves(mapName, WaveManager.EMission.E_MISSION_TUTO, mapName == "Map_01" ? FirstUnits : SecondUnits, mapName == "Map_01" ? FirstNext : SecondNext);
+			}
+			else if (mapName == "Map_04b")
+			{
+				TutoWaves(mapName, WaveManager.EMission.E_MISSION_EASY, NapalmUnits, NapalmNext);
 			}
 			// The second tutorial's fake brief (the pause panel) opens the HUD's armour popup while the shield is low, and
 			// its armour gauge's button opens the free repair that lets the brief be left.
@@ -76,30 +80,31 @@ namespace ValbezoHost
 			Set(tutos, "_tutoGoodByPrefab", _goodBy);
 		}
 
-		// The waves of the two tutorial missions (units per wave; the condition that launches the next): the first
-		// mission's second wave and the second mission's first wait for the tutorial to launch the next one.
+		// The waves of the tutorial missions (units per wave; the condition that launches the next): the first mission's
+		// second wave and the second mission's first wait for the tutorial to launch the next one. Map_04b's easy mission
+		// has a third wave, for the napalm its tutorial drops on the wave after the second emptied one.
 		static readonly Wave.ENextWaveCondition Manual = Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_MANUAL,
 			NoneLeft = Wave.ENextWaveCondition.E_NEXT_WAVE_CONDITION_NOT_ANYONE_LEFT;
-		static readonly int[] FirstUnits = { 2, 3, 3, 4, 3 }, SecondUnits = { 4, 4 };
-		static readonly Wave.ENextWaveCondition[] FirstNext = { NoneLeft, Manual, NoneLeft, NoneLeft, NoneLeft }, SecondNext = { Manual, NoneLeft };
+		static readonly int[] FirstUnits = { 2, 3, 3, 4, 3 }, SecondUnits = { 4, 4 }, NapalmUnits = { 3, 4, 6 };
+		static readonly Wave.ENextWaveCondition[] FirstNext = { NoneLeft, Manual, NoneLeft, NoneLeft, NoneLeft }, SecondNext = { Manual, NoneLeft },
+			NapalmNext = { NoneLeft, NoneLeft, NoneLeft };
 
-		// The tutorial mission of the map plays its own wave pattern once, and is won when its last wave is emptied.
-		static void TutoWaves(string mapName)
+		// The map's mission plays its own wave pattern once, and is won when its last wave is emptied.
+		static void TutoWaves(string mapName, WaveManager.EMission mission, int[] units, Wave.ENextWaveCondition[] next)
 		{
 			const string Folder = "Assets/001_Valbezo/Resources/";
 			string path = "Waves/WavePatterns/Tuto/" + mapName;
 			if (Resources.Load(path) == null)
 			{
-				bool first = mapName == "Map_01";
 				WavePattern pattern = ScriptableObject.CreateInstance<WavePattern>();
-				for (int i = 0; i < (first ? FirstUnits : SecondUnits).Length; i++)
+				for (int i = 0; i < units.Length; i++)
 				{
 					WaveTemplate template = ScriptableObject.CreateInstance<WaveTemplate>();
 					template.characterClass = Character.ECharacterClass.E_CHARACTER_CLASS_SOLDIER;
 					template.timeBetween = 1f;
-					template.totalNumberOfUnits = (first ? FirstUnits : SecondUnits)[i];
+					template.totalNumberOfUnits = units[i];
 					template.numberOfCharInARank = 1;
-					pattern.waveList.Add(new WaveConstructor { template = template, nextWaveCondition = (first ? FirstNext : SecondNext)[i] });
+					pattern.waveList.Add(new WaveConstructor { template = template, nextWaveCondition = next[i] });
 				}
 				Engine.RegisterResource(path, pattern);
 			}
@@ -108,7 +113,7 @@ namespace ValbezoHost
 			{
 				list.fileNameList.Add(Folder + path);
 			}
-			WaveManager.MissionDescription tuto = UnityEngine.Object.FindObjectOfType<WaveManager>().missions[(int)WaveManager.EMission.E_MISSION_TUTO];
+			WaveManager.MissionDescription tuto = UnityEngine.Object.FindObjectOfType<WaveManager>().missions[(int)mission];
 			tuto.startWavePatternCategories.Clear();
 			tuto.startWavePatternCategories.Add(new WaveManager.WavePatternCategory(Folder + path, false) { characterType = Character.ECharacterType.E_CHAR_TYPE_TROOPER });
 			tuto.loopWavePatternCategories.Clear();

@@ -3,6 +3,7 @@
 // serialized fields their scripts read. Art is left blank. The map and the navigation bar link to the panels below.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Valbezo;
 using static ValbezoHost.SceneKit;
@@ -340,6 +341,7 @@ namespace ValbezoHost
 			lottery.buttonLabel = Label(Button(root, "Button_Open", root, "OnOpenClick", null), "Label", null);
 			lottery.smallLotteryProbability = new LotteryProbablity { supplies = 20, fieldRepair = 25, ammoRecovery = 20, areaBombing = 5, incendiaryBombing = 5, dollar = 20, wargoodie = 5 };
 			lottery.bigLotteryProbability = new LotteryProbablity { supplies = 10, fieldRepair = 10, ammoRecovery = 10, areaBombing = 20, incendiaryBombing = 20, dollar = 20, wargoodie = 10 };
+			Set(lottery, "_warGoodiesPopup", StaticGameData.warGoodyCollections.Select(c => (AbstractValbezoPopup)BattlefieldScene.WarGoodyPopup(c.Name)).ToArray());
 			return lottery;
 		}
 

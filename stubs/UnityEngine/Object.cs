@@ -62,10 +62,12 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
+		// Unity documents no order, but gives the most recently loaded or created match: the scene's own object before one
+		// kept from an earlier scene (the game's FindObjectOfType(UIRoot) calls, made while the kept loading screen shows, rely on it).
 		public static Object FindObjectOfType(Type type)
 		{
 			Object[] found = FindObjectsOfType(type);
-			return found.Length > 0 ? found[0] : null;
+			return found.Length > 0 ? found[found.Length - 1] : null;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }

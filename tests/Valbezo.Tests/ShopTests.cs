@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Valbezo;
@@ -233,6 +234,29 @@ namespace Valbezo.Tests
 				Console.SetOut(console);
 			}
 			Assert.Contains("[Analytics] offerMenuLeaveWithPurchase", log.ToString());
+		}
+
+		[Fact]
+		public void ALotteryWarGoodyShowsItsCollectionAndIsSaved()
+		{
+			string folder = Start(1000);
+			NavigationManager.LaunchSwitchStatic(ShopScreens.WeaponPanel, ShopScreens.AirSupportPanel, ETransitionType.None);
+			Commands.Wait(0.2f);
+			// A big lottery box that can only hold a war goody.
+			BigLotteryPriceItemBFF item = Commands.Find("UIRoot/Camera/Panel_AirSupport/Item_BigLottery").GetComponent<BigLotteryPriceItemBFF>();
+			PopupLotteryBFF lottery = (PopupLotteryBFF)typeof(BigLotteryPriceItemBFF).GetField("popupLottery", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
+			lottery.bigLotteryProbability = new LotteryProbablity { wargoodie = 1 };
+			Commands.Click("UIRoot/Camera/Panel_AirSupport/Item_BigLottery/Button_Buy");
+			Commands.Click(Popups + "PopupLottery/Button_Open");
+			Commands.Click(Popups + "PopupLottery/Button_Open");
+			Commands.Wait(0.5f);
+			PopupWarGoodyBFF popup = UnityEngine.Object.FindObjectsOfType<PopupWarGoodyBFF>().Single(p => p.gameObject.activeInHierarchy);
+			Assert.Equal(1, WarGoodiesManager.Instance.NbWarGoodiesCollected);
+			Assert.StartsWith("1 / ", popup.transform.Find("Label_Count").GetComponent<UILabel>().text);
+			Commands.Click(Commands.PathOf(popup.transform) + "/Button_Ok");
+			Assert.False(popup != null && popup.gameObject.activeInHierarchy);
+			string goody = Enumerable.Range(0, StaticGameData.warGoodyCollections.Length).Select(WarGoodiesManager.Instance.GetWarGoodyCollection).SelectMany(c => Enumerable.Range(0, c.NbWarGoodies).Select(c.GetWarGoody)).Single(g => g.Possesed).Name;
+			Assert.Contains("\"" + goody + "\":true", File.ReadAllText(Path.Combine(folder, "usersettings.json")));
 		}
 	}
 }

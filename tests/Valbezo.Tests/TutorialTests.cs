@@ -115,6 +115,8 @@ namespace Valbezo.Tests
 			Commands.Click("UIRoot/Camera/Panel_Title/Button_Play");
 			Assert.True(World.RunUntil(() => Commands.Find(Popups + "PopupTutoDefendBunker") != null, 20f));
 			HittableTarget[] targets = UnityEngine.Object.FindObjectOfType<TutoFirstMission>().GetComponentsInChildren<HittableTarget>(true);
+			// The first narrative text shows in the HUD once the first popup is closed.
+			Assert.True(Play(() => UnityEngine.Object.FindObjectOfType<NarrativeText>() != null, 10f));
 			string printed = Printed(() => Assert.True(Play(() => Commands.Find(Action) != null && Commands.Find(Action).GetComponent<UIButton>().isEnabled, 300f)));
 			// The practice ended with every target down, and the victory came after the last step.
 			Assert.Equal(3, targets.Count(target => !target.IsAlive));
@@ -129,25 +131,27 @@ namespace Valbezo.Tests
 			Assert.True(TutoManager.ShouldLaunchTutoMission2);
 		}
 
-		// The second tutorial's chain (brief, napalm practice, the four crates one by one, the last wave) is won. Its
-		// result screen stops at the war-goody popup the golden crate earns (ResultPanelBFF has none yet), so its flag is
-		// not reached here.
+		// The second tutorial's chain (the brief left after the free armour repair, the napalm practice, the four crates one
+		// by one, the last wave) is won; the result's Action saves its flag and goes back to the main menu.
 		[Fact]
-		public void TheSecondTutorialRunsItsChainToAWonResult()
+		public void TheSecondTutorialRunsItsChainThroughItsResultToTheMenu()
 		{
-			World.StartToTitle();
-			// As the first tutorial leaves the player: its flag, the napalm. The armour that lets the brief be left is
-			// owned here: the free repair stops 25 points past a full shield, so its OK never shows (HittableProperties).
+			string folder = World.Fresh();
+			World.StartToTitle(folder);
+			// As the first tutorial leaves the player: its flag, the napalm.
 			UserSettingsSystem.CurrentSave.SetStoredValue(EEnvDict.E_MISSION, "hasFinishTuto1", true);
 			Shop.Instance.GetGameItem("PowerNapalm").Give(1);
-			Shop.Instance.GetGameItem("ArmorAutoRepairItem").Give(1);
 			Commands.Click("UIRoot/Camera/Panel_Title/Button_Play");
 			Assert.True(World.RunUntil(() => TutoManager.Instance is TutoSecondMission, 20f));
-			Assert.True(Play(() => Commands.Find(Result) != null, 300f));
+			Assert.True(Play(() => Commands.Find(Action) != null && Commands.Find(Action).GetComponent<UIButton>().isEnabled, 300f));
 			AirSupportManager air = AirSupportManager.Instance;
 			Assert.All(new[] { air.droppedTutoHealthCrate, air.droppedTutoDollarCrate, air.droppedTutoAmmoCrate, air.droppedTutoGoldenCrate },
 				crate => Assert.False(crate.GetComponent<Crate>().IsAlive));
-			Assert.True(ScoreManager.MissionIsWon("Map_02a", WaveManager.EMission.E_MISSION_EASY));
+			Commands.Click(Action);
+			Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectOfType<MapMenuScreenBFF>() != null, 20f));
+			Assert.Equal("MainMenu", LoadingSceneManager.CurrentLevelName);
+			World.StartToTitle(folder);
+			Assert.False(TutoManager.ShouldLaunchTutoMission2);
 		}
 
 		// Loads the level for that mission, as the map's brief does, and gives the tutorial it runs (null: none).
@@ -194,6 +198,8 @@ namespace Valbezo.Tests
 				Assert.False(WaveManager.Instance.FirstWaveHasBeenLaunched);
 				Assert.True(Play(() => WaveManager.Instance.FirstWaveHasBeenLaunched, 60f), map);
 				Assert.Equal(map == "Map_05a", TutoManager.Instance is TutoGoodBy);
+				// DedeLaBraise announces its napalm once the wave after the second emptied one comes.
+				Assert.True(map != "Map_04b" || Play(() => Commands.Find(Popups + "PopupTutoAirSupportIncoming") != null, 200f));
 			}
 			bool coverDone, goodByDone;
 			Assert.True(UserSettingsSystem.CurrentSave.GetStoredValue(EEnvDict.E_ACCOUNT, "hasFinishTutoCover", out coverDone) && coverDone);
