@@ -98,7 +98,7 @@ namespace ValbezoHost
 				new DamageProperties(AmmoType.E_BULLET, 100, 120), 3f, new LootProperties(loot, 50f)));
 			_tankPrefab = Engine.CreatePrefab(() => CreateTank(CreateEnemy("PFB_Tank", Character.ECharacterType.E_CHAR_TYPE_TANK, HittableArmorType.E_ARMOR, 200, 50, 8f,
 				new DamageProperties(AmmoType.E_EXPLOSIVE, 40, 40), 5f, new LootProperties(loot, 100f))));
-			_cratePrefab = Engine.CreatePrefab(CreateCrate);
+			_cratePrefab = Engine.CreatePrefab(() => CreateCrate("PFB_OBJ_CrateNormal"));
 			_fxPrefab = Engine.CreatePrefab(() => Child(null, "PFB_FX", typeof(SimpleFx)));
 			_iconPrefab = Engine.CreatePrefab(() => Child(null, "PFB_Icon", typeof(UISprite)));
 			_audioSourcePrefab = Engine.CreatePrefab(() => Child(null, "PFB_AudioSource", typeof(AudioSource)));
@@ -148,10 +148,10 @@ namespace ValbezoHost
 			return go;
 		}
 
-		// A loot crate: opened by one hit once on the ground; it gives no points.
-		static GameObject CreateCrate()
+		// A crate (loot, air support): opened by one hit once on the ground; it gives no points.
+		internal static GameObject CreateCrate(string name)
 		{
-			GameObject go = Child(null, "PFB_OBJ_CrateNormal", typeof(Crate), typeof(BoxCollider));
+			GameObject go = Child(null, name, typeof(Crate), typeof(BoxCollider));
 			go.layer = LayerMask.NameToLayer("Hittable");
 			Crate crate = go.GetComponent<Crate>();
 			crate.hitPointProperties.maxHitPoint = 1;

@@ -125,7 +125,7 @@ namespace ValbezoHost
 			NarrativeText narrative = Child<NarrativeText>(null, "NarrativeText");
 			Set(narrative, "_label", Child<UILabel>(narrative.gameObject, "Label_Narrative"));
 			_target = CreateTarget();
-			_crates = Array.ConvertAll(CrateKinds, TutoCrate);
+			_crates = Array.ConvertAll(CrateKinds, kind => BattlefieldScene.CreateCrate("PFB_OBJ_CrateTuto" + kind));
 			_cratePatterns = new CratePattern[CrateKinds.Length];
 			for (int i = 0; i < CrateKinds.Length; i++)
 			{
@@ -206,18 +206,6 @@ namespace ValbezoHost
 			Set(target, "_shadowObject", Child(go, "Shadow"));
 			Set(target, "_deathFx", Child<SimpleFx>(go, "FX_Death"));
 			return target;
-		}
-
-		// A tuto crate of the air support: opened by one hit once on the ground.
-		static GameObject TutoCrate(string kind)
-		{
-			GameObject go = Child(null, "PFB_OBJ_CrateTuto" + kind, typeof(Crate), typeof(BoxCollider));
-			go.layer = LayerMask.NameToLayer("Hittable");
-			Crate crate = go.GetComponent<Crate>();
-			crate.hitPointProperties.maxHitPoint = 1;
-			crate.scoreProperties.participateInScore = false;
-			Set(crate, "_crateObject", Child(go, "Crate"));
-			return go;
 		}
 
 		// The tutorial's popups, one per field _popup<step> (PopupTutoBFF).

@@ -16,15 +16,10 @@ namespace Valbezo.Tests
 			return Commands.Find(Result + label).GetComponent<UILabel>().text;
 		}
 
-		[Fact]
-		public void AFirstWinCountsUpShowsTheMedalsTheXpThePromotionAndItsOfferThenTheMenuGoesBackToTheMapSaved()
+		// Loads the map's mission and wins it, each enemy killed as it comes, until the result screen shows.
+		static void Win(string map)
 		{
-			string folder = World.Fresh();
-			World.StartToTitle(folder);
-			UnityEngine.Random.seed = 8;
-			// A player past the upgrade tutorial: a promotion also brings an offer.
-			UserSettingsSystem.CurrentSave.SetStoredValue(EEnvDict.E_MISSION, "hasFinishTutoUpgrade", true);
-			LoadingSceneManager.StartLoadingLevel("Map_02b");
+			LoadingSceneManager.StartLoadingLevel(map);
 			Assert.True(World.RunUntil(() => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady, 10f));
 			Assert.True(Commands.Click("UI Root (HUD)/Camera_HUD/Anchor_Popup/PopupFreeAirSupportGift/Button_Ok"));
 			Assert.True(World.RunUntil(() =>
@@ -36,6 +31,17 @@ namespace Valbezo.Tests
 				return WaveManager.Instance.MissionIsFinished;
 			}, 120f));
 			Assert.True(World.RunUntil(() => Commands.Find(Result.TrimEnd('/')) != null, 30f));
+		}
+
+		[Fact]
+		public void AFirstWinCountsUpShowsTheMedalsTheXpThePromotionAndItsOfferThenTheMenuGoesBackToTheMapSaved()
+		{
+			string folder = World.Fresh();
+			World.StartToTitle(folder);
+			UnityEngine.Random.seed = 8;
+			// A player past the upgrade tutorial: a promotion also brings an offer.
+			UserSettingsSystem.CurrentSave.SetStoredValue(EEnvDict.E_MISSION, "hasFinishTutoUpgrade", true);
+			Win("Map_02b");
 			ScoreManager score = ScoreManager.Instance;
 			int level = ScoreManager.GetCurrentLevelInfo().levelIndex;
 			Assert.True(score.HasBeenPromotedThisMission);
@@ -79,6 +85,36 @@ namespace Valbezo.Tests
 			Assert.True(ScoreManager.MissionIsWon("Map_02b", WaveManager.EMission.E_MISSION_EASY));
 			Assert.True(ScoreManager.HasEarnedMedal("Map_02b", ScoreManager.EMedal.E_MEDAL_SOLDIER_MEDAL));
 			Assert.Equal(level, ScoreManager.GetCurrentLevelInfo().levelIndex);
+		}
+
+		[Fact]
+		public void TheRaterIsOfferedOnceAfterAWinOnItsMapsAndYesOpensTheStorePage()
+		{
+			string folder = World.Fresh();
+			World.StartToTitle(folder);
+			Win("Map_06a");
+			Assert.True(World.RunUntil(() =>
+			{
+				foreach (AbstractValbezoPopup popup in Object.FindObjectsOfType<AbstractValbezoPopup>().Where(p => !(p is RaterPopupBFF)))
+				{
+					Commands.Click(Commands.PathOf(popup.transform) + "/Button_Ok");
+				}
+				return Object.FindObjectOfType<RaterPopupBFF>() != null;
+			}, 60f));
+			System.IO.TextWriter console = System.Console.Out;
+			System.IO.StringWriter output = new System.IO.StringWriter();
+			System.Console.SetOut(output);
+			try
+			{
+				Assert.True(Commands.Click(Commands.PathOf(Object.FindObjectOfType<RaterPopupBFF>().transform) + "/Button_Yes"));
+			}
+			finally
+			{
+				System.Console.SetOut(console);
+			}
+			Assert.Contains("OpenURL https://publisher.example/store", output.ToString());
+			bool asked;
+			Assert.True(UserSettingsSystem.CurrentSave.GetStoredValue(EEnvDict.Global, "hasAskedRaterMap_06a", out asked) && asked);
 		}
 	}
 }
