@@ -75,7 +75,7 @@ namespace ValbezoHost
 			});
 			_redIconPrefab = Engine.CreatePrefab(() => Child(null, "PFB_Icon_RedArrow", typeof(UISprite)));
 			_yellowIconPrefab = Engine.CreatePrefab(() => Child(null, "PFB_Icon_YellowArrow", typeof(UISprite)));
-			_medalPopup = Engine.CreatePrefab(CreateMedalPopup);
+			_medalPopup = Engine.CreatePrefab(MenuScreens.CreateMedalPopup);
 			_resultPanel = Engine.CreatePrefab(CreateResultPanel);
 		}
 
@@ -142,19 +142,6 @@ namespace ValbezoHost
 			Set(result, "_warGoodiesPopup", StaticGameData.warGoodyCollections.Select(c => (AbstractValbezoPopup)WarGoodyPopup(c.Name)).ToArray());
 			Blanks(result, go);
 			return panel;
-		}
-
-		// The medal popup of the result screen: its OK button shows after a second and goes on with the counting.
-		static PopupMedalBFF CreateMedalPopup()
-		{
-			PopupMedalBFF popup = Child<PopupMedalBFF>(null, "PopupMedal");
-			GameObject ok = Button(popup.gameObject, "Button_Ok", popup.gameObject, "OnClickOK", "Menu_Ok");
-			ok.SetActive(false);
-			Set(popup, "_buttonOkGameObject", ok);
-			Set(popup, "titleLabel", Label(popup.gameObject, "Label_Title", null));
-			Set(popup, "descLabel", Label(popup.gameObject, "Label_Desc", null));
-			Blanks(popup, popup.gameObject);
-			return popup;
 		}
 
 		// The promotion: the new rank's insignia, its title and text, OK.

@@ -432,7 +432,7 @@ namespace ValbezoHost
 		}
 
 		// A popup asking yes or no: PopupConfirm calls back its caller on yes, PopupConfirmExitGame quits on yes.
-		static T CreateConfirmPopup<T>(string name) where T : AbstractValbezoPopup
+		internal static T CreateConfirmPopup<T>(string name) where T : AbstractValbezoPopup
 		{
 			GameObject root = Child(null, name, typeof(UIPanel), typeof(T));
 			T popup = root.GetComponent<T>();
@@ -458,7 +458,7 @@ namespace ValbezoHost
 		}
 
 		// A medal's objective: the medal (won) or its empty place, and OK once the popup has been read.
-		static PopupMedalBFF CreateMedalPopup()
+		internal static PopupMedalBFF CreateMedalPopup()
 		{
 			GameObject root = Child(null, "PopupMedal", typeof(UIPanel), typeof(PopupMedalBFF));
 			PopupMedalBFF popup = root.GetComponent<PopupMedalBFF>();

@@ -91,28 +91,12 @@ namespace ValbezoHost
 		// help, the free air support gift, the armour purchase.
 		static PopupConfirm CreatePopups()
 		{
-			_confirmPopup = ConfirmPopup<PopupConfirm>("PopupConfirm");
-			_exitGamePopup = ConfirmPopup<PopupConfirmExitGame>("PopupConfirmExitGame");
+			_confirmPopup = MenuScreens.CreateConfirmPopup<PopupConfirm>("PopupConfirm");
+			_exitGamePopup = MenuScreens.CreateConfirmPopup<PopupConfirmExitGame>("PopupConfirmExitGame");
 			_helpPopups = new[] { "Tap", "LongPress", "DoubleLongPress", "DoubleSlide" }.Select(HelpPopup).ToArray();
 			_giftPopup = GiftPopup();
 			_armorPopup = ArmorPopup();
 			return _confirmPopup;
-		}
-
-		// Yes sends the asked function to the asked object (PopupConfirm) or quits (PopupConfirmExitGame); No closes.
-		static T ConfirmPopup<T>(string name) where T : AbstractValbezoPopup
-		{
-			GameObject go = Child(null, name, typeof(UIPanel), typeof(T));
-			T popup = go.GetComponent<T>();
-			Set(popup, "titleLabel", Label(go, "Label_Title", null));
-			Set(popup, "descLabel", Label(go, "Label_Desc", null));
-			GameObject yes = Button(go, "Button_Yes", go, "OnClickYes", "Menu_Yes");
-			if (popup is PopupConfirm)
-			{
-				Set(popup, "yesButton", yes.GetComponent<UIButtonMessage>());
-			}
-			Button(go, "Button_No", go, "OnClickNo", "Menu_No");
-			return popup;
 		}
 
 		// A gesture's help: how to fire with the mouse, a touch screen or a pad (the one in use shows); OK after a second.

@@ -134,6 +134,17 @@ namespace Valbezo.Tests
 			return enemy;
 		}
 
+		// Two fingers side by side slide from left of the point to right of it, then lift.
+		static void SlideTwoFingersAcross(Vector2 p)
+		{
+			Commands.Execute(FormattableString.Invariant($"touch {p.x - 80:0},{p.y:0} {p.x - 60:0},{p.y:0}"));
+			for (int x = -60; x <= 80; x += 20)
+			{
+				Commands.Execute(FormattableString.Invariant($"touch {p.x + x:0},{p.y:0} {p.x + x + 20:0},{p.y:0}"));
+			}
+			Commands.Execute("release");
+		}
+
 		[Fact]
 		public void ATwoFingerSlideSendsTheNapalmPlaneAlongTheTrail()
 		{
@@ -142,12 +153,7 @@ namespace Valbezo.Tests
 			MagazineProperties magazine = AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_NAPALM).Magazine.magazineProperties;
 			int shells = magazine.currentNbShells;
 			Vector2 p = ScreenPoint(enemy);
-			Commands.Execute(FormattableString.Invariant($"touch {p.x - 80:0},{p.y:0} {p.x - 60:0},{p.y:0}"));
-			for (int x = -60; x <= 80; x += 20)
-			{
-				Commands.Execute(FormattableString.Invariant($"touch {p.x + x:0},{p.y:0} {p.x + x + 20:0},{p.y:0}"));
-			}
-			Commands.Execute("release");
+			SlideTwoFingersAcross(p);
 			Assert.True(RunUntil(() => magazine.currentNbShells < shells));
 			Assert.True(RunUntil(() => enemy.hitPointProperties.hitPoint < enemy.hitPointProperties.maxHitPoint || !enemy.IsAlive));
 		}
@@ -286,12 +292,7 @@ namespace Valbezo.Tests
 			shells = mines.currentNbShells;
 			wounds = Wounds();
 			p = ScreenPoint(enemy);
-			Commands.Execute(FormattableString.Invariant($"touch {p.x - 80:0},{p.y:0} {p.x - 60:0},{p.y:0}"));
-			for (int x = -60; x <= 80; x += 20)
-			{
-				Commands.Execute(FormattableString.Invariant($"touch {p.x + x:0},{p.y:0} {p.x + x + 20:0},{p.y:0}"));
-			}
-			Commands.Execute("release");
+			SlideTwoFingersAcross(p);
 			Assert.True(RunUntil(() => mines.currentNbShells < shells));
 			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<Mine>().Any(m => m.WindedUp)));
 			Assert.True(RunUntil(() => Wounds() > wounds));

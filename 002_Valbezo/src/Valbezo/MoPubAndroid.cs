@@ -1,48 +1,15 @@
 /*
- * MoPub interstitials and banners through the Android plug-in com.valbezo.mopub.MoPubPlugin. On
- * any other platform there is no plug-in: no ad is shown or cached, callbacks get false at once,
- * and the banner height is 0.
+ * MoPub interstitials and banners through the Android plug-in com.valbezo.mopub.MoPubPlugin (see
+ * AdPluginAndroid). On any other platform no banner is shown and its height is 0.
  */
-using System;
 using UnityEngine;
 
 namespace Valbezo
 {
-	public class MoPubAndroid
+	public class MoPubAndroid : AdPluginAndroid
 	{
-		private AndroidJavaObject _javaInstance;
-
-		public MoPubAndroid()
+		public MoPubAndroid() : base("com.valbezo.mopub.MoPubPlugin", "MoPub")
 		{
-			if (Application.platform == RuntimePlatform.Android)
-			{
-				using (AndroidJavaClass pluginClass = new AndroidJavaClass("com.valbezo.mopub.MoPubPlugin"))
-				{
-					_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
-				}
-			}
-			else
-			{
-				ValbezoDebug.Log("[MoPub] Not available on this platform.");
-			}
-		}
-
-		public void ShowInterstitial(string placement, Action<bool> completionAction)
-		{
-			bool shown = _javaInstance != null && _javaInstance.Call<bool>("showInterstitial", placement);
-			if (completionAction != null)
-			{
-				completionAction(shown);
-			}
-		}
-
-		public void CacheInterstitial(string placement, Action<bool> completionAction)
-		{
-			bool cached = _javaInstance != null && _javaInstance.Call<bool>("cacheInterstitial", placement);
-			if (completionAction != null)
-			{
-				completionAction(cached);
-			}
 		}
 
 		public void ShowBanner(string placement)
