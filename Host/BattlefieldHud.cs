@@ -63,8 +63,9 @@ namespace ValbezoHost
 		// The panels the HUD instantiates; saved inactive, each is woken when the HUD shows it.
 		static void CreateHudPanels()
 		{
-			_upgradePanel = Engine.CreatePrefab(() => Panel("Panel_Upgrade", typeof(UpgradeScreenBFF)));
-			_weaponPanel = Engine.CreatePrefab(() => Panel("Panel_Weapons", typeof(WeaponPanelBFF)));
+			// The weapons and upgrade screens: the menu's own (the HUD links its copies to each other).
+			_upgradePanel = Engine.CreatePrefab(() => ShopScreens.CreateUpgrade(null).GetComponent<UIPanel>());
+			_weaponPanel = Engine.CreatePrefab(() => ShopScreens.CreateWeapons(null, null));
 			_airSupportPanel = Engine.CreatePrefab(() => Panel("Panel_AirSupport", typeof(AirSupportPanelBFF)));
 			_bannerTop = Engine.CreatePrefab(CreateBannerTop);
 			_pausePanel = Engine.CreatePrefab(() =>

@@ -124,7 +124,7 @@ namespace ValbezoHost
 			Label(locked, "Label_RemainingRankNumber", null);
 		}
 
-		static UIPanel CreateWeapons(GameObject camera, UpgradeScreenBFF upgrade)
+		internal static UIPanel CreateWeapons(GameObject camera, UpgradeScreenBFF upgrade)
 		{
 			GameObject panel = Child(camera, "Panel_Weapons", typeof(UIPanel), typeof(WeaponPanelBFF));
 			panel.SetActive(false);
@@ -174,7 +174,7 @@ namespace ValbezoHost
 			box.hiddingPanel = Child<UIPanel>(item, "Panel_Hidding");
 		}
 
-		static UpgradeScreenBFF CreateUpgrade(GameObject camera)
+		internal static UpgradeScreenBFF CreateUpgrade(GameObject camera)
 		{
 			GameObject panel = Child(camera, "Panel_Upgrade", typeof(UIPanel), typeof(UpgradeScreenBFF));
 			panel.SetActive(false);

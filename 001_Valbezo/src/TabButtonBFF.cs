@@ -1,7 +1,8 @@
 /*
  * A tab of the navigation bar. E_CURRENT: the tab of the screen shown, drawn in the default tab
  * colour but not clickable; E_CLICKABLE: a normal button; E_DISABLED: greyed out and not clickable
- * (tutorials lock the other tabs). NavigationBarBFF sets the states.
+ * (tutorials lock the other tabs). NavigationBarBFF sets the states; a tab tapped (taps reach clickable
+ * tabs only) makes itself the current one.
  */
 using UnityEngine;
 
@@ -30,6 +31,11 @@ public class TabButtonBFF : MonoBehaviour
 	void Start()
 	{
 		Refresh();
+	}
+
+	void OnClick()
+	{
+		NavigationBarBFF.Instance.SetCurrentTabButton(this);
 	}
 
 	private void Refresh()

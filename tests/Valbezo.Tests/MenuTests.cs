@@ -180,6 +180,19 @@ namespace Valbezo.Tests
 			Assert.NotNull(Commands.Find(Camera + "Panel_About"));
 		}
 
+		[Fact]
+		public void ATappedTabBecomesTheCurrentOneAndTheOthersTappable()
+		{
+			StartAtTitle();
+			Tap("Panel_Title/Button_Play");
+			Tap("Panel_NavigationBar/Button_Weapons");
+			Tap("Panel_NavigationBar/Button_AirSupport");
+			Assert.Equal(TabButtonBFF.EButtonState.E_CURRENT, Commands.Find(Camera + "Panel_NavigationBar/Button_AirSupport").GetComponent<TabButtonBFF>().State);
+			Assert.Null(Commands.Find(Camera + "Panel_NavigationBar/Button_AirSupport/Label_New"));
+			Tap("Panel_NavigationBar/Button_Weapons");
+			Assert.NotNull(Commands.Find(Camera + "Panel_Weapons"));
+		}
+
 		static bool Hint(string name)
 		{
 			return Commands.Find(Camera + "TutoMenu/Panel_Tuto_" + name) != null;

@@ -398,6 +398,20 @@ namespace Valbezo.Tests
 		}
 	
 		[Fact]
+		public void TheWeaponMenuShowsTheWeaponsAndItsBackReturnsToTheRunningMission()
+		{
+			// The menu opens once the rifle's first upgrade is owned.
+			StartMission("PowerRifleDamageImproved");
+			Assert.True(Commands.Click(Hud + "Button_WeaponMenu"));
+			Assert.True(InGameScene.Paused);
+			string panel = "UI Root (HUD)/Camera_HUD/Anchor_Panels/Panel_Weapons(Clone)/";
+			Assert.True(RunUntil(() => !NavigationManager.IsSwitching && Commands.Find(panel + "Item_PowerRifle/Button_Action") != null));
+			Assert.True(Commands.Click(panel + "Button_Back"));
+			Assert.True(RunUntil(() => !InGameScene.Paused));
+			Assert.True(Commands.Find(Hud + "Button_WeaponMenu").GetComponent<UIButton>().isEnabled);
+		}
+
+		[Fact]
 		public void AirSupportCratesOnTheFieldAreCapped()
 		{
 			StartMission();
