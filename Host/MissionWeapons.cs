@@ -98,29 +98,48 @@ namespace ValbezoHost
 				SetPool(_simpleRifle.GetComponent<WeaponSimpleRifle>(), "_bulletPool", bullet);
 				SetPool(_simpleRifle.GetComponent<WeaponSimpleRifle>(), "_piercingBulletPool", bullet);
 				SetPool(_simpleRifle.GetComponent<WeaponSimpleRifle>(), "_fragmentationDetectionPool", detection);
+				// Each weapon's damage and its damage upgrades' (the armour's ratio of StaticGameData applies on each hit).
+				Set(_simpleRifle.GetComponent<WeaponSimpleRifle>(), "_damage", new DamageProperties(AmmoType.E_BULLET, 15, 15));
+				Set(_simpleRifle.GetComponent<WeaponSimpleRifle>(), "_upgradedDamage", new DamageProperties(AmmoType.E_BULLET, 30, 30));
+				Set(_simpleRifle.GetComponent<WeaponSimpleRifle>(), "_fragmentationDamage", new DamageProperties(AmmoType.E_BULLET, 10, 10));
 				_shotGun = new GameObject("PFB_PWR_Shotgun", typeof(WeaponShotgun));
 				SetPool(_shotGun.GetComponent<WeaponShotgun>(), "_bulletPool", bullet);
 				SetPool(_shotGun.GetComponent<WeaponShotgun>(), "_piercingBulletPool", bullet);
 				SetPool(_shotGun.GetComponent<WeaponShotgun>(), "_detectionPool", detection);
+				Set(_shotGun.GetComponent<WeaponShotgun>(), "_damage", new DamageProperties(AmmoType.E_BULLET, 12, 12));
 
 				GameObject shell = new GameObject("PFB_PWR_MortarShell", typeof(PowerProjectileParabolic));
 				Set(shell.GetComponent<PowerProjectileParabolic>(), "_functionPrefab", new GameObject("PFB_Parabola", typeof(ParabolicFunction)).GetComponent<ParabolicFunction>());
 				_mortar = Parabolic<WeaponMortar>("PFB_PWR_Mortar", shell);
 				SetPool(_mortar.GetComponent<WeaponMortar>(), "_explosiveDamageAdditionalFx", fx);
+				Set(_mortar.GetComponent<WeaponMortar>(), "_explosionDamage", new DamageProperties(AmmoType.E_EXPLOSIVE, 40, 40));
+				Set(_mortar.GetComponent<WeaponMortar>(), "_upgradeExplosiveDamage", new DamageProperties(AmmoType.E_EXPLOSIVE, 20, 20));
 				_grenade = Parabolic<WeaponGrenade>("PFB_PWR_Grenade", shell);
+				Set(_grenade.GetComponent<WeaponGrenade>(), "_explosionDamage", new DamageProperties(AmmoType.E_EXPLOSIVE, 30, 30));
 
 				_machinegun = Zone<WeaponMachineGun>("PFB_PWR_MachineGun");
+				Set(_machinegun.GetComponent<WeaponMachineGun>(), "_damage", new DamageProperties(AmmoType.E_BULLET, 8, 8));
+				Set(_machinegun.GetComponent<WeaponMachineGun>(), "_upgradedExplosiveDamage", new DamageProperties(AmmoType.E_EXPLOSIVE, 12, 12));
 				_flamethrower = Zone<WeaponFlamethrower>("PFB_PWR_Flamethrower");
 				SetPool(_flamethrower.GetComponent<WeaponFlamethrower>(), "_firePool", fx);
+				Set(_flamethrower.GetComponent<WeaponFlamethrower>(), "_damage", new DamageProperties(AmmoType.E_INCENDIARY, 6, 6));
+				Set(_flamethrower.GetComponent<WeaponFlamethrower>(), "_fireDamage", new DamageProperties(AmmoType.E_INCENDIARY, 3, 3));
 
 				_napalm = TrailDrop<WeaponNapalm>("PFB_PWR_Napalm", "_bombsPool", new GameObject("PFB_PWR_NapalmBomb", typeof(PowerProjectileDirectionnal)));
 				SetPool(_napalm.GetComponent<WeaponNapalm>(), "_firePool", fx);
 				SetPool(_napalm.GetComponent<WeaponNapalm>(), "_fireDetectionPool", detection);
+				Set(_napalm.GetComponent<WeaponNapalm>(), "_explosionDamage", new DamageProperties(AmmoType.E_EXPLOSIVE, 20, 20));
+				Set(_napalm.GetComponent<WeaponNapalm>(), "_fireDamage", new DamageProperties(AmmoType.E_INCENDIARY, 5, 5));
+				Set(_napalm.GetComponent<WeaponNapalm>(), "_upgradedFireDamage", new DamageProperties(AmmoType.E_INCENDIARY, 10, 10));
 				_bombtrail = TrailDrop<WeaponBombTrail>("PFB_PWR_BombTrail", "_bombsPool", new GameObject("PFB_PWR_Bomb", typeof(PowerProjectileDirectionnal)));
 				SetPool(_bombtrail.GetComponent<WeaponBombTrail>(), "_upgradedDamageExplosionFxPool", fx);
+				Set(_bombtrail.GetComponent<WeaponBombTrail>(), "_explosionDamage", new DamageProperties(AmmoType.E_EXPLOSIVE, 30, 30));
+				Set(_bombtrail.GetComponent<WeaponBombTrail>(), "_upgradedExplosionDamage", new DamageProperties(AmmoType.E_EXPLOSIVE, 50, 50));
 				_mineDropper = TrailDrop<WeaponMinesDroper>("PFB_PWR_MineDropper", "_minesPool", Mine());
 				SetPool(_mineDropper.GetComponent<WeaponMinesDroper>(), "_explosionDecalPool", fx);
 				SetPool(_mineDropper.GetComponent<WeaponMinesDroper>(), "_upgradedDamageExplosionFxPool", fx);
+				Set(_mineDropper.GetComponent<WeaponMinesDroper>(), "_explosionDamage", new DamageProperties(AmmoType.E_EXPLOSIVE, 40, 40));
+				Set(_mineDropper.GetComponent<WeaponMinesDroper>(), "_upgradedExplosionDamage", new DamageProperties(AmmoType.E_EXPLOSIVE, 70, 70));
 				return _simpleRifle;
 			});
 		}

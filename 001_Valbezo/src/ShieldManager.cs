@@ -104,7 +104,7 @@ public class ShieldManager : MonoBehaviour
     {
         HealWithTime();
 
-        if (CurrentShieldRatio >= 0.999f)
+        if (_lastBunkerShieldHp >= maxBunkerShieldHp)
         { // If the shield is at 100% of its power, we store BunkerDate to be right now
             _lastBunkerShieldDate = DateTime.Now;
             UserSettingsSystem.CurrentSave.SetStoredValue(EEnvDict.E_ENV_DICT_LOCAL_SHARED_SETTINGS, "bunkerShieldDate", DateTime.Now.ToBinary().ToString());

@@ -120,6 +120,60 @@ namespace Valbezo.Tests
 			Assert.Equal(2 * ShieldManager.healAmount, ShieldManager.Instance.CurrentShieldHp);
 		}
 
+		// The hit points one rifle tap takes off the first enemy in range, in a mission with the given shop items owned.
+		static int RifleTapDamage(params string[] owned)
+		{
+			World.StartToTitle();
+			foreach (string item in owned.Concat(new[] { "PowerRifle" }))
+			{
+				Shop.Instance.GetGameItem(item).Give(1);
+			}
+			UnityEngine.Random.seed = 8;
+			LoadingSceneManager.StartLoadingLevel("Map_02b");
+			Assert.True(World.RunUntil(MissionReady, 10f));
+			Commands.Click(Popups + "PopupFreeAirSupportGift/Button_Ok");
+			Character enemy = null;
+			Assert.True(World.RunUntil(() => (enemy = Enemies().FirstOrDefault(c => c.transform.position.z < 150f)) != null, 30f));
+			Vector3 p = Camera.main.WorldToScreenPoint(enemy.GetComponent<Collider>().bounds.center);
+			Commands.Execute(FormattableString.Invariant($"touch {p.x:0},{p.y:0}"));
+			Commands.Execute("release");
+			Assert.True(World.RunUntil(() => enemy.hitPointProperties.hitPoint < enemy.hitPointProperties.maxHitPoint, 5f));
+			return enemy.hitPointProperties.maxHitPoint - Math.Max(0, enemy.hitPointProperties.hitPoint);
+		}
+
+		[Fact]
+		public void TheRifleDamageUpgradeTakesMoreHitPointsOffTheEnemy()
+		{
+			int plain = RifleTapDamage();
+			Assert.True(RifleTapDamage("PowerRifleDamageImproved") > plain);
+		}
+
+		[Fact]
+		public void AMissionStartedWithADamagedShieldKeepsTheRepairDateAndAFullOneStoresNow()
+		{
+			// 300 of 750 saved 50 minutes ago: the title brings it to 450, the next repair 22 minutes away.
+			string folder = World.Fresh();
+			World.StartToTitle(folder);
+			UserSettingsSystem.CurrentSave.SetStoredValue(EEnvDict.E_ENV_DICT_LOCAL_SHARED_SETTINGS, "bunkerShieldHp", 300);
+			SaveShieldDate(DateTime.Now.AddMinutes(-50));
+			World.StartToTitle(folder);
+			Assert.Equal(450, ShieldManager.Instance.CurrentShieldHp);
+			DateTime date = ShieldManager.Instance._lastBunkerShieldDate;
+			LoadingSceneManager.StartLoadingLevel("Map_02b");
+			Assert.True(World.RunUntil(MissionReady, 10f));
+			Assert.Equal(450, Bunker.Instance.shieldPointProperties.hitPoint);
+			Assert.Equal(date, ShieldManager.Instance._lastBunkerShieldDate);
+
+			// A full shield's date is that of the mission's start.
+			UserSettingsSystem.CurrentSave.SetStoredValue(EEnvDict.E_ENV_DICT_LOCAL_SHARED_SETTINGS, "bunkerShieldHp", ShieldManager.maxBunkerShieldHp);
+			SaveShieldDate(DateTime.Now.AddMinutes(-50));
+			World.StartToTitle(folder);
+			DateTime start = DateTime.Now;
+			LoadingSceneManager.StartLoadingLevel("Map_02b");
+			Assert.True(World.RunUntil(MissionReady, 10f));
+			Assert.True(ShieldManager.Instance._lastBunkerShieldDate >= start);
+		}
+
 		static void SaveShieldDate(DateTime date)
 		{
 			UserSettingsSystem.CurrentSave.SetStoredValue(EEnvDict.E_ENV_DICT_LOCAL_SHARED_SETTINGS, "bunkerShieldDate", date.ToBinary().ToString());
