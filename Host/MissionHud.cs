@@ -136,7 +136,7 @@ namespace ValbezoHost
 			GameObject go = popup.gameObject;
 			Set(popup, "_buttonOk", Button(go, "Button_Ok", go, "OnClickOK", "Menu_Ok").GetComponent<UIButton>());
 			Set(popup, "_tutoObject", Label(go, "Label_Tuto", null).gameObject);
-			Set(popup, "_inAppObject", Label(go, "Label_InApp", "ArmorPopup_MoreInTime").gameObject);
+			Set(popup, "_inAppObject", Label(go, "Label_InApp", "ArmorPopup_RepairNow").gameObject);
 			GameObject price = Child(go, "Price", typeof(ArmorRepairSerializedPriceEntry));
 			Set(price.GetComponent<ArmorRepairSerializedPriceEntry>(), "_priceLabel", Label(price, "Label_Price", null));
 			Button(price, "Button_Buy", price, "OnBuyButtonClick", "Menu_Buy");

@@ -145,7 +145,9 @@ namespace ValbezoHost
 			Set(second, "_targetPrefab", _target);
 			Targets(second, new Vector3(-10f, 0f, 60f), new Vector3(0f, 0f, 60f), new Vector3(10f, 0f, 60f));
 			Popups(second, "DoubleSlide", "CrateHealth", "CrateDollar", "CrateAmmo", "CrateGolden", "WarGoodies");
-			Narratives(second, "NewWeapon", "TutoNapalm", "WellDoneNapalm", "AirSupport", "CrateHealth", "CrateDollar", "CrateAmmo", "CrateGolden", "LastEnnemies");
+			Narratives(second, "NewWeapon", "TutoNapalm", "WellDoneNapalm", "CrateHealth", "CrateDollar", "CrateAmmo", "CrateGolden", "LastEnnemies");
+			// Its air support drops the four tutorial crates: a supply drop, not the first tutorial's napalm strike.
+			Set(Field(second, "_narrativeTextAirSupport"), "locId", "TutoNarrative_SupplyDrop");
 			ByInput(second, "TutoNapalm");
 
 			TutoMachineGun machineGun = Tuto<TutoMachineGun>("PFB_TutoMachineGun", narrative);

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's Application: a desktop player; levels come from the scenes registered with Engine (engine not available here).
 using System;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 
@@ -15,7 +16,16 @@ namespace UnityEngine
 				return RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 			}
 		}
-		public static SystemLanguage systemLanguage { get { return Engine._language; } }
+		/// The operating system's language, as a desktop player reports it: the UI culture (on Linux LANG/LC_ALL),
+		/// English where the culture names no SystemLanguage (the invariant culture of LANG=C).
+		public static SystemLanguage systemLanguage
+		{
+			get
+			{
+				SystemLanguage language;
+				return Enum.TryParse(CultureInfo.CurrentUICulture.EnglishName.Split(' ', '(')[0], out language) ? language : SystemLanguage.English;
+			}
+		}
 
 		/// The folder named by VALBEZO_DATA, else ~/.valbezo (created when missing).
 		public static string persistentDataPath

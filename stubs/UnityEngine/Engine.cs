@@ -22,7 +22,6 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Object> _resources = new Dictionary<string, Object>();
 		internal static int _levelIndex;
 		internal static string _levelName = "";
-		internal static SystemLanguage _language = SystemLanguage.English;
 		static bool _quitSent;
 
 		internal class Invocation { public MonoBehaviour owner; public string method; public float at, rate; public int frame; }
@@ -105,7 +104,6 @@ namespace UnityEngine
 			Resources._cache.Clear();
 			_levelIndex = 0;
 			_levelName = "";
-			_language = SystemLanguage.English;
 			QuitRequested = _quitSent = false;
 			ErrorCount = 0;
 			Time.Reset();
@@ -207,7 +205,6 @@ namespace UnityEngine
 		/// The input-manager button is down during the next frame, then released.
 		public static void PressButton(string name) { Input._pulse.Add("button:" + name); }
 		public static void SetAxis(string name, float value) { Input._axes[name] = value; }
-		public static void SetSystemLanguage(SystemLanguage language) { _language = language; }
 		/// Sends OnApplicationPause(paused) to every active script, as when the app goes to the background.
 		public static void SendApplicationPause(bool paused)
 		{

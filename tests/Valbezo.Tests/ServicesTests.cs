@@ -1,8 +1,11 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using MiniJSON;
 using UnityEngine;
 using Valbezo;
 using Valbezo.Utils;
@@ -28,18 +31,43 @@ namespace Valbezo.Tests
 			return label;
 		}
 
+		// Runs job with the machine's UI language (the device language a desktop player reports) set to culture.
+		static void InLanguage(string culture, Action job)
+		{
+			CultureInfo before = CultureInfo.CurrentUICulture;
+			CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo(culture);
+			try
+			{
+				job();
+			}
+			finally
+			{
+				CultureInfo.CurrentUICulture = before;
+			}
+		}
+
+		static Dictionary<string, object> Texts(string suffix)
+		{
+			string file = Path.Combine(Boot.Root, "002_Valbezo", "Resources", "Loc", "TextData_" + suffix + ".json");
+			return (Dictionary<string, object>)((Dictionary<string, object>)Json.Deserialize(File.ReadAllText(file)))[suffix];
+		}
+
 		[Fact]
 		public void LabelsShowTheDeviceLanguageElseEnglishAMissingKeyItsKeyAndLiveVariablesOverride()
 		{
-			Fresh();
-			Engine.SetSystemLanguage(SystemLanguage.French);
-			Assert.Equal("Jouer", LocalisedLabel("Menu_Play").text);
-			Assert.Equal("As-tu 13 ans ou plus ?", LocalisedLabel("COPPAPopup_Desc").text);
-			Assert.Equal("No_Such_Key", LocalisedLabel("No_Such_Key").text);
+			InLanguage("fr-FR", delegate
+			{
+				Fresh();
+				Assert.Equal("Jouer", LocalisedLabel("Menu_Play").text);
+				Assert.Equal("As-tu 13 ans ou plus ?", LocalisedLabel("COPPAPopup_Desc").text);
+				Assert.Equal("No_Such_Key", LocalisedLabel("No_Such_Key").text);
+			});
 
-			Fresh();
-			Engine.SetSystemLanguage(SystemLanguage.German);
-			Assert.Equal("Play", LocalisedLabel("Menu_Play").text);
+			InLanguage("de-DE", delegate
+			{
+				Fresh();
+				Assert.Equal("Play", LocalisedLabel("Menu_Play").text);
+			});
 
 			string folder = Fresh();
 			File.WriteAllText(Path.Combine(folder, "LiveVariables.json"), "{\"Loc\": {\"eng\": {\"Menu_Play\": \"Fight!\"}}}");
@@ -47,6 +75,25 @@ namespace Valbezo.Tests
 			LiveVariablesSystem.Instance.Initialize(null);
 			Assert.Equal("Fight!", LocalisedLabel("Menu_Play").text);
 			Assert.Equal("Options", LocalisedLabel("Menu_Options").text);
+		}
+
+		[Fact]
+		public void WithTheMachineInFrenchTheTitleAndTheFirstTutorialAreInFrench()
+		{
+			InLanguage("fr-FR", delegate
+			{
+				World.StartToTitle();
+				Assert.Equal("Jouer", Commands.Find("UIRoot/Camera/Panel_Title/Button_Play").GetComponentInChildren<UILabel>().text);
+				Commands.Click("UIRoot/Camera/Panel_Title/Button_Play");
+				Assert.True(World.RunUntil(() => Commands.Find("UI Root (HUD)/Camera_HUD/Anchor_Popup/PopupTutoDefendBunker") != null, 20f));
+				Assert.Equal("Défendez le bunker", Commands.Find("UI Root (HUD)/Camera_HUD/Anchor_Popup/PopupTutoDefendBunker/Label_Title").GetComponent<UILabel>().text);
+			});
+		}
+
+		[Fact]
+		public void EveryEnglishTextHasAFrenchOne()
+		{
+			Assert.Empty(Texts("eng").Keys.Except(Texts("fre").Keys));
 		}
 
 		[Fact]

@@ -1,5 +1,6 @@
 // Test support: a fresh engine, a fresh save folder and the game's static singletons back to their start values.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,6 +23,8 @@ namespace Valbezo.Tests
 		public static string Fresh(string dataFolder = null)
 		{
 			Engine.Reset();
+			// The device language (the UI culture) is English whatever the machine's, unless a test sets its own.
+			CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo("en-US");
 			UnityEngine.Random.seed = 1;
 			dataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "valbezo-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dataFolder);
