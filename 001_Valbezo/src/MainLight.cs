@@ -4,8 +4,6 @@
  */
 using UnityEngine;
 
-// using ValbezoDebug = ValbezoDebug;
-
 public class MainLight : MonoBehaviour
 {
     public GameObject lightPoint;

@@ -9,7 +9,6 @@
 using UnityEngine;
 using System;
 using Valbezo;
-// using ValbezoDebug = ValbezoDebug;
 
 public class MissionVariables : MonoBehaviour {
 	

@@ -7,8 +7,6 @@
 using UnityEngine;
 using Valbezo;
 
-// using ValbezoDebug = ValbezoDebug;
-
 public class ValbezoGameInitializerStage : AbstractStage
 {
     public GameObject valbezoGamePrefab;

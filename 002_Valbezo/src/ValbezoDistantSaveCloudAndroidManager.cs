@@ -38,9 +38,9 @@ public class ValbezoDistantSaveCloudAndroidManager : MonoBehaviour
 
             byte[] distantByteArray;
             distantByteArray = _javaInstance.Call<byte[]>("retrieveConflictState", 1);
-            string distantData = distantByteArray != null ? System.Text.Encoding.UTF8.GetString(distantByteArray) : null;
+            string distantData = System.Text.Encoding.UTF8.GetString(distantByteArray);
 
-            result.distantSave = distantData != null ? new UserSettings(distantData) : null;
+            result.distantSave = new UserSettings(distantData);
 
             _onComplete(result);
             // Cleared after the call so each request is answered only once.

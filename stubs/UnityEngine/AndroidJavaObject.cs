@@ -12,7 +12,7 @@ namespace UnityEngine
 		protected AndroidJavaObject(string className) { _className = className; }
 
 		public void Call(string methodName, params object[] args) { Trace(methodName, args); }
-		public T Call<T>(string methodName, params object[] args) { Trace(methodName, args); return default(T); }
+		public virtual T Call<T>(string methodName, params object[] args) { Trace(methodName, args); return default(T); }
 		public void CallStatic(string methodName, params object[] args) { Trace(methodName, args); }
 		public T CallStatic<T>(string methodName, params object[] args) { Trace(methodName, args); return default(T); }
 		public void Dispose() { }

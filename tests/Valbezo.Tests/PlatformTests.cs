@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -18,9 +19,20 @@ namespace Valbezo.Tests
 			return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 		}
 
+		// A plug-in's Java side on a phone; the cloud save plug-in holds an empty remote save in conflict.
+		class Java : AndroidJavaObject
+		{
+			public Java(string className) : base(className) { }
+
+			public override T Call<T>(string methodName, params object[] args)
+			{
+				return methodName == "retrieveConflictState" ? (T)(object)Encoding.UTF8.GetBytes("{}") : base.Call<T>(methodName, args);
+			}
+		}
+
 		static void OnDevice(object driver, string javaClass)
 		{
-			driver.GetType().GetField("_javaInstance", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(driver, new AndroidJavaObject(javaClass));
+			driver.GetType().GetField("_javaInstance", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(driver, new Java(javaClass));
 		}
 
 		static string Logged(Action action)

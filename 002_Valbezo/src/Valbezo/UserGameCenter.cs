@@ -50,7 +50,10 @@ namespace Valbezo
                 _driver = new UserGameCenterGooglePlayServiceAndroid();
 			}
 			else if (Application.platform != RuntimePlatform.Android)
+			{
+				ValbezoDebug.Log("[UserGameCenter] Debug game center enabled (desktop)");
 				_driver = new UserGameCenterDebug(_current);
+			}
 
 			if (_driver == null)
 			{
