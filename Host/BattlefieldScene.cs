@@ -315,20 +315,6 @@ namespace ValbezoHost
 			return new WaveManager.WavePatternCategory(Patterns + category, false) { characterType = type };
 		}
 
-		// A serialized field's value (public or private, declared on the type or a base type).
-		static object Get(object target, string field)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					return f.GetValue(target);
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
 		// Gives each null serialized engine or NGUI object field of target (and of its nested [Serializable] fields,
 		// pools aside) a blank placeholder: a child holding the field's component, a child object, a blank clip.
 		static void Blanks(object target, GameObject owner)

@@ -158,12 +158,6 @@ namespace ValbezoHost
 			return weapon;
 		}
 
-		// A public field's value (the score HUD's widgets by name).
-		static object Get(object target, string field)
-		{
-			return target.GetType().GetField(field).GetValue(target);
-		}
-
 		// The widget that takes the place of a blank one: the blank's object goes.
 		static T Replace<T>(T blank, T widget) where T : Component
 		{

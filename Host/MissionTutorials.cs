@@ -1,7 +1,6 @@
 // The battlefield's tutorials: what the scripted missions read (TutoInstantiator and the tutorials' objects).
 using System;
 using System.Collections;
-using System.Reflection;
 using UnityEngine;
 using static ValbezoHost.SceneKit;
 
@@ -39,7 +38,7 @@ namespace ValbezoHost
 			// its armour gauge's button opens the free repair that lets the brief be left.
 			HUDInGameBFFControl hud = UnityEngine.Object.FindObjectOfType<HUDInGameBFFControl>();
 			BriefPanelBFF brief = hud.pausePanel.GetComponent<BriefPanelBFF>();
-			AbstractValbezoPopup armor = (AbstractValbezoPopup)Field(hud, "_bunkerShieldPopup");
+			AbstractValbezoPopup armor = (AbstractValbezoPopup)Get(hud, "_bunkerShieldPopup");
 			brief.armorTutoPopup = brief.armorTutoPopup ?? armor;
 			if (brief.GetComponentInChildren<ShieldGaugeDisplayer>(true) == null)
 			{
@@ -238,7 +237,7 @@ namespace ValbezoHost
 		{
 			foreach (string step in steps)
 			{
-				Set(Field(tuto, "_narrativeText" + step), "locId", "TutoNarrative_" + step);
+				Set(Get(tuto, "_narrativeText" + step), "locId", "TutoNarrative_" + step);
 			}
 		}
 
@@ -247,7 +246,7 @@ namespace ValbezoHost
 		{
 			foreach (string step in steps)
 			{
-				object info = Field(tuto, "_narrativeText" + step);
+				object info = Get(tuto, "_narrativeText" + step);
 				Set(info, "useSpecificLocAccordingToInput", true);
 				Set(info, "specificMouseLocId", "TutoNarrative_" + step + "_Mouse");
 			}
@@ -256,7 +255,7 @@ namespace ValbezoHost
 		// The practice targets' places (the serialized TargetInfo list of the tutorial).
 		static void Targets(TutoManager tuto, params Vector3[] locations)
 		{
-			IList list = (IList)Field(tuto, "_targets");
+			IList list = (IList)Get(tuto, "_targets");
 			foreach (Vector3 location in locations)
 			{
 				object info = Activator.CreateInstance(list.GetType().GetGenericArguments()[0]);
@@ -268,11 +267,6 @@ namespace ValbezoHost
 		static void Points(EditablePointArray array, params Vector3[] points)
 		{
 			array.transforms = Array.ConvertAll(points, p => new EditableTransformArray.CustomTransform { position = p });
-		}
-
-		static object Field(object target, string name)
-		{
-			return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 		}
 	}
 }

@@ -329,12 +329,7 @@ namespace ValbezoHost
 			PopupLotteryBFF lottery = root.GetComponent<PopupLotteryBFF>();
 			lottery.title = Label(root, "Label_Title", null);
 			lottery.description = Label(root, "Label_Desc", null);
-			lottery.dollars = Sprite(root, "Sprite_Dollars");
-			lottery.airSupportSuppliesSprite = Sprite(root, "Sprite_Supplies");
-			lottery.airSupportAmmoSprite = Sprite(root, "Sprite_Ammo");
-			lottery.airSupportExplosiveSprite = Sprite(root, "Sprite_Explosive");
-			lottery.airSupportBurningSprite = Sprite(root, "Sprite_Burning");
-			lottery.airSupportHealthSprite = Sprite(root, "Sprite_Health");
+			GiftSprites(lottery, root);
 			lottery.smallLottery = Sprite(root, "Sprite_SmallLottery");
 			lottery.bigLottery = Sprite(root, "Sprite_BigLottery");
 			lottery.warGoodie = Sprite(root, "Sprite_WarGoodie");
@@ -366,12 +361,7 @@ namespace ValbezoHost
 				item.crossSprite = Sprite(day, "Sprite_Cross");
 				item.smallLotterySprite = Sprite(day, "Sprite_SmallLottery");
 				item.bigLotterySprite = Sprite(day, "Sprite_BigLottery");
-				item.dollars = Sprite(day, "Sprite_Dollars");
-				item.airSupportSuppliesSprite = Sprite(day, "Sprite_Supplies");
-				item.airSupportAmmoSprite = Sprite(day, "Sprite_Ammo");
-				item.airSupportExplosiveSprite = Sprite(day, "Sprite_Explosive");
-				item.airSupportBurningSprite = Sprite(day, "Sprite_Burning");
-				item.airSupportHealthSprite = Sprite(day, "Sprite_Health");
+				GiftSprites(item, day);
 			}
 			gift.day1 = days[0];
 			gift.day2 = days[1];
@@ -381,6 +371,16 @@ namespace ValbezoHost
 			gift.popupLottery = _lotteryPopup;
 			Button(root, "Button_Accept", root, "OnAcceptClick", "Menu_Ok");
 			return gift;
+		}
+
+		// The money and air support sprites of a gift (the same fields on the lottery popup and on a daily gift's day).
+		static void GiftSprites(Component gift, GameObject parent)
+		{
+			Set(gift, "dollars", Sprite(parent, "Sprite_Dollars"));
+			foreach (string airSupport in new[] { "Supplies", "Ammo", "Explosive", "Burning", "Health" })
+			{
+				Set(gift, "airSupport" + airSupport + "Sprite", Sprite(parent, "Sprite_" + airSupport));
+			}
 		}
 	}
 }

@@ -455,5 +455,36 @@ public abstract class AbstractWeapon : MonoBehaviour
 			weaponUsedAmmo(Type);
 		}
 	}
+
+	/// <summary>
+	/// Puts a detection area of the pool at position and arms it; once it has detected, every live
+	/// Hittable in it (or one of them at random) is hit with damage and the area goes back to the
+	/// pool. Answers the area, for the caller to size it or leave one out; null when none is free.
+	/// </summary>
+	protected TriggersAreaDetection HitInArea(Pool detectionPool, Vector3 position, DamageProperties damage, bool oneAtRandom = false)
+	{
+		GameObject detection = detectionPool.GetInstance();
+		if(detection == null)
+		{
+			return null;
+		}
+		detection.transform.position = position;
+		TriggersAreaDetection detector = detection.GetComponent<TriggersAreaDetection>();
+		detector.StartTrigger((TriggersAreaDetection sender) =>
+		{
+			Hittable[] hittables = sender.Detect();
+			if(oneAtRandom && hittables.Length > 0)
+			{
+				hittables = new Hittable[] { hittables[UnityEngine.Random.Range(0, hittables.Length)] };
+			}
+			foreach(Hittable hittable in hittables)
+			{
+				hittable.Hit(damage);
+			}
+			sender.StopTrigger();
+			detectionPool.DisposeInstance(sender.gameObject);
+		});
+		return detector;
+	}
 	#endregion
 }

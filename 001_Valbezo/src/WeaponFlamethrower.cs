@@ -57,42 +57,18 @@ public class WeaponFlamethrower : WeaponSlideZone
 
 	protected override void ExtraStart()
 	{
-		_zoneDetectionPool.Start(gameObject, InitZoneDetection, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction);
+		StartZoneDetectionPool(_zoneDetectionPool);
 		_firePool.Start(gameObject, Pool.DeactivateBasicFunction, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction);
-	}
-
-	private void InitZoneDetection(GameObject go)
-	{
-		go.GetComponent<SphereCollider>().radius = _detectionRadius;
-		Pool.DeactivateBasicFunction(go);
 	}
 
 	protected override void ProcessShooting(Vector3 target)
 	{
-		Burn(target, _damage);
+		HitInArea(_zoneDetectionPool, target, _damage);
 		if(_firestarter && _activeFires.Count == 0)
 		{
 			GameObject fireObject = _firePool.GetInstance();
 			_activeFires.Add(new FireEffect(fireObject != null ? fireObject.GetComponent<SimpleFx>() : null, _firePool, target, _fireDuration, _fireTickInterval,
-			                                (FireEffect fire) => Burn(fire.position, _fireDamage)));
-		}
-	}
-
-	private void Burn(Vector3 position, DamageProperties damage)
-	{
-		GameObject detection = _zoneDetectionPool.GetInstance();
-		if(detection != null)
-		{
-			detection.transform.position = position;
-			detection.GetComponent<TriggersAreaDetection>().StartTrigger((TriggersAreaDetection sender) =>
-			{
-				foreach(Hittable hittable in sender.Detect())
-				{
-					hittable.Hit(damage);
-				}
-				sender.StopTrigger();
-				_zoneDetectionPool.DisposeInstance(sender.gameObject);
-			});
+			                                (FireEffect fire) => HitInArea(_zoneDetectionPool, fire.position, _fireDamage)));
 		}
 	}
 

@@ -44,34 +44,12 @@ public class WeaponMachineGun : WeaponSlideZone
 
 	protected override void ExtraStart()
 	{
-		_zoneDetectionPool.Start(gameObject, InitZoneDetection, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction);
-	}
-
-	private void InitZoneDetection(GameObject go)
-	{
-		go.GetComponent<SphereCollider>().radius = _detectionRadius;
-		Pool.DeactivateBasicFunction(go);
+		StartZoneDetectionPool(_zoneDetectionPool);
 	}
 
 	protected override void ProcessShooting(Vector3 target)
 	{
-		GameObject detection = _zoneDetectionPool.GetInstance();
-		if(detection != null)
-		{
-			detection.transform.position = target;
-			detection.GetComponent<TriggersAreaDetection>().StartTrigger(ZoneDetectionDone);
-		}
-	}
-
-	private void ZoneDetectionDone(TriggersAreaDetection sender)
-	{
-		Hittable[] hittables = sender.Detect();
-		if(hittables.Length > 0)
-		{
-			hittables[Random.Range(0, hittables.Length)].Hit(_damage);
-		}
-		sender.StopTrigger();
-		_zoneDetectionPool.DisposeInstance(sender.gameObject);
+		HitInArea(_zoneDetectionPool, target, _damage, true);
 	}
 
 	protected override void ExtraUpdate(Vector3 target)

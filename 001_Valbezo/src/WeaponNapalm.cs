@@ -78,22 +78,10 @@ public class WeaponNapalm : WeaponTrailDrop
 
 	private void FireTick(FireEffect fire)
 	{
-		GameObject detection = _fireDetectionPool.GetInstance();
+		TriggersAreaDetection detection = HitInArea(_fireDetectionPool, fire.position, _fireDamage);
 		if(detection != null)
 		{
 			detection.GetComponent<SphereCollider>().radius = _fireRadius;
-			detection.transform.position = fire.position;
-			detection.GetComponent<TriggersAreaDetection>().StartTrigger(FireDetectionDone);
 		}
-	}
-
-	private void FireDetectionDone(TriggersAreaDetection sender)
-	{
-		foreach(Hittable hittable in sender.Detect())
-		{
-			hittable.Hit(_fireDamage);
-		}
-		sender.StopTrigger();
-		_fireDetectionPool.DisposeInstance(sender.gameObject);
 	}
 }

@@ -63,24 +63,11 @@ public class WeaponSimpleRifle : WeaponTapProjectile
 		{
 			return;
 		}
-		GameObject detection = _fragmentationDetectionPool.GetInstance();
-		if(detection != null)
+		TriggersAreaDetection detector = HitInArea(_fragmentationDetectionPool, sender.transform.position, _fragmentationDamage);
+		if(detector != null)
 		{
-			detection.GetComponent<SphereCollider>().radius = _fragmentationRadius;
-			detection.transform.position = sender.transform.position;
-			TriggersAreaDetection detector = detection.GetComponent<TriggersAreaDetection>();
+			detector.GetComponent<SphereCollider>().radius = _fragmentationRadius;
 			detector.AddRejected(target.GetComponent<Hittable>());
-			detector.StartTrigger(FragmentationDetectionDone);
 		}
-	}
-
-	private void FragmentationDetectionDone(TriggersAreaDetection sender)
-	{
-		foreach(Hittable hittable in sender.Detect())
-		{
-			hittable.Hit(_fragmentationDamage);
-		}
-		sender.StopTrigger();
-		_fragmentationDetectionPool.DisposeInstance(sender.gameObject);
 	}
 }

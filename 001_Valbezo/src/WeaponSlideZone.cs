@@ -257,6 +257,18 @@ public abstract class WeaponSlideZone : AbstractWeapon
 	}
 	
 	/// <summary>
+	/// Starts a pool of detection areas as wide as the zone, for HitInArea.
+	/// </summary>
+	protected void StartZoneDetectionPool(Pool pool)
+	{
+		pool.Start(gameObject, (GameObject go) =>
+		{
+			go.GetComponent<SphereCollider>().radius = _detectionRadius;
+			Pool.DeactivateBasicFunction(go);
+		}, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction);
+	}
+	
+	/// <summary>
 	/// Upgrades the delay for the feedback loading to be played.
 	/// The loading animations last _longpressLoadingDelay seconds
 	/// instead of their own duration.

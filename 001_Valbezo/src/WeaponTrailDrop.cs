@@ -446,21 +446,6 @@ public abstract class WeaponTrailDrop : AbstractWeapon
 			ExtraExplosionHasEnded(position);
 		}
 
-		GameObject detection = _explosionDetectionPool.GetInstance();
-		if(detection != null)
-		{
-			detection.transform.position = position;
-			detection.GetComponent<TriggersAreaDetection>().StartTrigger(ExplosionDetectionDone);
-		}
-	}
-
-	private void ExplosionDetectionDone(TriggersAreaDetection sender)
-	{
-		foreach(Hittable hittable in sender.Detect())
-		{
-			hittable.Hit(_explosionDamage);
-		}
-		sender.StopTrigger();
-		_explosionDetectionPool.DisposeInstance(sender.gameObject);
+		HitInArea(_explosionDetectionPool, position, _explosionDamage);
 	}
 }

@@ -1,7 +1,8 @@
 /*
- * An ad network's interstitials through its Android plug-in (a Java class with a static
- * instance()). On any other platform there is no plug-in: no ad is shown or cached and callbacks
- * get false at once. MoPubAndroid and MillenialMediaAndroid add what their networks have beside.
+ * An ad network's Android plug-in (a Java class with a static instance()) and its interstitials.
+ * On any other platform there is no plug-in: no ad is shown or cached and callbacks get false at
+ * once. MoPubAndroid, MillenialMediaAndroid, BrandBoostAndroid and FlurryAppCircleAndroid add what
+ * their networks have beside.
  */
 using System;
 using UnityEngine;
@@ -14,14 +15,8 @@ namespace Valbezo
 
 		protected AdPluginAndroid(string javaClass, string networkName)
 		{
-			if (Application.platform == RuntimePlatform.Android)
-			{
-				using (AndroidJavaClass pluginClass = new AndroidJavaClass(javaClass))
-				{
-					_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
-				}
-			}
-			else
+			_javaInstance = PlatformBridge.Instance.GetPluginInstance(javaClass);
+			if (_javaInstance == null)
 			{
 				ValbezoDebug.Log("[" + networkName + "] Not available on this platform.");
 			}

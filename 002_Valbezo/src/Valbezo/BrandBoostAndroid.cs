@@ -4,29 +4,15 @@
  * any other platform there is no plug-in: no offer is available and the answer is "cancelled".
  */
 using System;
-using UnityEngine;
 
 namespace Valbezo
 {
-	public class BrandBoostAndroid
+	public class BrandBoostAndroid : AdPluginAndroid
 	{
 		public const string CANCELLED = "cancelled";
 
-		private AndroidJavaObject _javaInstance;
-
-		public BrandBoostAndroid()
+		public BrandBoostAndroid() : base("com.valbezo.brandboost.BrandBoostPlugin", "BrandBoost")
 		{
-			if (Application.platform == RuntimePlatform.Android)
-			{
-				using (AndroidJavaClass pluginClass = new AndroidJavaClass("com.valbezo.brandboost.BrandBoostPlugin"))
-				{
-					_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
-				}
-			}
-			else
-			{
-				ValbezoDebug.Log("[BrandBoost] Not available on this platform.");
-			}
 		}
 
 		public bool IsOfferAvailable()

@@ -27,13 +27,7 @@ namespace Valbezo
 
 		private FabZat()
 		{
-			if (Application.platform == RuntimePlatform.Android && PlatformBridge.Instance.IsPluginEnabled("com.valbezo.fabzat"))
-			{
-				using (AndroidJavaClass pluginClass = new AndroidJavaClass("com.valbezo.fabzat.FabZatPlugin"))
-				{
-					_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
-				}
-			}
+			_javaInstance = PlatformBridge.Instance.GetPluginInstance("com.valbezo.fabzat.FabZatPlugin", "com.valbezo.fabzat");
 		}
 
 		public bool IsEnable

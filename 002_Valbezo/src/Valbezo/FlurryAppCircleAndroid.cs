@@ -4,29 +4,15 @@
  * answers no coins with an error.
  */
 using System;
-using UnityEngine;
 
 namespace Valbezo
 {
-	public class FlurryAppCircleAndroid
+	public class FlurryAppCircleAndroid : AdPluginAndroid
 	{
 		private const string SDK_NAME = "flurry";
 
-		private AndroidJavaObject _javaInstance;
-
-		public FlurryAppCircleAndroid()
+		public FlurryAppCircleAndroid() : base("com.valbezo.flurry.FlurryAppCirclePlugin", "FlurryAppCircle")
 		{
-			if (Application.platform == RuntimePlatform.Android)
-			{
-				using (AndroidJavaClass pluginClass = new AndroidJavaClass("com.valbezo.flurry.FlurryAppCirclePlugin"))
-				{
-					_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
-				}
-			}
-			else
-			{
-				ValbezoDebug.Log("[FlurryAppCircle] Not available on this platform.");
-			}
 		}
 
 		public void ShowOffer(Action<bool> completionAction)

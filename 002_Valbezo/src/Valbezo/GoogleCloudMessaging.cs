@@ -9,13 +9,7 @@ namespace Valbezo
 
 		public GoogleCloudMessaging()
 		{
-			if (Application.platform == RuntimePlatform.Android)
-			{
-				using (AndroidJavaClass javaClass = new AndroidJavaClass("com.valbezo.pushnotification.GoogleCloudMessagingPlugin"))
-				{
-					_javaInstance = javaClass.CallStatic<AndroidJavaObject>("instance");
-				}
-			}
+			_javaInstance = PlatformBridge.Instance.GetPluginInstance("com.valbezo.pushnotification.GoogleCloudMessagingPlugin");
 		}
 
 		/// <summary>

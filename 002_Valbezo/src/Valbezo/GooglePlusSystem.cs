@@ -28,13 +28,7 @@ namespace Valbezo
 
 		private GooglePlusSystem()
 		{
-			if (Application.platform == RuntimePlatform.Android && PlatformBridge.Instance.IsPluginEnabled("com.valbezo.googleplus"))
-			{
-				using (AndroidJavaClass pluginClass = new AndroidJavaClass("com.valbezo.googleplus.GooglePlusPlugin"))
-				{
-					_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
-				}
-			}
+			_javaInstance = PlatformBridge.Instance.GetPluginInstance("com.valbezo.googleplus.GooglePlusPlugin", "com.valbezo.googleplus");
 		}
 
 		public void Initialize(Action callback)

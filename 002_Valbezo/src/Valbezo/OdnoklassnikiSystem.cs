@@ -32,13 +32,7 @@ namespace Valbezo
 
 		private OdnoklassnikiSystem()
 		{
-			if (Application.platform == RuntimePlatform.Android && PlatformBridge.Instance.IsPluginEnabled("com.valbezo.odnoklassniki"))
-			{
-				using (AndroidJavaClass pluginClass = new AndroidJavaClass("com.valbezo.odnoklassniki.OdnoklassnikiPlugin"))
-				{
-					_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
-				}
-			}
+			_javaInstance = PlatformBridge.Instance.GetPluginInstance("com.valbezo.odnoklassniki.OdnoklassnikiPlugin", "com.valbezo.odnoklassniki");
 			_profileDetailsHelper = new OdnoklassnikiProfileDetailsHelper(_javaInstance);
 		}
 

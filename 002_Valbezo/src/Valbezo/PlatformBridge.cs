@@ -72,6 +72,22 @@ namespace Valbezo
 		}
 
 		/// <summary>
+		/// The Java object of a plug-in (its class's static instance()) on an Android device, when the
+		/// build lists pluginName (or no name is given); else null.
+		/// </summary>
+		public AndroidJavaObject GetPluginInstance(string javaClass, string pluginName = null)
+		{
+			if (Application.platform != RuntimePlatform.Android || (pluginName != null && !IsPluginEnabled(pluginName)))
+			{
+				return null;
+			}
+			using (AndroidJavaClass pluginClass = new AndroidJavaClass(javaClass))
+			{
+				return pluginClass.CallStatic<AndroidJavaObject>("instance");
+			}
+		}
+
+		/// <summary>
 		/// True when a plugged game controller's name contains the given name (e.g. "360").
 		/// </summary>
 		public bool IsInputEnabled(string inputName)

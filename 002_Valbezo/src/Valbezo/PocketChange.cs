@@ -26,13 +26,7 @@ namespace Valbezo
 
 		private PocketChange()
 		{
-			if (Application.platform == RuntimePlatform.Android && PlatformBridge.Instance.IsPluginEnabled("com.valbezo.pocketchange"))
-			{
-				using (AndroidJavaClass pluginClass = new AndroidJavaClass("com.valbezo.pocketchange.PocketChangePlugin"))
-				{
-					_javaInstance = pluginClass.CallStatic<AndroidJavaObject>("instance");
-				}
-			}
+			_javaInstance = PlatformBridge.Instance.GetPluginInstance("com.valbezo.pocketchange.PocketChangePlugin", "com.valbezo.pocketchange");
 		}
 
 		public void Initialize()
