@@ -37,9 +37,8 @@ namespace ValbezoHost
 		static PromoItem _promoItem;
 		static GameObject _restorePage;
 
-		/// The screens of this scene (WeaponPanelBFF, UpgradeScreenBFF, AirSupportPanelBFF, PromoMenuScreen).
+		/// The screens of this scene (WeaponPanelBFF, AirSupportPanelBFF, PromoMenuScreen).
 		public static UIPanel WeaponPanel { get; private set; }
-		public static UIPanel UpgradePanel { get; private set; }
 		public static UIPanel AirSupportPanel { get; private set; }
 		public static UIPanel PromoPanel { get; private set; }
 
@@ -69,7 +68,6 @@ namespace ValbezoHost
 			}
 
 			UpgradeScreenBFF upgrade = CreateUpgrade(camera);
-			UpgradePanel = upgrade.GetComponent<UIPanel>();
 			WeaponPanel = CreateWeapons(camera, upgrade);
 			upgrade.backButtonDestination = WeaponPanel;
 			AirSupportPanel = CreateAirSupport(camera);

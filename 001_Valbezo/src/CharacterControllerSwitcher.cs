@@ -14,11 +14,6 @@ public class CharacterControllerSwitcher
 		_character = character;
 	}
 
-	public AbstractCharacterController CurrentController
-	{
-		get { return _current; }
-	}
-
 	public T GetController<T>() where T : AbstractCharacterController
 	{
 		return _character.GetComponent<T>();

@@ -1,8 +1,9 @@
 /*
  * Darkens the scene seen by its camera, while enabled, except the highlighted objects and the
- * pastilles (lit zones placed by a matrix: position, rotation and size). Ignored objects are kept
- * out of the effect. A pastille removed with fade dims out over `_pastilleFadeDuration` seconds
- * before it is dropped. Added to the game camera by the tutorials.
+ * pastilles (lit zones placed by a matrix: position, rotation and size). The effect is not drawn
+ * here, so the objects AddIgnored would keep out of it need no record. A pastille removed with fade
+ * dims out over `_pastilleFadeDuration` seconds before it is dropped. Added to the game camera by
+ * the tutorials.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,7 +21,6 @@ public class SceneDownlight : MonoBehaviour
 
 	private bool _enabled = false;
 	private List<GameObject> _highlighted = new List<GameObject>();
-	private List<GameObject> _ignored = new List<GameObject>();
 	private List<Pastille> _pastilles = new List<Pastille>();
 	private List<Pastille> _fadingPastilles = new List<Pastille>();
 
@@ -49,10 +49,6 @@ public class SceneDownlight : MonoBehaviour
 
 	public void AddIgnored(GameObject go)
 	{
-		if(go != null && !_ignored.Contains(go))
-		{
-			_ignored.Add(go);
-		}
 	}
 
 	public Pastille AddPastille()

@@ -99,8 +99,8 @@ namespace Valbezo.Tests
 		public void AnUpgradeIsSoldOnlyForAnOwnedWeapon()
 		{
 			Start(1000);
-			UpgradeScreenBFF upgrades = ShopScreens.UpgradePanel.GetComponent<UpgradeScreenBFF>();
-			NavigationManager.LaunchSwitchStatic(null, ShopScreens.UpgradePanel, ETransitionType.None);
+			UpgradeScreenBFF upgrades = Commands.Find("UIRoot/Camera").transform.Find("Panel_Upgrade").GetComponent<UpgradeScreenBFF>();
+			NavigationManager.LaunchSwitchStatic(null, upgrades.GetComponent<UIPanel>(), ETransitionType.None);
 			upgrades.Init(AbstractWeapon.EWeapon.E_MORTAR);
 			Assert.False(Commands.Find("UIRoot/Camera/Panel_Upgrade/Upgrade1/Button_Buy").GetComponent<UIButton>().isEnabled);
 			Commands.Click("UIRoot/Camera/Panel_Upgrade/Upgrade1/Button_Buy");
