@@ -1,4 +1,7 @@
-// Receives the rewards Java plugin's messages (UnitySendMessage to the GameObject of this name) and hands each to its QuavilorCarnivalAndroidDriver.
+/*
+ * Receives the rewards Java plugin's messages (UnitySendMessage to the GameObject of this name) and
+ * hands each to its QuavilorCarnivalAndroidDriver.
+ */
 using UnityEngine;
 
 public class ValbezoQuavilorCarnivalAndroidManager : MonoBehaviour

@@ -1,4 +1,7 @@
-// A piece of work of the UnityThreading dispatcher. The project only names it, as the sender of TaskEndedEventHandler.
+/*
+ * A piece of work of the UnityThreading dispatcher. The project only names it, as the sender of
+ * TaskEndedEventHandler.
+ */
 namespace UnityThreading
 {
 	public class Task

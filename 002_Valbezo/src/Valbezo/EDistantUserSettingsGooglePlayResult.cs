@@ -1,4 +1,7 @@
-// Status code of the Google Play cloud-save plugin, sent as a number (ValbezoDistantSaveCloudAndroidManager casts it).
+/*
+ * Status code of the Google Play cloud-save plugin, sent as a number
+ * (ValbezoDistantSaveCloudAndroidManager casts it).
+ */
 namespace Valbezo
 {
 	public enum EDistantUserSettingsGooglePlayResult

@@ -1,4 +1,6 @@
-// The game-centre service in use (UserGameCenter.Current).
+/*
+ * The game-centre service in use (UserGameCenter.Current).
+ */
 namespace Valbezo
 {
 	public enum EGameCenter

@@ -1,4 +1,6 @@
-// How a submitted score combines with the one already on the leaderboard.
+/*
+ * How a submitted score combines with the one already on the leaderboard.
+ */
 namespace Valbezo
 {
 	public enum ERankingAggregation

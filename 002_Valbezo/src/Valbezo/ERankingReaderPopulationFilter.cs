@@ -1,4 +1,6 @@
-// Which players a leaderboard page lists. The name is sent as text to the Google Play plugin.
+/*
+ * Which players a leaderboard page lists. The name is sent as text to the Google Play plugin.
+ */
 namespace Valbezo
 {
 	public enum ERankingReaderPopulationFilter

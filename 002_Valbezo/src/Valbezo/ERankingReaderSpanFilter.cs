@@ -1,4 +1,7 @@
-// Over which time span a leaderboard page ranks the scores. The name is sent as text to the Google Play plugin.
+/*
+ * Over which time span a leaderboard page ranks the scores. The name is sent as text to the Google
+ * Play plugin.
+ */
 namespace Valbezo
 {
 	public enum ERankingReaderSpanFilter

@@ -1,4 +1,7 @@
-// Kinds of rewarded ads, as flags: a provider's GetFeatures() may combine several, and a request for a kind matches the providers whose features share a flag with it.
+/*
+ * Kinds of rewarded ads, as flags: a provider's GetFeatures() may combine several, and a request
+ * for a kind matches the providers whose features share a flag with it.
+ */
 namespace Valbezo
 {
 	[System.Flags]

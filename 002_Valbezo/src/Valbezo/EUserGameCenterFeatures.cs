@@ -1,4 +1,6 @@
-// What a game-centre driver can do (UserGameCenter.HasFeature).
+/*
+ * What a game-centre driver can do (UserGameCenter.HasFeature).
+ */
 namespace Valbezo
 {
 	public enum EUserGameCenterFeatures

@@ -1,4 +1,6 @@
-// Outcome of a game-centre request.
+/*
+ * Outcome of a game-centre request.
+ */
 namespace Valbezo
 {
 	public enum EUserGameCenterResult

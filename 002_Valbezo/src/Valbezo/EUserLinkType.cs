@@ -1,4 +1,6 @@
-// How the player of a leaderboard row relates to the local player.
+/*
+ * How the player of a leaderboard row relates to the local player.
+ */
 namespace Valbezo
 {
 	public enum EUserLinkType

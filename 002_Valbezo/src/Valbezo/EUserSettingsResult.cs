@@ -1,4 +1,6 @@
-// Outcome of saving, loading or cleaning the player's settings, locally or in the cloud.
+/*
+ * Outcome of saving, loading or cleaning the player's settings, locally or in the cloud.
+ */
 namespace Valbezo
 {
 	public enum EUserSettingsResult

@@ -1,4 +1,8 @@
-// Starts the Amazon GameCircle service for UserGameCenterGameCircle. The SDK's client is not shipped here, so the service never becomes ready: Initialize answers ErrorFeatureNotSupported at once.
+/*
+ * Starts the Amazon GameCircle service for UserGameCenterGameCircle. The SDK's client is not
+ * shipped here, so the service never becomes ready: Initialize answers ErrorFeatureNotSupported at
+ * once.
+ */
 using System;
 
 namespace Valbezo

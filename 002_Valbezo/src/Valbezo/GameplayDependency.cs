@@ -57,16 +57,16 @@ namespace Valbezo
 		{
 			switch (Operation)
 			{
-				case EOperation.E_OPERATION_INT_GREATER:
-					return value > IntCompareValue;
-				case EOperation.E_OPERATION_INT_GREATER_OR_EQUAL:
-					return value >= IntCompareValue;
-				case EOperation.E_OPERATION_INT_EQUAL:
-					return value == IntCompareValue;
-				case EOperation.E_OPERATION_INT_LESS:
-					return value < IntCompareValue;
-				default:
-					return value <= IntCompareValue;
+			case EOperation.E_OPERATION_INT_GREATER:
+				return value > IntCompareValue;
+			case EOperation.E_OPERATION_INT_GREATER_OR_EQUAL:
+				return value >= IntCompareValue;
+			case EOperation.E_OPERATION_INT_EQUAL:
+				return value == IntCompareValue;
+			case EOperation.E_OPERATION_INT_LESS:
+				return value < IntCompareValue;
+			default:
+				return value <= IntCompareValue;
 			}
 		}
 	}

@@ -1,4 +1,7 @@
-// Android push-notification driver over the Google Cloud Messaging Java plugin. Off Android there is no plugin: it then accepts every request, as FakePushNotificationDriver does.
+/*
+ * Android push-notification driver over the Google Cloud Messaging Java plugin. Off Android there
+ * is no plugin: it then accepts every request, as FakePushNotificationDriver does.
+ */
 using UnityEngine;
 
 namespace Valbezo

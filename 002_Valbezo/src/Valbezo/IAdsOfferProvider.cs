@@ -1,4 +1,6 @@
-// A rewarded-offer SDK (offer wall, rewarded video) that pays the player in coins.
+/*
+ * A rewarded-offer SDK (offer wall, rewarded video) that pays the player in coins.
+ */
 using System;
 
 namespace Valbezo

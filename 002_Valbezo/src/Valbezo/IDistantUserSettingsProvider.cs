@@ -1,4 +1,7 @@
-// A cloud-save service for the player's UserSettings (Google Play saved games, ...): answers come back as DistantUserSettingsResult.
+/*
+ * A cloud-save service for the player's UserSettings (Google Play saved games, ...): answers come
+ * back as DistantUserSettingsResult.
+ */
 using System;
 
 namespace Valbezo

@@ -1,4 +1,7 @@
-// A rewards-service driver (Android plugin or in-memory fake) that QuavilorCarnivalSystem forwards to.
+/*
+ * A rewards-service driver (Android plugin or in-memory fake) that QuavilorCarnivalSystem forwards
+ * to.
+ */
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,6 @@
-// A game-centre driver that can unlock achievements, given the driver's own achievement id.
+/*
+ * A game-centre driver that can unlock achievements, given the driver's own achievement id.
+ */
 namespace Valbezo
 {
 	public interface IUserAchievementWriter

@@ -1,4 +1,6 @@
-// A game-centre driver that can open its service's own achievements screen.
+/*
+ * A game-centre driver that can open its service's own achievements screen.
+ */
 namespace Valbezo
 {
 	public interface IUserAchievementsExternalUI

@@ -1,4 +1,7 @@
-// A game-centre driver that can read back the achievements unlocked on its service; IsAchievementUnlocked answers from the last read.
+/*
+ * A game-centre driver that can read back the achievements unlocked on its service;
+ * IsAchievementUnlocked answers from the last read.
+ */
 using System;
 
 namespace Valbezo

@@ -1,4 +1,7 @@
-// A game-centre driver (Game Circle, Google Play games services, debug): what UserGameCenter needs from any of them.
+/*
+ * A game-centre driver (Game Circle, Google Play games services, debug): what UserGameCenter needs
+ * from any of them.
+ */
 using System;
 
 namespace Valbezo

@@ -1,4 +1,8 @@
-// The game's achievement and leaderboard names, handed to UserGameCenter.Initialize; each name maps to a driver id through the build config variables valbezo.game.achievements.<name> / valbezo.game.leaderboards.<name>.
+/*
+ * The game's achievement and leaderboard names, handed to UserGameCenter.Initialize; each name maps
+ * to a driver id through the build config variables valbezo.game.achievements.<name> /
+ * valbezo.game.leaderboards.<name>.
+ */
 namespace Valbezo
 {
 	public interface IUserGameCenterConfig

@@ -1,4 +1,6 @@
-// A game-centre driver that can open its service's own game-centre screen.
+/*
+ * A game-centre driver that can open its service's own game-centre screen.
+ */
 namespace Valbezo
 {
 	public interface IUserGameCenterExternalUI

@@ -1,4 +1,7 @@
-// A game-centre driver that can open its service's own leaderboard screens: all of them, or one by its driver id.
+/*
+ * A game-centre driver that can open its service's own leaderboard screens: all of them, or one by
+ * its driver id.
+ */
 namespace Valbezo
 {
 	public interface IUserLeaderboardsExternalUI

@@ -1,4 +1,7 @@
-// A game-centre driver that can read pages of a leaderboard, with the population and time-span filters it supports.
+/*
+ * A game-centre driver that can read pages of a leaderboard, with the population and time-span
+ * filters it supports.
+ */
 using System;
 using System.Collections.Generic;
 

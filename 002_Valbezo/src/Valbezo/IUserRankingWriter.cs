@@ -1,4 +1,6 @@
-// A game-centre driver that can submit a score to one of its leaderboards.
+/*
+ * A game-centre driver that can submit a score to one of its leaderboards.
+ */
 using System;
 
 namespace Valbezo

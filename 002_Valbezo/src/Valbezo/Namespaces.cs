@@ -1,4 +1,6 @@
-// Namespaces the scripts name in `using` lines although nothing in them is used.
+/*
+ * Namespaces the scripts name in `using` lines although nothing in them is used.
+ */
 namespace Valbezo.TaskMonad
 {
 }

@@ -1,4 +1,7 @@
-// One provider's answer to a coin check: the coins earned (0 on error), the error text (empty when none) and the SDK that paid them.
+/*
+ * One provider's answer to a coin check: the coins earned (0 on error), the error text (empty when
+ * none) and the SDK that paid them.
+ */
 namespace Valbezo
 {
 	public class OfferData

@@ -1,4 +1,7 @@
-// Key/value pairs taken out smallest key first; pairs with equal keys come out in the order they were added.
+/*
+ * Key/value pairs taken out smallest key first; pairs with equal keys come out in the order they
+ * were added.
+ */
 using System;
 using System.Collections.Generic;
 

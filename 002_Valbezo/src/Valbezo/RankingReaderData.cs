@@ -1,4 +1,7 @@
-// A leaderboard read that UserGameCenter keeps waiting while the driver still serves the previous one.
+/*
+ * A leaderboard read that UserGameCenter keeps waiting while the driver still serves the previous
+ * one.
+ */
 using System;
 
 namespace Valbezo

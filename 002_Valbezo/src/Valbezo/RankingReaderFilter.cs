@@ -1,4 +1,7 @@
-// The players (Population) and time span (Span) a leaderboard page is read for; the span is All unless given.
+/*
+ * The players (Population) and time span (Span) a leaderboard page is read for; the span is All
+ * unless given.
+ */
 namespace Valbezo
 {
 	public class RankingReaderFilter

@@ -1,4 +1,6 @@
-// One row of a leaderboard page, filled by the driver's RankingReaderPage.
+/*
+ * One row of a leaderboard page, filled by the driver's RankingReaderPage.
+ */
 namespace Valbezo
 {
 	public class RankingRow

@@ -1,4 +1,7 @@
-// A made-up leaderboard for the debug game centre: generated players plus the local player (Me, starting at 0), kept sorted best score first.
+/*
+ * A made-up leaderboard for the debug game centre: generated players plus the local player (Me,
+ * starting at 0), kept sorted best score first.
+ */
 using System.Collections.Generic;
 
 namespace Valbezo

@@ -1,4 +1,7 @@
-// Answer of a Facebook request (graph API call, feed dialog): the response text, or the error text (null when none).
+/*
+ * Answer of a Facebook request (graph API call, feed dialog): the response text, or the error text
+ * (null when none).
+ */
 namespace Valbezo
 {
 	public class ValbezoFBResult

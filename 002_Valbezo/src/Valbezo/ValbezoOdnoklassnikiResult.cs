@@ -1,4 +1,7 @@
-// Answer of an Odnoklassniki request, passed to ValbezoOdnoklassnikiDelegate; no caller reads anything from it.
+/*
+ * Answer of an Odnoklassniki request, passed to ValbezoOdnoklassnikiDelegate; no caller reads
+ * anything from it.
+ */
 namespace Valbezo
 {
 	public class ValbezoOdnoklassnikiResult
