@@ -37,9 +37,8 @@ namespace ValbezoHost
 		static PromoItem _promoItem;
 		static GameObject _restorePage;
 
-		/// The screens of this scene (WeaponPanelBFF, UpgradeScreenBFF, AirSupportPanelBFF, PromoMenuScreen).
+		/// The screens of this scene (WeaponPanelBFF, AirSupportPanelBFF, PromoMenuScreen).
 		public static UIPanel WeaponPanel { get; private set; }
-		public static UIPanel UpgradePanel { get; private set; }
 		public static UIPanel AirSupportPanel { get; private set; }
 		public static UIPanel PromoPanel { get; private set; }
 
@@ -69,7 +68,6 @@ namespace ValbezoHost
 			}
 
 			UpgradeScreenBFF upgrade = CreateUpgrade(camera);
-			UpgradePanel = upgrade.GetComponent<UIPanel>();
 			WeaponPanel = CreateWeapons(camera, upgrade);
 			upgrade.backButtonDestination = WeaponPanel;
 			AirSupportPanel = CreateAirSupport(camera);
@@ -329,12 +327,7 @@ namespace ValbezoHost
 			PopupLotteryBFF lottery = root.GetComponent<PopupLotteryBFF>();
 			lottery.title = Label(root, "Label_Title", null);
 			lottery.description = Label(root, "Label_Desc", null);
-			lottery.dollars = Sprite(root, "Sprite_Dollars");
-			lottery.airSupportSuppliesSprite = Sprite(root, "Sprite_Supplies");
-			lottery.airSupportAmmoSprite = Sprite(root, "Sprite_Ammo");
-			lottery.airSupportExplosiveSprite = Sprite(root, "Sprite_Explosive");
-			lottery.airSupportBurningSprite = Sprite(root, "Sprite_Burning");
-			lottery.airSupportHealthSprite = Sprite(root, "Sprite_Health");
+			GiftSprites(lottery, root);
 			lottery.smallLottery = Sprite(root, "Sprite_SmallLottery");
 			lottery.bigLottery = Sprite(root, "Sprite_BigLottery");
 			lottery.warGoodie = Sprite(root, "Sprite_WarGoodie");
@@ -366,12 +359,7 @@ namespace ValbezoHost
 				item.crossSprite = Sprite(day, "Sprite_Cross");
 				item.smallLotterySprite = Sprite(day, "Sprite_SmallLottery");
 				item.bigLotterySprite = Sprite(day, "Sprite_BigLottery");
-				item.dollars = Sprite(day, "Sprite_Dollars");
-				item.airSupportSuppliesSprite = Sprite(day, "Sprite_Supplies");
-				item.airSupportAmmoSprite = Sprite(day, "Sprite_Ammo");
-				item.airSupportExplosiveSprite = Sprite(day, "Sprite_Explosive");
-				item.airSupportBurningSprite = Sprite(day, "Sprite_Burning");
-				item.airSupportHealthSprite = Sprite(day, "Sprite_Health");
+				GiftSprites(item, day);
 			}
 			gift.day1 = days[0];
 			gift.day2 = days[1];
@@ -381,6 +369,16 @@ namespace ValbezoHost
 			gift.popupLottery = _lotteryPopup;
 			Button(root, "Button_Accept", root, "OnAcceptClick", "Menu_Ok");
 			return gift;
+		}
+
+		// The money and air support sprites of a gift (the same fields on the lottery popup and on a daily gift's day).
+		static void GiftSprites(Component gift, GameObject parent)
+		{
+			Set(gift, "dollars", Sprite(parent, "Sprite_Dollars"));
+			foreach (string airSupport in new[] { "Supplies", "Ammo", "Explosive", "Burning", "Health" })
+			{
+				Set(gift, "airSupport" + airSupport + "Sprite", Sprite(parent, "Sprite_" + airSupport));
+			}
 		}
 	}
 }

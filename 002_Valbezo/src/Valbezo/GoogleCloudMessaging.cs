@@ -1,4 +1,7 @@
-// Android push-notification driver over the Google Cloud Messaging Java plugin. Off Android there is no plugin: it then accepts every request, as FakePushNotificationDriver does.
+/*
+ * Android push-notification driver over the Google Cloud Messaging Java plugin. Off Android there
+ * is no plugin: it then accepts every request, as FakePushNotificationDriver does.
+ */
 using UnityEngine;
 
 namespace Valbezo
@@ -9,13 +12,7 @@ namespace Valbezo
 
 		public GoogleCloudMessaging()
 		{
-			if (Application.platform == RuntimePlatform.Android)
-			{
-				using (AndroidJavaClass javaClass = new AndroidJavaClass("com.valbezo.pushnotification.GoogleCloudMessagingPlugin"))
-				{
-					_javaInstance = javaClass.CallStatic<AndroidJavaObject>("instance");
-				}
-			}
+			_javaInstance = PlatformBridge.Instance.GetPluginInstance("com.valbezo.pushnotification.GoogleCloudMessagingPlugin");
 		}
 
 		/// <summary>
