@@ -146,7 +146,7 @@ namespace ValbezoHost
 			Popups(second, "DoubleSlide", "CrateHealth", "CrateDollar", "CrateAmmo", "CrateGolden", "WarGoodies");
 			Narratives(second, "NewWeapon", "TutoNapalm", "WellDoneNapalm", "CrateHealth", "CrateDollar", "CrateAmmo", "CrateGolden", "LastEnnemies");
 			// Its air support drops the four tutorial crates: a supply drop, not the first tutorial's napalm strike.
-			Set(Field(second, "_narrativeTextAirSupport"), "locId", "TutoNarrative_SupplyDrop");
+			Set(Get(second, "_narrativeTextAirSupport"), "locId", "TutoNarrative_SupplyDrop");
 			ByInput(second, "TutoNapalm");
 
 			TutoMachineGun machineGun = Tuto<TutoMachineGun>("PFB_TutoMachineGun", narrative);
