@@ -15,6 +15,7 @@ namespace ValbezoHost
 		static COPPAPopup _coppaPopupPrefab;
 		static GameObject _bannerAdsPrefab;
 		static GameObject _planeAndCamPrefab;
+		static DebugConsole _debugConsolePrefab;
 
 		/// The assets the scene refers to.
 		public static void CreatePrefabs()
@@ -23,6 +24,7 @@ namespace ValbezoHost
 			_valbezoGamePrefab = Engine.CreatePrefab(CreateValbezoGame);
 			_coppaPopupPrefab = Engine.CreatePrefab(CreateCoppaPopup);
 			_bannerAdsPrefab = Engine.CreatePrefab(() => new GameObject("BannerAds"));
+			_debugConsolePrefab = Engine.CreatePrefab(CreateDebugConsole);
 			MenuScreens.CreatePrefabs();
 		}
 
@@ -54,6 +56,7 @@ namespace ValbezoHost
 			Set(systems, "_nextStage", initializer);
 			Set(systems, "_loadingStage", loading);
 			Set(systems, "_coppaPopup", _coppaPopupPrefab);
+			Set(systems, "_debugConsole", _debugConsolePrefab);
 			Set(systems, "_achievementsNames", Enum.GetNames(typeof(EAchievementsBFF)));
 			Set(systems, "_leaderboardNames", Enum.GetNames(typeof(ELeaderboardsBFF)));
 		}
@@ -135,6 +138,14 @@ namespace ValbezoHost
 			GameObject planeAndCam = Child(null, "PlaneAndCam", typeof(Camera));
 			Child(planeAndCam, "Plane", typeof(MeshRenderer));
 			return planeAndCam;
+		}
+
+		// The debug console (created by the start-up only when the build configuration turns it on) with the shipped commands.
+		static DebugConsole CreateDebugConsole()
+		{
+			DebugConsole console = Child<DebugConsole>(null, "DebugConsole");
+			Set(console, "_listConsoleCommandsJson", new System.Collections.Generic.List<TextAsset> { Resources.Load<TextAsset>("DebugConsole/Commands") });
+			return console;
 		}
 
 		// The age question: yes / no buttons answer through COPPAPopup.OnClickYes / OnClickNo.

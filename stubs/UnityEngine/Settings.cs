@@ -31,12 +31,16 @@ namespace UnityEngine
 		public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
 	}
 
-	// Immediate-mode GUI with no screen: nothing is clicked, the colour is kept.
+	// Immediate-mode GUI with nothing drawn; the colour is kept. A button is pressed in the frame a tap (the mouse) is
+	// released inside its rectangle, which is in GUI coordinates (y from the top; screen points have y from the bottom).
 	public static class GUI
 	{
 		public static Color color { get; set; } = Color.white;
 
-		public static bool Button(Rect position, string text) { return false; }
+		public static bool Button(Rect position, string text)
+		{
+			return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
+		}
 	}
 
 	public class GUIStyle

@@ -11,20 +11,27 @@ namespace Valbezo.Tests
 	{
 		const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
 
-		/// The start-up's step 22 (SystemsInitializationStage.InitializeDebugConsole) with a DebugConsole prefab
-		/// that references the shipped command JSON; then one frame.
-		static SystemsInitializationStage StartUp()
+		/// The first start of the host's boot scene in a developer build (the console switch turned on): the age question
+		/// answered, until its console is created from the scene's prefab.
+		static DebugConsole StartWithConsole()
 		{
+			const string Yes = "UIRoot/Camera/Anchor_Popup/COPPAPopup/Button_Yes";
 			ValbezoHost.Boot.Start();
-			DebugConsole prefab = Engine.CreatePrefab(() => new GameObject("DebugConsole").AddComponent<DebugConsole>());
-			typeof(DebugConsole).GetField("_listConsoleCommandsJson", Private).SetValue(prefab, new List<TextAsset> { Resources.Load<TextAsset>("DebugConsole/Commands") });
-			GameObject go = new GameObject("SystemsInitialization");
-			go.SetActive(false);
-			SystemsInitializationStage stage = go.AddComponent<SystemsInitializationStage>();
-			typeof(SystemsInitializationStage).GetField("_debugConsole", Private).SetValue(stage, prefab);
-			typeof(SystemsInitializationStage).GetMethod("InitializeDebugConsole", Private).Invoke(stage, null);
-			Engine.Frame();
-			return stage;
+			BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.displayConsole", "true");
+			Assert.True(World.RunUntil(() => ValbezoHost.Commands.Find(Yes) != null, 10f));
+			ValbezoHost.Commands.Click(Yes);
+			Assert.True(World.RunUntil(() => Object.FindObjectOfType<DebugConsole>() != null, 20f));
+			return Object.FindObjectOfType<DebugConsole>();
+		}
+
+		/// A tap (the host's touch, then release) on the console's button with this label: at 1280x720 the list is in
+		/// columns of eight buttons from the top left (413 x 69, 79 apart); screen points have y from the bottom.
+		static void Tap(DebugConsole console, string label)
+		{
+			int index = ((IList)typeof(DebugConsole).GetField("_currentList", Private).GetValue(console)).IndexOf(label);
+			Assert.True(index >= 0, label + " is not offered");
+			ValbezoHost.Commands.Execute(System.FormattableString.Invariant($"touch {216 + 423 * (index / 8)},{720 - 44 - 79 * (index % 8)}"));
+			ValbezoHost.Commands.Execute("release");
 		}
 
 		/// Turns the console's controller input on and shows the console (toggle button).
@@ -63,8 +70,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void TheShippedConfigurationCreatesNoConsole()
 		{
-			World.Fresh();
-			StartUp();
+			World.StartToTitle();
 
 			Assert.False(DebugConsoleSystem.Instance.IsEnable);
 			Assert.Null(Object.FindObjectOfType<DebugConsole>());
@@ -74,10 +80,7 @@ namespace Valbezo.Tests
 		public void WithTheSwitchOnGameCenterCommandsReachTheService()
 		{
 			World.Fresh();
-			ValbezoHost.Boot.Start();
-			BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.displayConsole", "true");
-			SystemsInitializationStage stage = StartUp();
-			UserGameCenter.Instance.Initialize(stage, null);
+			StartWithConsole();
 			DebugConsole console = Open();
 
 			Choose(console, "GameCenter");
@@ -89,27 +92,22 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
-		public void WithTheSwitchOnCheatsChangeTheSavedGradeAndMoney()
+		public void WithTheSwitchOnCheatsPressedOnTheConsoleButtonsChangeTheSavedGradeAndMoney()
 		{
 			string folder = World.Fresh();
-			ValbezoHost.Boot.Start();
-			BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.game.debug.displayConsole", "true");
-			UserSettingsSystem.Instance.Initialize(null);
+			DebugConsole console = StartWithConsole();
 			int money = Shop.Instance.CurrentMoney;
-			StartUp();
-			DebugConsole console = Open();
+			// The Debug button at the bottom right shows the console.
+			ValbezoHost.Commands.Execute("touch 1235,44");
+			ValbezoHost.Commands.Execute("release");
 
-			Choose(console, "Cheats");
-			Choose(console, "SetGrade");
-			Choose(console, "5");
-			Choose(console, "Cheats");
-			Choose(console, "FreeMoney");
-			Choose(console, "1000");
+			foreach (string label in new[] { "Cheats", "SetGrade", "5", "Cheats", "FreeMoney", "1000" })
+			{
+				Tap(console, label);
+			}
 			UserSettingsSystem.Instance.Save();
 
-			World.Fresh(folder);
-			ValbezoHost.Boot.Start();
-			UserSettingsSystem.Instance.Initialize(null);
+			World.StartToTitle(folder);
 			int grade;
 			Assert.True(UserSettingsSystem.CurrentSave.GetStoredValue(EEnvDict.Optimized, "playerLevelIndex", out grade));
 			Assert.Equal(5, grade);

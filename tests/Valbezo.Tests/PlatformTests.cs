@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -96,6 +97,32 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
+		public void AWonMissionsScoreIsFoundInTheDesktopLeaderboard()
+		{
+			World.StartToTitle();
+			LoadingSceneManager.StartLoadingLevel("Map_02b");
+			Assert.True(World.RunUntil(() => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady, 10f));
+			ValbezoHost.Commands.Click("UI Root (HUD)/Camera_HUD/Anchor_Popup/PopupFreeAirSupportGift/Button_Ok");
+			Assert.True(World.RunUntil(() =>
+			{
+				foreach (GameObject enemy in WaveManager.Instance.ActiveEnnemies.ToArray())
+				{
+					enemy.GetComponent<Character>().Hit(new DamageProperties(AmmoType.E_BULLET, 1000, 1000));
+				}
+				return ScoreManager.MissionIsWon("Map_02b", WaveManager.EMission.E_MISSION_EASY);
+			}, 120f));
+
+			RankingReaderPage page = null;
+			UserGameCenter.Instance.ReadRankingPage("E_LEADERBOARD_CAMPAIGN_EASY", new RankingReaderFilter(), 100, (r, p) => page = p);
+			RankingRow row = null;
+			for (int i = 0; page.GetRow(i, out row) && row.userLinkType != EUserLinkType.Me; i++)
+			{
+			}
+			Assert.Equal(EUserLinkType.Me, row.userLinkType);
+			Assert.Equal(ScoreManager.HighScore("Map_02b", WaveManager.EMission.E_MISSION_EASY).ToString(), row.rating);
+		}
+
+		[Fact]
 		public void CloudSaveConflictMessageAnswersTheWaitingRequest()
 		{
 			World.Fresh();
@@ -182,8 +209,10 @@ namespace Valbezo.Tests
 			UserSettingsSystem.Instance.Initialize(null);
 			BuildConfigVariables.Instance.SetOverrideVariable("com.valbezo.pushnotification", "true");
 			SystemPushNotification.Instance.Initialize(() => { });
-			Assert.True(SystemPushNotification.Instance.PushNotificationsAreEnabled);
+			Assert.False(SystemPushNotification.Instance.PushNotificationsAreEnabled);
+			// On a device whose plug-in accepted the registration.
 			OnDevice(Field(SystemPushNotification.Instance, "_driver"), "com.valbezo.pushnotification.GoogleCloudMessagingPlugin");
+			typeof(SystemPushNotification).GetField("_correctlyInitialized", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(SystemPushNotification.Instance, true);
 			Assert.Contains("enableNotification(False)", Logged(() => SystemPushNotification.Instance.PushNotificationsAreEnabled = false));
 			UserSettingsSystem.Instance.Save();
 

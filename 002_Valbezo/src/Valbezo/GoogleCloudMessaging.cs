@@ -1,4 +1,4 @@
-// Android push-notification driver over the Google Cloud Messaging Java plugin. Off Android there is no plugin: it then accepts every request, as FakePushNotificationDriver does.
+// Android push-notification driver over the Google Cloud Messaging Java plugin. Off Android there is no plugin: registration then answers false (push off), as the other plug-in facades do.
 using UnityEngine;
 
 namespace Valbezo
@@ -28,7 +28,7 @@ namespace Valbezo
 				ValbezoDebug.Log("[GoogleCloudMessaging] JNI call initialize register=" + register);
 				return _javaInstance.Call<bool>("initialize", register);
 			}
-			return true;
+			return false;
 		}
 
 		public void EnableNotification(bool enable)

@@ -61,6 +61,7 @@ namespace Valbezo
 			_leaderboardScores.Remove(_me);
 			_me.score = score;
 			Place(_me);
+			ValbezoDebug.Log("[UserGameCenterFakeRankings] Score " + score + " is the player's best: rank " + (_leaderboardScores.IndexOf(_me) + 1) + " of " + _leaderboardScores.Count + ".");
 		}
 
 		void Place(User user)
