@@ -1,6 +1,6 @@
 /*
  * Android push-notification driver over the Google Cloud Messaging Java plugin. Off Android there
- * is no plugin: it then accepts every request, as FakePushNotificationDriver does.
+ * is no plugin: registration then answers false (push off), as the other plug-in facades do.
  */
 using UnityEngine;
 
@@ -25,7 +25,7 @@ namespace Valbezo
 				ValbezoDebug.Log("[GoogleCloudMessaging] JNI call initialize register=" + register);
 				return _javaInstance.Call<bool>("initialize", register);
 			}
-			return true;
+			return false;
 		}
 
 		public void EnableNotification(bool enable)
