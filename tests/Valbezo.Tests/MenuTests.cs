@@ -25,10 +25,7 @@ namespace Valbezo.Tests
 			{
 				File.WriteAllText(Path.Combine(folder, "usersettings.json"), save.Replace("@Now@", DateTime.Now.ToBinary().ToString()));
 			}
-			Boot.Start();
-			Run(2f);
-			Assert.NotNull(Commands.Find(Camera + "Panel_Title/Button_Play"));
-			return folder;
+			return World.StartToTitle(folder);
 		}
 
 		static void Run(float seconds)
@@ -157,18 +154,7 @@ namespace Valbezo.Tests
 			StartAtTitle();
 			Tap("Panel_Title/Button_Options");
 			Tap("Panel_Options/Button_About");
-			StringWriter output = new StringWriter();
-			TextWriter console = Console.Out;
-			Console.SetOut(output);
-			try
-			{
-				Tap("Panel_About/Button_Eula");
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			Assert.Contains("OpenURL https://publisher.example/eula", output.ToString());
+			Assert.Contains("OpenURL https://publisher.example/eula", World.Printed(() => Tap("Panel_About/Button_Eula")));
 
 			Tap("Panel_About/Button_Credits");
 			GameObject scroll = Commands.Find(Camera + "Panel_Credits/Panel_Scroll");
@@ -247,10 +233,7 @@ namespace Valbezo.Tests
 			Assert.Null(Commands.Find(Camera + "Panel_TopBanner/Button_FreeCoins"));
 
 			// Back from each mission the interstitial manager decides: every second mission once the tutorials are over.
-			StringWriter log = new StringWriter();
-			TextWriter console = Console.Out;
-			Console.SetOut(log);
-			try
+			string log = World.Printed(() =>
 			{
 				for (int i = 0; i < 2; i++)
 				{
@@ -262,12 +245,8 @@ namespace Valbezo.Tests
 					Run(3f);
 					Assert.NotNull(Commands.Find(Camera + "Panel_Map"));
 				}
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			string[] ads = log.ToString().Split('\n').Where(l => l.StartsWith("[Ads] ") && !l.Contains("Banner")).Select(l => l.Trim()).ToArray();
+			});
+			string[] ads = log.Split('\n').Where(l => l.StartsWith("[Ads] ") && !l.Contains("Banner")).Select(l => l.Trim()).ToArray();
 			Assert.Equal(new[] { "[Ads] Back from in game", "[Ads] Mission is not pair", "[Ads] Back from in game", "[Ads] Show interstitial after end tuto and for pair missions" }, ads);
 		}
 	}

@@ -15,9 +15,13 @@ namespace Valbezo.Tests
 		const string Popups = "UI Root (HUD)/Camera_HUD/Anchor_Popup/";
 
 		// From the start: the title, then the map's mission loaded as the brief's Start loads it, and ready.
-		static void StartMission(string map)
+		static void StartMission(string map, params string[] owned)
 		{
 			World.StartToTitle();
+			foreach (string item in owned)
+			{
+				Shop.Instance.GetGameItem(item).Give(1);
+			}
 			UnityEngine.Random.seed = 8;
 			LoadingSceneManager.StartLoadingLevel(map);
 			Assert.True(World.RunUntil(MissionReady, 10f));
@@ -123,15 +127,7 @@ namespace Valbezo.Tests
 		// The hit points one rifle tap takes off the first enemy in range, in a mission with the given shop items owned.
 		static int RifleTapDamage(params string[] owned)
 		{
-			World.StartToTitle();
-			foreach (string item in owned.Concat(new[] { "PowerRifle" }))
-			{
-				Shop.Instance.GetGameItem(item).Give(1);
-			}
-			UnityEngine.Random.seed = 8;
-			LoadingSceneManager.StartLoadingLevel("Map_02b");
-			Assert.True(World.RunUntil(MissionReady, 10f));
-			Commands.Click(Popups + "PopupFreeAirSupportGift/Button_Ok");
+			StartMission("Map_02b", owned.Concat(new[] { "PowerRifle" }).ToArray());
 			Character enemy = null;
 			Assert.True(World.RunUntil(() => (enemy = Enemies().FirstOrDefault(c => c.transform.position.z < 150f)) != null, 30f));
 			Vector3 p = Camera.main.WorldToScreenPoint(enemy.GetComponent<Collider>().bounds.center);
@@ -245,6 +241,7 @@ namespace Valbezo.Tests
 			bunker.Hit(new DamageProperties(AmmoType.E_BROKEN_BUILDING, 10000, 10000));
 			Assert.True(World.RunUntil(() => Commands.Find(Hud + "Button_RescueTeam") != null, 2f));
 			Engine.Frame();
+			Assert.True(CameraController.Instance.GetComponent<Animation>().IsPlaying("CutSceneMap_02b"));
 			Assert.Equal("150", Commands.Find(Hud + "Button_RescueTeam/Label_Price").GetComponent<UILabel>().text);
 
 			// Without 150 dollars the rescue team is not called.
@@ -268,8 +265,12 @@ namespace Valbezo.Tests
 			Assert.True(World.RunUntil(() => !NavigationManager.IsSwitching, 2f));
 			Assert.True(Commands.Click("UI Root (HUD)/Camera_HUD/Anchor_Panels/Panel_Pause(Clone)/Button_Surrender"));
 			Assert.True(Commands.Click(Popups + "PopupConfirm/Button_Yes"));
-			Assert.True(World.RunUntil(() => ResultButtonReady("Button_Navigation"), 30f));
+			Assert.True(World.RunUntil(() => ResultButtonReady("Button_Action"), 30f));
 			Assert.False(ScoreManager.MissionIsWon("Map_02b", WaveManager.EMission.E_MISSION_EASY));
+			// Lost: the action button retries, the mission loads again.
+			WaveManager lost = WaveManager.Instance;
+			Assert.True(Commands.Click(Result + "Button_Action"));
+			Assert.True(World.RunUntil(() => WaveManager.Instance != null && WaveManager.Instance != lost && WaveManager.Instance.SceneIsReady, 20f));
 		}
 
 		[Fact]
@@ -287,6 +288,8 @@ namespace Valbezo.Tests
 			}
 			Assert.Equal(3 * 10, score.NbPoints);
 			Assert.Equal(2, score.CurrentMultiplier);
+			Engine.Frame();
+			Assert.Equal("x2", Commands.Find(Hud + "Panel_Permanent/Label_Multiplier2").GetComponent<UILabel>().text);
 			enemies[3].Hit(new DamageProperties(AmmoType.E_BULLET, 1000, 1000));
 			Assert.Equal(3 * 10 + 2 * 10, score.NbPoints);
 			Assert.True(World.RunUntil(() => score.CurrentMultiplier == 1, 10f));

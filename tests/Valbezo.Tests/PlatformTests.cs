@@ -36,16 +36,6 @@ namespace Valbezo.Tests
 			driver.GetType().GetField("_javaInstance", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(driver, new Java(javaClass));
 		}
 
-		static string Logged(Action action)
-		{
-			TextWriter console = Console.Out;
-			StringWriter log = new StringWriter();
-			Console.SetOut(log);
-			try { action(); }
-			finally { Console.SetOut(console); }
-			return log.ToString();
-		}
-
 		static void StartGameCenter()
 		{
 			UserSettingsSystem.Instance.Initialize(null);
@@ -179,7 +169,7 @@ namespace Valbezo.Tests
 			Assert.Equal(25, offer.Amount);
 			Assert.Equal(string.Empty, offer.ErrorString);
 			Assert.Same(tapjoy, offer.Provider);
-			Assert.Contains("spendCoins(tapjoy/25)", Logged(() => Ads.Instance.SpendRewardCoins(offers)));
+			Assert.Contains("spendCoins(tapjoy/25)", World.Printed(() => Ads.Instance.SpendRewardCoins(offers)));
 		}
 
 		[Fact]
@@ -225,13 +215,13 @@ namespace Valbezo.Tests
 			// On a device whose plug-in accepted the registration.
 			OnDevice(Field(SystemPushNotification.Instance, "_driver"), "com.valbezo.pushnotification.GoogleCloudMessagingPlugin");
 			typeof(SystemPushNotification).GetField("_correctlyInitialized", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(SystemPushNotification.Instance, true);
-			Assert.Contains("enableNotification(False)", Logged(() => SystemPushNotification.Instance.PushNotificationsAreEnabled = false));
+			Assert.Contains("enableNotification(False)", World.Printed(() => SystemPushNotification.Instance.PushNotificationsAreEnabled = false));
 			UserSettingsSystem.Instance.Save();
 
 			World.Fresh(folder);
 			UserSettingsSystem.Instance.Initialize(null);
 			OnDevice(Field(SystemPushNotification.Instance, "_driver"), "com.valbezo.pushnotification.GoogleCloudMessagingPlugin");
-			Assert.Contains("initialize(False)", Logged(() => SystemPushNotification.Instance.Initialize(() => { })));
+			Assert.Contains("initialize(False)", World.Printed(() => SystemPushNotification.Instance.Initialize(() => { })));
 		}
 	}
 }

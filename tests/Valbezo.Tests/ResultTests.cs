@@ -88,7 +88,7 @@ namespace Valbezo.Tests
 		}
 
 		[Fact]
-		public void TheRaterIsOfferedOnceAfterAWinOnItsMapsAndYesOpensTheStorePage()
+		public void AWinOnARaterMapOffersTheRaterWhoseYesOpensTheStorePageAndIsSaved()
 		{
 			string folder = World.Fresh();
 			World.StartToTitle(folder);
@@ -101,18 +101,7 @@ namespace Valbezo.Tests
 				}
 				return Object.FindObjectOfType<RaterPopupBFF>() != null;
 			}, 60f));
-			System.IO.TextWriter console = System.Console.Out;
-			System.IO.StringWriter output = new System.IO.StringWriter();
-			System.Console.SetOut(output);
-			try
-			{
-				Assert.True(Commands.Click(Commands.PathOf(Object.FindObjectOfType<RaterPopupBFF>().transform) + "/Button_Yes"));
-			}
-			finally
-			{
-				System.Console.SetOut(console);
-			}
-			Assert.Contains("OpenURL https://publisher.example/store", output.ToString());
+			Assert.Contains("OpenURL https://publisher.example/store", World.Printed(() => Assert.True(Commands.Click(Commands.PathOf(Object.FindObjectOfType<RaterPopupBFF>().transform) + "/Button_Yes"))));
 			bool asked;
 			Assert.True(UserSettingsSystem.CurrentSave.GetStoredValue(EEnvDict.Global, "hasAskedRaterMap_06a", out asked) && asked);
 		}

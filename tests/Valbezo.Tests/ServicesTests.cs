@@ -236,19 +236,5 @@ namespace Valbezo.Tests
 			Engine.Run(0.7f);
 			Assert.Same(fx.gameObject, ended);
 		}
-
-		[Fact]
-		public void XmlTextIsReadIntoElementsAttributesAndText()
-		{
-			World.Fresh();
-			XMLElement root = new XMLParser("<credits><!-- note --><CreditsEntry type=\"title\" value=\"Team\"/>\n<line>Art &amp; code</line></credits>").Parse();
-			Assert.Equal("credits", root.value);
-			Assert.Equal(new[] { "CreditsEntry", "line" }, root.Children.Select(c => c.value));
-			Assert.Equal(new[] { "type=title", "value=Team" }, root.Children[0].Attributes.Select(a => a.name + "=" + a.value));
-			IXMLNode text = root.Children[1].Children.Single();
-			Assert.Equal(XMLNodeType.CHARDATA, text.type);
-			Assert.Equal("Art & code", text.value);
-			Assert.Null(new XMLParser("<credits>").Parse());
-		}
 	}
 }

@@ -16,15 +16,6 @@ namespace Valbezo.Tests
 		const string Weapons = "UIRoot/Camera/Panel_Weapons/";
 		const string Popups = "UIRoot/Camera/Anchor_Popup/";
 
-		static GameObject RunUntil(Func<GameObject> found)
-		{
-			for (int i = 0; i < 300 && found() == null; i++)
-			{
-				Engine.Frame();
-			}
-			return found();
-		}
-
 		static string Text(string path)
 		{
 			return Commands.Find(path).GetComponent<UILabel>().text;
@@ -33,14 +24,7 @@ namespace Valbezo.Tests
 		// Boots (answering the age question on a new save) and opens the panel once the title is shown.
 		static string Start(int money, UIPanel panel = null, string folder = null)
 		{
-			folder = World.Fresh(folder);
-			Boot.Start();
-			GameObject yes = RunUntil(() => Commands.Find("UIRoot/Camera/Panel_Title") ?? Commands.Find(Popups + "COPPAPopup/Button_Yes"));
-			if (yes.name == "Button_Yes")
-			{
-				Commands.Click(Popups + "COPPAPopup/Button_Yes");
-			}
-			RunUntil(() => NavigationManager.IsSwitching ? null : Commands.Find("UIRoot/Camera/Panel_Title"));
+			folder = World.StartToTitle(folder);
 			Shop.Instance.GetShopItem(Shop.Instance.MoneyName).Give(money);
 			NavigationManager.LaunchSwitchStatic(null, panel ?? ShopScreens.WeaponPanel, ETransitionType.None);
 			Commands.Wait(0.2f);
@@ -221,19 +205,11 @@ namespace Valbezo.Tests
 			Engine.Frame();
 			Assert.True(Shop.Instance.GetGameItem("ArmorAutoRepairItem").IsOwned);
 			Assert.Equal(money - 2500, Shop.Instance.CurrentMoney);
-			TextWriter console = Console.Out;
-			StringWriter log = new StringWriter();
-			Console.SetOut(log);
-			try
+			Assert.Contains("[Analytics] offerMenuLeaveWithPurchase", World.Printed(() =>
 			{
 				Commands.Click("UIRoot/Camera/Panel_Promo/Button_Back");
 				Commands.Wait(1f);
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			Assert.Contains("[Analytics] offerMenuLeaveWithPurchase", log.ToString());
+			}));
 		}
 
 		[Fact]

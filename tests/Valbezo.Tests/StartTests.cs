@@ -10,16 +10,6 @@ namespace Valbezo.Tests
 	{
 		const string Popup = "UIRoot/Camera/Anchor_Popup/COPPAPopup/";
 
-		// Runs frames (at most 10 s) until found returns an object.
-		static GameObject RunUntil(Func<GameObject> found)
-		{
-			for (int i = 0; i < 300 && found() == null; i++)
-			{
-				Engine.Frame();
-			}
-			return found();
-		}
-
 		// The title panel once it is shown and its slide is over.
 		static GameObject Title()
 		{
@@ -32,16 +22,16 @@ namespace Valbezo.Tests
 		{
 			string folder = World.Fresh();
 			Boot.Start();
-			Assert.NotNull(RunUntil(() => Commands.Find(Popup + "Button_Yes")));
+			Assert.True(World.RunUntil(() => Commands.Find(Popup + "Button_Yes") != null, 10f));
 			Assert.Null(Title());
 			Assert.True(Commands.Click(Popup + "Button_Yes"));
-			Assert.NotNull(RunUntil(Title));
+			Assert.True(World.RunUntil(() => Title() != null, 10f));
 			Assert.True(LegalTermsSystem.Instance.AgeCriteriaMet);
 			Assert.True(ValbezoGame.IsInitialized);
 
 			World.Fresh(folder);
 			Boot.Start();
-			Assert.NotNull(RunUntil(() => Title() ?? Commands.Find(Popup + "Button_Yes")));
+			Assert.True(World.RunUntil(() => (Title() ?? Commands.Find(Popup + "Button_Yes")) != null, 10f));
 			Assert.NotNull(Title());
 		}
 
@@ -50,7 +40,7 @@ namespace Valbezo.Tests
 		{
 			World.Fresh();
 			Boot.Start();
-			Assert.NotNull(RunUntil(() => Commands.Find(Popup + "Button_No")));
+			Assert.True(World.RunUntil(() => Commands.Find(Popup + "Button_No") != null, 10f));
 			Assert.True(BuildConfigVariables.Instance.GetVariableAsBool("valbezo.legalterms.forcequitonno"));
 			Commands.Click(Popup + "Button_No");
 			Assert.True(Engine.QuitRequested);

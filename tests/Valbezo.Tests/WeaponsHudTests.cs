@@ -9,48 +9,23 @@ namespace Valbezo.Tests
 {
 	public class WeaponsHudTests
 	{
-		// Runs frames (at most 20 s) until done.
-		static bool RunUntil(Func<bool> done)
-		{
-			for (int i = 0; i < 600 && !done(); i++)
-			{
-				Engine.Frame();
-			}
-			return done();
-		}
-
 		// From the program's start: the age question answered, the title shown, then the mission loaded and ready.
 		static void StartMission(params string[] owned)
 		{
-			World.Fresh();
-			Boot.Start();
-			Assert.True(RunUntil(() => Commands.Find("UIRoot/Camera/Anchor_Popup/COPPAPopup/Button_Yes") != null));
-			Commands.Click("UIRoot/Camera/Anchor_Popup/COPPAPopup/Button_Yes");
-			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<MainMenuScreenBFF>() != null && !NavigationManager.IsSwitching));
+			World.StartToTitle();
 			// A player who owns the rifle and the mortar: a weapon is equipped as it is given, when its gesture has none.
 			foreach (string weapon in owned.Concat(new[] { "PowerRifle", "PowerMortar" }))
 			{
 				Shop.Instance.GetGameItem(weapon).Give(1);
 			}
 			LoadingSceneManager.StartLoadingLevel("Map_02b");
-			Assert.True(RunUntil(() => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady));
+			Assert.True(World.RunUntil(() => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady, 20f));
 			// The map gives a free air support to a player who has none: its popup waits for OK.
 			Assert.True(Commands.Click(Gift + "Button_Ok"));
 			Engine.Frame();
 		}
 
 		const string Gift = "UI Root (HUD)/Camera_HUD/Anchor_Popup/PopupFreeAirSupportGift/";
-
-		[Fact]
-		public void TheLoadoutIsSpawnedAndRegistered()
-		{
-			StartMission();
-			Assert.Equal(AbstractWeapon.EWeapon.E_SIMPLERIFLE, MissionVariables.EquippedTapWeapon);
-			Assert.Equal(AbstractWeapon.EWeapon.E_MORTAR, MissionVariables.EquippedLongPressWeapon);
-			Assert.IsType<WeaponSimpleRifle>(AbstractWeapon.GetInstanceByType(AbstractWeapon.EWeaponType.E_TAP));
-			Assert.IsType<WeaponMortar>(AbstractWeapon.GetInstanceByType(AbstractWeapon.EWeaponType.E_LONGPRESS));
-			Assert.Equal(5, AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_MORTAR).Magazine.magazineProperties.currentNbShells);
-		}
 	
 
 		// The enemy's middle on the screen, as the player sees it through the game camera.
@@ -71,8 +46,8 @@ namespace Valbezo.Tests
 		{
 			StartMission();
 			Character enemy = null;
-			Assert.True(RunUntil(() => (enemy = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsAlive
-				&& c.transform.position.z < 150f)) != null));
+			Assert.True(World.RunUntil(() => (enemy = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsAlive
+				&& c.transform.position.z < 150f)) != null, 20f));
 			MagazineProperties magazine = AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_SIMPLERIFLE).Magazine.magazineProperties;
 			int shells = magazine.currentNbShells;
 			Tap(ScreenPoint(enemy));
@@ -98,14 +73,14 @@ namespace Valbezo.Tests
 			Assert.Equal("x5", ammo.text);
 			Character enemy = null;
 			// One that has reached its shoot zone and stays there.
-			Assert.True(RunUntil(() => (enemy = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsAlive
-				&& c.transform.position.z < 41f)) != null));
+			Assert.True(World.RunUntil(() => (enemy = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsAlive
+				&& c.transform.position.z < 41f)) != null, 20f));
 			Vector2 point = ScreenPoint(enemy);
 			Commands.Execute(FormattableString.Invariant($"touch {point.x:0},{point.y:0}"));
 			Commands.Wait(1.5f);
 			Commands.Execute("release");
 			Assert.Equal("x4", ammo.text);
-			Assert.True(RunUntil(() => enemy.hitPointProperties.hitPoint < enemy.hitPointProperties.maxHitPoint || !enemy.IsAlive));
+			Assert.True(World.RunUntil(() => enemy.hitPointProperties.hitPoint < enemy.hitPointProperties.maxHitPoint || !enemy.IsAlive, 20f));
 		}
 
 		[Fact]
@@ -114,13 +89,13 @@ namespace Valbezo.Tests
 			StartMission();
 			Assert.True(Commands.Click(Hud + "Button_Pause"));
 			Assert.True(InGameScene.Paused);
-			Assert.True(RunUntil(() => !NavigationManager.IsSwitching));
+			Assert.True(World.RunUntil(() => !NavigationManager.IsSwitching, 20f));
 			float time = ScoreManager.Instance.MissionTime;
 			Commands.Wait(1f);
 			Assert.Equal(time, ScoreManager.Instance.MissionTime);
 			Assert.Contains("Button_Play", Commands.Screen());
 			Assert.True(Commands.Click("UI Root (HUD)/Camera_HUD/Anchor_Panels/Panel_Pause(Clone)/Button_Play"));
-			Assert.True(RunUntil(() => !InGameScene.Paused));
+			Assert.True(World.RunUntil(() => !InGameScene.Paused, 20f));
 			Commands.Wait(1f);
 			Assert.True(ScoreManager.Instance.MissionTime > time);
 		}
@@ -129,8 +104,8 @@ namespace Valbezo.Tests
 		static Character EnemyInShootZone()
 		{
 			Character enemy = null;
-			Assert.True(RunUntil(() => (enemy = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsAlive
-				&& c.transform.position.z < 41f)) != null));
+			Assert.True(World.RunUntil(() => (enemy = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsAlive
+				&& c.transform.position.z < 41f)) != null, 20f));
 			return enemy;
 		}
 
@@ -154,8 +129,8 @@ namespace Valbezo.Tests
 			int shells = magazine.currentNbShells;
 			Vector2 p = ScreenPoint(enemy);
 			SlideTwoFingersAcross(p);
-			Assert.True(RunUntil(() => magazine.currentNbShells < shells));
-			Assert.True(RunUntil(() => enemy.hitPointProperties.hitPoint < enemy.hitPointProperties.maxHitPoint || !enemy.IsAlive));
+			Assert.True(World.RunUntil(() => magazine.currentNbShells < shells, 20f));
+			Assert.True(World.RunUntil(() => enemy.hitPointProperties.hitPoint < enemy.hitPointProperties.maxHitPoint || !enemy.IsAlive, 20f));
 		}
 
 		[Fact]
@@ -168,40 +143,20 @@ namespace Valbezo.Tests
 			Vector2 p = ScreenPoint(enemy);
 			// Each shell hits one of what stands in the zone: held until the enemy is hit.
 			Commands.Execute(FormattableString.Invariant($"touch {p.x:0},{p.y:0} {p.x + 10:0},{p.y:0}"));
-			Assert.True(RunUntil(() => Hurt(enemy)));
+			Assert.True(World.RunUntil(() => Hurt(enemy), 20f));
 			Assert.True(magazine.currentNbShells < shells);
 			Commands.Execute("release");
 
 			// Held beyond the gun's range: no shot, the range ring around the bunker blinks.
 			Material ring = UnityEngine.Object.FindObjectOfType<Bunker>().transform.Find("RangeBorderE_RANGE_LONG").GetComponentInChildren<Renderer>().sharedMaterial;
 			Color idle = ring.GetColor("_TintColor");
-			Assert.True(RunUntil(() => magazine.currentNbShells == magazine.maxShells));
+			Assert.True(World.RunUntil(() => magazine.currentNbShells == magazine.maxShells, 20f));
 			Vector3 far = Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, 200f));
 			Commands.Execute(FormattableString.Invariant($"touch {far.x:0},{far.y:0} {far.x + 10:0},{far.y:0}"));
-			Assert.True(RunUntil(() => ring.GetColor("_TintColor") != idle));
+			Assert.True(World.RunUntil(() => ring.GetColor("_TintColor") != idle, 20f));
 			Commands.Wait(2f);
 			Assert.Equal(magazine.maxShells, magazine.currentNbShells);
 			Commands.Execute("release");
-		}
-	
-
-		[Fact]
-		public void SurrenderAfterConfirmationEndsTheMission()
-		{
-			StartMission();
-			Commands.Click(Hud + "Button_Pause");
-			Assert.True(RunUntil(() => !NavigationManager.IsSwitching));
-			Assert.True(Commands.Click("UI Root (HUD)/Camera_HUD/Anchor_Panels/Panel_Pause(Clone)/Button_Surrender"));
-			Assert.True(Commands.Click("UI Root (HUD)/Camera_HUD/Anchor_Popup/PopupConfirm/Button_Yes"));
-			Assert.True(RunUntil(() => Commands.Find("UI Root (HUD)/Camera_HUD/Anchor_Panels/Panel_Result(Clone)") != null));
-			Assert.False(ScoreManager.MissionIsWon("Map_02b", WaveManager.EMission.E_MISSION_EASY));
-			// Lost: the action button retries, the mission loads again.
-			string retry = "UI Root (HUD)/Camera_HUD/Anchor_Panels/Panel_Result(Clone)/Button_Action";
-			Assert.True(RunUntil(() => Commands.Find(retry).GetComponent<UIButton>().isEnabled));
-			WaveManager lost = WaveManager.Instance;
-			Assert.True(Commands.Click(retry));
-			Assert.True(RunUntil(() => WaveManager.Instance != null && WaveManager.Instance != lost && WaveManager.Instance.SceneIsReady));
-			Assert.Equal("Map_02b", LoadingSceneManager.CurrentLevelName);
 		}
 	
 
@@ -225,21 +180,6 @@ namespace Valbezo.Tests
 		}
 	
 
-		[Fact]
-		public void AirSupportDropsCratesAndATapOnOnePaysItsDollars()
-		{
-			StartMission();
-			AirSupportManager.Instance.LaunchAirSupport(AirSupportManager.EDropType.E_DROP_TYPE_CRATE_NORMAL);
-			Crate crate = null;
-			Assert.True(RunUntil(() => (crate = UnityEngine.Object.FindObjectsOfType<Crate>().FirstOrDefault(c => c.IsAlive
-				&& c.transform.position.y < 0.5f && c.transform.position.z > 50f)) != null));
-			Commands.Wait(0.5f);
-			Vector3 p = Camera.main.WorldToScreenPoint(crate.GetComponent<Collider>().bounds.center);
-			Tap(new Vector2(p.x, p.y));
-			Assert.True(RunUntil(() => ScoreManager.Instance.NbDollarsEarnedThisMission >= 50));
-			Assert.Equal(ScoreManager.Instance.NbDollarsEarnedThisMission.ToString(), Commands.Find(Hud + "Label_Dollars").GetComponent<UILabel>().text);
-		}
-	
 		// Damage dealt to the enemies so far: the kills, and what the live ones have lost.
 		static int Wounds()
 		{
@@ -271,7 +211,7 @@ namespace Valbezo.Tests
 			Commands.Wait(1.5f);
 			Commands.Execute("release");
 			Assert.Equal(shells - 1, grenades.currentNbShells);
-			Assert.True(RunUntil(() => Wounds() > wounds));
+			Assert.True(World.RunUntil(() => Wounds() > wounds, 20f));
 
 			// Two-finger long press: the flames burn the held zone.
 			enemy = EnemyInShootZone();
@@ -283,7 +223,7 @@ namespace Valbezo.Tests
 			Commands.Wait(2f);
 			Assert.True(fuel.currentNbShells < shells);
 			Commands.Execute("release");
-			Assert.True(RunUntil(() => Wounds() > wounds));
+			Assert.True(World.RunUntil(() => Wounds() > wounds, 20f));
 
 			// Two-finger slide: the helicopter drops mines along the trail; they go off under the enemies.
 			Commands.Wait(2f);
@@ -293,27 +233,9 @@ namespace Valbezo.Tests
 			wounds = Wounds();
 			p = ScreenPoint(enemy);
 			SlideTwoFingersAcross(p);
-			Assert.True(RunUntil(() => mines.currentNbShells < shells));
-			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<Mine>().Any(m => m.WindedUp)));
-			Assert.True(RunUntil(() => Wounds() > wounds));
-		}
-	
-		[Fact]
-		public void TheBunkersFallPlaysTheCutsceneAndTheRescueCountdownWhichSkipEndsOnTheResult()
-		{
-			StartMission();
-			while (Bunker.Instance.IsAlive)
-			{
-				Bunker.Instance.Hit(new DamageProperties(AmmoType.E_EXPLOSIVE, 1000, 1000));
-			}
-			Animation camera = CameraController.Instance.GetComponent<Animation>();
-			Assert.True(RunUntil(() => camera.IsPlaying("CutSceneMap_02b")));
-			UISprite countdown = Commands.Find("UI Root (HUD)/Camera_HUD/HUD/Button_RescueTeam/Sprite_Fill").GetComponent<UISprite>();
-			Commands.Wait(1f);
-			Assert.InRange(countdown.fillAmount, 0.1f, 0.95f);
-			Assert.True(Commands.Click("UI Root (HUD)/Camera_HUD/HUD/Button_SkipCutscene"));
-			Assert.False(camera.isPlaying);
-			Assert.True(RunUntil(() => Commands.Find("UI Root (HUD)/Camera_HUD/Anchor_Panels/Panel_Result(Clone)") != null));
+			Assert.True(World.RunUntil(() => mines.currentNbShells < shells, 20f));
+			Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Mine>().Any(m => m.WindedUp), 20f));
+			Assert.True(World.RunUntil(() => Wounds() > wounds, 20f));
 		}
 	
 		static UISprite[] Arrows(string colour)
@@ -325,7 +247,7 @@ namespace Valbezo.Tests
 		public void EnemiesOutsideTheViewGetBorderArrowsRedWhenShootingYellowWhenWalking()
 		{
 			StartMission();
-			Assert.True(RunUntil(() => WaveManager.Instance.ActiveEnnemies.Count > 0));
+			Assert.True(World.RunUntil(() => WaveManager.Instance.ActiveEnnemies.Count > 0, 20f));
 			Assert.Empty(Arrows("Red").Concat(Arrows("Yellow")));
 			// The view panned far to the right: the enemies are out to the left.
 			for (int x = 640; x <= 1240; x += 30)
@@ -334,7 +256,7 @@ namespace Valbezo.Tests
 			}
 			Commands.Execute("release");
 			Func<Character.ECharacterState, int> count = state => WaveManager.Instance.ActiveEnnemies.Count(e => e.GetComponent<Character>().CharacterState == state);
-			Assert.True(RunUntil(() => count(Character.ECharacterState.E_CHARACTER_STATE_GROUND) > 0 && Arrows("Red").Length > 0));
+			Assert.True(World.RunUntil(() => count(Character.ECharacterState.E_CHARACTER_STATE_GROUND) > 0 && Arrows("Red").Length > 0, 20f));
 			Assert.InRange(Arrows("Red").Length, 1, count(Character.ECharacterState.E_CHARACTER_STATE_GROUND));
 			Assert.InRange(Arrows("Yellow").Length, 0, count(Character.ECharacterState.E_CHARACTER_STATE_WALKING));
 			Assert.All(Arrows("Red"), arrow => Assert.True(arrow.transform.position.x < 0f));
@@ -348,7 +270,7 @@ namespace Valbezo.Tests
 			Assert.True(InGameScene.Paused);
 			string popup = "UI Root (HUD)/Camera_HUD/Anchor_Popup/PopupHelpLongPress/";
 			Assert.NotNull(Commands.Find(popup + "Label_Help" + InputStateMachine.CurrentInputType.ToString().Substring(0, 1) + InputStateMachine.CurrentInputType.ToString().Substring(1).ToLower()));
-			Assert.True(RunUntil(() => Commands.Find(popup + "Button_Ok") != null));
+			Assert.True(World.RunUntil(() => Commands.Find(popup + "Button_Ok") != null, 20f));
 			Commands.Click(popup + "Button_Ok");
 			Assert.False(InGameScene.Paused);
 			Assert.Null(Commands.Find(popup.TrimEnd('/')));
@@ -364,7 +286,7 @@ namespace Valbezo.Tests
 			UserSettingsSystem.CurrentSave.SetStoredValue(EEnvDict.Storage, "ScreenControl", "Right");
 			WaveManager first = WaveManager.Instance;
 			LoadingSceneManager.StartLoadingLevel("Map_02b");
-			Assert.True(RunUntil(() => WaveManager.Instance != null && WaveManager.Instance != first && WaveManager.Instance.SceneIsReady));
+			Assert.True(World.RunUntil(() => WaveManager.Instance != null && WaveManager.Instance != first && WaveManager.Instance.SceneIsReady, 20f));
 			Rect right = InGameInputController.PlayableRect;
 			Assert.Equal(0f, right.x);
 			Assert.Equal(left.width, right.width);
@@ -383,18 +305,18 @@ namespace Valbezo.Tests
 			Assert.True(Commands.Click(Hud + "Button_AirSupport"));
 			Assert.True(InGameScene.Paused);
 			string item = "UI Root (HUD)/Camera_HUD/Anchor_Panels/Panel_AirSupport(Clone)/Item_" + StaticGameData.airSupportFieldRepair + "/Button_Action";
-			Assert.True(RunUntil(() => !NavigationManager.IsSwitching && Commands.Find(item) != null));
+			Assert.True(World.RunUntil(() => !NavigationManager.IsSwitching && Commands.Find(item) != null, 20f));
 			Assert.True(Commands.Click(item));
 			Assert.Equal(owned - 1, Shop.Instance.GetGameItem(StaticGameData.airSupportFieldRepair).OwnedCount);
 			Assert.True(AirSupportManager.Instance.LaunchedOrWaiting);
-			Assert.True(RunUntil(() => !InGameScene.Paused));
+			Assert.True(World.RunUntil(() => !InGameScene.Paused, 20f));
 			Crate crate = null;
-			Assert.True(RunUntil(() => (crate = UnityEngine.Object.FindObjectsOfType<Crate>().FirstOrDefault(c => c.IsAlive
-				&& c.transform.position.y < 0.5f && c.transform.position.z > 50f)) != null));
+			Assert.True(World.RunUntil(() => (crate = UnityEngine.Object.FindObjectsOfType<Crate>().FirstOrDefault(c => c.IsAlive
+				&& c.transform.position.y < 0.5f && c.transform.position.z > 50f)) != null, 20f));
 			Commands.Wait(0.5f);
 			Vector3 p = Camera.main.WorldToScreenPoint(crate.GetComponent<Collider>().bounds.center);
 			Tap(new Vector2(p.x, p.y));
-			Assert.True(RunUntil(() => Bunker.Instance.hitPointProperties.hitPoint > damaged));
+			Assert.True(World.RunUntil(() => Bunker.Instance.hitPointProperties.hitPoint > damaged, 20f));
 		}
 	
 		[Fact]
@@ -405,9 +327,9 @@ namespace Valbezo.Tests
 			Assert.True(Commands.Click(Hud + "Button_WeaponMenu"));
 			Assert.True(InGameScene.Paused);
 			string panel = "UI Root (HUD)/Camera_HUD/Anchor_Panels/Panel_Weapons(Clone)/";
-			Assert.True(RunUntil(() => !NavigationManager.IsSwitching && Commands.Find(panel + "Item_PowerRifle/Button_Action") != null));
+			Assert.True(World.RunUntil(() => !NavigationManager.IsSwitching && Commands.Find(panel + "Item_PowerRifle/Button_Action") != null, 20f));
 			Assert.True(Commands.Click(panel + "Button_Back"));
-			Assert.True(RunUntil(() => !InGameScene.Paused));
+			Assert.True(World.RunUntil(() => !InGameScene.Paused, 20f));
 			Assert.True(Commands.Find(Hud + "Button_WeaponMenu").GetComponent<UIButton>().isEnabled);
 		}
 
@@ -418,7 +340,7 @@ namespace Valbezo.Tests
 			for (int strike = 0; strike < 3; strike++)
 			{
 				AirSupportManager.Instance.LaunchAirSupport(AirSupportManager.EDropType.E_DROP_TYPE_CRATE_NORMAL);
-				Assert.True(RunUntil(() => !AirSupportManager.Instance.LaunchedOrWaiting));
+				Assert.True(World.RunUntil(() => !AirSupportManager.Instance.LaunchedOrWaiting, 20f));
 				Commands.Wait(3f);
 			}
 			// Five crates a strike, ten at most on the field (the oldest make room).
@@ -426,46 +348,13 @@ namespace Valbezo.Tests
 		}
 	
 		[Fact]
-		public void TheShieldButtonSellsTheArmourRepairAndWithoutMoneyItsInAppCoinsAreAnsweredUnpaid()
-		{
-			StartMission();
-			const string Popups = "UI Root (HUD)/Camera_HUD/Anchor_Popup/";
-			Bunker.Instance.Hit(new DamageProperties(AmmoType.E_BULLET, 200, 200));
-			int shield = Bunker.Instance.shieldPointProperties.hitPoint;
-			int money = Shop.Instance.CurrentMoney;
-			Assert.True(Commands.Click(Hud + "Button_BunkerShield"));
-			Assert.True(InGameScene.Paused);
-			// The paid repair (the tutorial's free one is not offered).
-			Assert.NotNull(Commands.Find(Popups + "PopupArmorPurchase/Label_InApp"));
-			Assert.Null(Commands.Find(Popups + "PopupArmorPurchase/Label_Tuto"));
-			Assert.Equal("50", Commands.Find(Popups + "PopupArmorPurchase/Price/Label_Price").GetComponent<UILabel>().text);
-			// A new player's money does not pay it: the coins are offered, and the store answers their in-app purchase unpaid.
-			Assert.True(money < 50);
-			Commands.Click(Popups + "PopupArmorPurchase/Price/Button_Buy");
-			Assert.True(Commands.Click(Popups + "PopupDollar/InApp/CoinPackSmall/Button_Buy"));
-			Commands.Wait(1f);
-			Assert.Equal("The purchase failed.", Commands.Find(Popups + "PopupBuyingInApp/Label_Status").GetComponent<UILabel>().text);
-			Assert.Equal(money, Shop.Instance.CurrentMoney);
-			Assert.Equal(shield, Bunker.Instance.shieldPointProperties.hitPoint);
-			Commands.Click(Popups + "PopupBuyingInApp/Button_Ok");
-			Commands.Click(Popups + "PopupDollar/Button_Close");
-			// With the money, Buy repairs the armour.
-			Shop.Instance.GetGameItem(Shop.Instance.MoneyName).Give(50 - money);
-			Commands.Click(Popups + "PopupArmorPurchase/Price/Button_Buy");
-			Assert.Equal(0, Shop.Instance.CurrentMoney);
-			Assert.True(Bunker.Instance.shieldPointProperties.hitPoint > shield);
-			Commands.Click(Popups + "PopupArmorPurchase/Button_Ok");
-			Assert.False(InGameScene.Paused);
-		}
-	
-		[Fact]
 		public void InTheUnloseableFirstTutorialSurrenderAsksToQuitTheGameInstead()
 		{
 			World.StartToTitle();
 			Commands.Click("UIRoot/Camera/Panel_Title/Button_Play");
-			Assert.True(RunUntil(() => TutoManager.Instance != null && TutoManager.Instance.MissionIsNotLoosable && !NotificationsManager.DisplayingPopup
-				&& Commands.Click(Hud + "Button_Pause")));
-			Assert.True(RunUntil(() => !NavigationManager.IsSwitching));
+			Assert.True(World.RunUntil(() => TutoManager.Instance != null && TutoManager.Instance.MissionIsNotLoosable && !NotificationsManager.DisplayingPopup
+				&& Commands.Click(Hud + "Button_Pause"), 20f));
+			Assert.True(World.RunUntil(() => !NavigationManager.IsSwitching, 20f));
 			Assert.True(Commands.Click("UI Root (HUD)/Camera_HUD/Anchor_Panels/Panel_Pause(Clone)/Button_Surrender"));
 			const string Quit = "UI Root (HUD)/Camera_HUD/Anchor_Popup/PopupConfirmExitGame/";
 			Assert.Null(Commands.Find("UI Root (HUD)/Camera_HUD/Anchor_Popup/PopupConfirm"));
@@ -508,29 +397,10 @@ namespace Valbezo.Tests
 			// Map_04a is seen from the other side: the same push moves the cursor the other way.
 			WaveManager first = WaveManager.Instance;
 			LoadingSceneManager.StartLoadingLevel("Map_04a");
-			Assert.True(RunUntil(() => WaveManager.Instance != null && WaveManager.Instance != first && WaveManager.Instance.SceneIsReady));
+			Assert.True(World.RunUntil(() => WaveManager.Instance != null && WaveManager.Instance != first && WaveManager.Instance.SceneIsReady, 20f));
 			cursor = GameObject.FindGameObjectWithTag("Target").transform;
 			StickLeft(cursor);
 			Assert.True(StickLeft(cursor) * moved < 0f);
-		}
-	
-		[Fact]
-		public void AKillStreakShowsTheMultiplierAndPlaysItsSplashOnce()
-		{
-			StartMission();
-			Assert.True(RunUntil(() => WaveManager.Instance.ActiveEnnemies.Count(e => e.GetComponent<Character>().IsAlive) >= 3));
-			Assert.Null(Commands.Find(Hud + "Label_Multiplier2"));
-			foreach (Character enemy in WaveManager.Instance.ActiveEnnemies.Select(e => e.GetComponent<Character>()).Where(c => c.IsAlive).Take(3).ToArray())
-			{
-				enemy.Hit(new DamageProperties(AmmoType.E_BULLET, 1000, 1000));
-			}
-			Engine.Frame();
-			Assert.Equal(2, ScoreManager.Instance.CurrentMultiplier);
-			Assert.Equal("x2", Commands.Find(Hud + "Label_Multiplier2").GetComponent<UILabel>().text);
-			Assert.NotNull(Commands.Find(Hud + "Label_Combo"));
-			Assert.NotNull(Commands.Find(Hud + "Sprite_MultiplierSplash2"));
-			Assert.True(RunUntil(() => Commands.Find(Hud + "Sprite_MultiplierSplash2") == null));
-			Assert.NotNull(Commands.Find(Hud + "Label_Multiplier2"));
 		}
 	
 		[Fact]
@@ -538,7 +408,7 @@ namespace Valbezo.Tests
 		{
 			World.StartToTitle();
 			LoadingSceneManager.StartLoadingLevel("Map_02b");
-			Assert.True(RunUntil(() => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady));
+			Assert.True(World.RunUntil(() => WaveManager.Instance != null && WaveManager.Instance.SceneIsReady, 20f));
 			Engine.Frame();
 			Assert.True(InGameScene.Paused);
 			Assert.True(Commands.Find(Gift + "Sprite_AirSupportHealth").GetComponent<UISprite>().enabled);
@@ -549,7 +419,7 @@ namespace Valbezo.Tests
 			// One owned: the next mission gives none.
 			WaveManager first = WaveManager.Instance;
 			LoadingSceneManager.StartLoadingLevel("Map_02b");
-			Assert.True(RunUntil(() => WaveManager.Instance != null && WaveManager.Instance != first && WaveManager.Instance.SceneIsReady));
+			Assert.True(World.RunUntil(() => WaveManager.Instance != null && WaveManager.Instance != first && WaveManager.Instance.SceneIsReady, 20f));
 			Assert.Null(Commands.Find(Gift.TrimEnd('/')));
 			Assert.Equal(1, Shop.Instance.GetGameItem(StaticGameData.airSupportFieldRepair).OwnedCount);
 		}

@@ -61,9 +61,9 @@ namespace Valbezo.Tests
 		}
 
 		// The start: the age question answered, the title shown.
-		public static void StartToTitle(string folder = null)
+		public static string StartToTitle(string folder = null)
 		{
-			Fresh(folder);
+			folder = Fresh(folder);
 			Boot.Start();
 			// The age question is asked on the first start only.
 			if (RunUntil(() => Commands.Find(CoppaPopup + "Button_Yes") != null || UnityEngine.Object.FindObjectOfType<MainMenuScreenBFF>() != null, 10f)
@@ -72,6 +72,26 @@ namespace Valbezo.Tests
 				Commands.Click(CoppaPopup + "Button_Yes");
 			}
 			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<MainMenuScreenBFF>() != null && !NavigationManager.IsSwitching, 10f));
+			return folder;
+		}
+
+		// What the program prints (standard output and errors) while run runs.
+		public static string Printed(Action run)
+		{
+			TextWriter output = Console.Out, error = Console.Error;
+			StringWriter printed = new StringWriter();
+			Console.SetOut(printed);
+			Console.SetError(printed);
+			try
+			{
+				run();
+			}
+			finally
+			{
+				Console.SetOut(output);
+				Console.SetError(error);
+			}
+			return printed.ToString();
 		}
 
 		/// The runtime runs a static constructor once; its body is called again through its code pointer.
