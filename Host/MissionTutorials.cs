@@ -10,7 +10,7 @@ namespace ValbezoHost
 	public static class MissionTutorials
 	{
 		// Built once per process (the host's statics are reset with the world in tests).
-		static GameObject _first, _second, _machineGun, _dedeLaBraise, _cover, _autoFire, _goodBy;
+		static GameObject _first, _second, _third, _visibility, _machineGun, _dedeLaBraise, _cover, _autoFire, _goodBy;
 		static HittableTarget _target;
 		static GameObject[] _crates;
 		static CratePattern[] _cratePatterns;
@@ -73,6 +73,8 @@ namespace ValbezoHost
 			TutoInstantiator tutos = Child<TutoInstantiator>(null, "TutoInstantiator");
 			Set(tutos, "_tutoFirstMissionPrefab", _first);
 			Set(tutos, "_tutoSecondMissionPrefab", _second);
+			Set(tutos, "_tutoThirdMissionPrefab", _third);
+			Set(tutos, "_tutoVisibilityAndDestructiblePrefab", _visibility);
 			Set(tutos, "_tutoMachineGunPrefab", _machineGun);
 			Set(tutos, "_tutoDedeLaBraisePrefab", _dedeLaBraise);
 			Set(tutos, "_tutoCoverPrefab", _cover);
@@ -171,8 +173,16 @@ namespace ValbezoHost
 			TutoGoodBy goodBy = Tuto<TutoGoodBy>("PFB_TutoGoodBy", narrative);
 			Narratives(goodBy, "GoodBy");
 
+			TutoThirdMission third = Tuto<TutoThirdMission>("PFB_TutoThirdMission", narrative);
+			Narratives(third, "ThirdMission");
+
+			TutoVisibilityAndDestructible visibility = Tuto<TutoVisibilityAndDestructible>("PFB_TutoVisibilityAndDestructible", narrative);
+			Narratives(visibility, "VisibilityAndDestructible");
+
 			_first = first.gameObject;
 			_second = second.gameObject;
+			_third = third.gameObject;
+			_visibility = visibility.gameObject;
 			_machineGun = machineGun.gameObject;
 			_dedeLaBraise = dede.gameObject;
 			_cover = cover.gameObject;

@@ -202,7 +202,7 @@ namespace Valbezo.Tests
 			Assert.False(Hint("BRIEF"));
 			Assert.Equal("Map_02b", LoadingSceneManager.CurrentLevelName);
 
-			// Once the map tutorial is over (hasFinishTuto3: read by the game, written by no file of it): map -> weapons -> rifle upgrade.
+			// Once the map tutorial is over (hasFinishTuto3, saved by the third mission's win): map -> weapons -> rifle upgrade.
 			string folder = StartAtTitle(Save.Replace("\"hasFinishTutoUpgrade\":true,", "").Replace("}}", "},\"1\":{\"Dollars\":300,\"PowerRifle\":1}}"));
 			Tap("Panel_Title/Button_Play");
 			Assert.True(Hint("MAP_TO_WEAPON"));

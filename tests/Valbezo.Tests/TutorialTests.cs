@@ -154,6 +154,34 @@ namespace Valbezo.Tests
 			Assert.False(TutoManager.ShouldLaunchTutoMission2);
 		}
 
+		// From the save the game writes after the two tutorial missions, the map's mission 3 runs its tutorial (a narrative
+		// text, the waves); won, it ends the map tutorial: the flag is saved and the map's Weapons tab opens the weapons.
+		[Fact]
+		public void TheThirdMissionWonEndsTheMapTutorial()
+		{
+			string folder = World.Fresh();
+			File.WriteAllText(Path.Combine(folder, "usersettings.json"), "{\"2\":{\"AgeCriteriaMet\":true},\"0\":{\"hasLaunchedGame\":true,"
+				+ "\"SplashFirstStart\":false,\"EquippedDoubleFingerSlideWeapon\":0,\"EquippedDoubleLongPressWeapon\":9,\"EquippedLongPressWeapon\":3,"
+				+ "\"EquippedTapWeapon\":2,\"Map_01E_MISSION_EASY\":true,\"Map_02aE_MISSION_EASY\":true,\"hasFinishTuto1\":true,\"hasFinishTuto2\":true},"
+				+ "\"1\":{\"PowerRifle\":1,\"PowerMortar\":1,\"PowerNapalm\":1,\"AirSupportFieldRepair\":2,\"Dollars\":141}}");
+			World.StartToTitle(folder);
+			Assert.True(TutoManager.ShouldDisplayTutoMap);
+			foreach (string button in new[] { "Panel_Title/Button_Play", "Panel_Map/Map_Europe(Clone)/Map_02b", "Panel_Brief/Button_Start" })
+			{
+				Assert.True(Commands.Click("UIRoot/Camera/" + button), button);
+				Commands.Wait(1f);
+			}
+			Assert.True(World.RunUntil(() => TutoManager.Instance is TutoThirdMission && UnityEngine.Object.FindObjectOfType<NarrativeText>() != null, 20f));
+			Assert.True(Play(() => Commands.Find(Action) != null && Commands.Find(Action).GetComponent<UIButton>().isEnabled, 300f));
+			Assert.True(ScoreManager.MissionIsWon("Map_02b", WaveManager.EMission.E_MISSION_EASY));
+			Commands.Click(Action);
+			Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectOfType<MapMenuScreenBFF>() != null && !NavigationManager.IsSwitching, 20f));
+			Assert.True(Commands.Click("UIRoot/Camera/Panel_NavigationBar/Button_Weapons"));
+			Assert.True(World.RunUntil(() => Commands.Find("UIRoot/Camera/Panel_Weapons") != null, 5f));
+			World.StartToTitle(folder);
+			Assert.False(TutoManager.ShouldDisplayTutoMap);
+		}
+
 		// Loads the level for that mission, as the map's brief does, and gives the tutorial it runs (null: none).
 		static Type TutoOn(string level, WaveManager.EMission mission = WaveManager.EMission.E_MISSION_EASY)
 		{
@@ -182,16 +210,18 @@ namespace Valbezo.Tests
 			Assert.Null(TutoOn("Map_05b"));
 		}
 
-		// The tutorials of later maps run their chain, then hand over to the waves. The cover one saves its flag where
-		// TutoInstantiator reads it, and with the visibility one done (a flag no file of the first commit writes) it hands
-		// over to the good-bye tutorial, which saves its own before the first wave.
+		// The tutorials of later maps run their chain, then hand over to the waves. Map_03a's runs once: it saves its flag
+		// and launches the first wave; the cover one saves its flag too, and with both done (where TutoInstantiator reads
+		// them) it hands over to the good-bye tutorial, which saves its own before the first wave.
 		[Fact]
 		public void TheLaterTutorialsRunTheirChainsThenLaunchTheWavesOrTheGoodBye()
 		{
 			World.StartToTitle();
 			Shop.Instance.GetGameItem("PowerRifle").Give(1);
 			Shop.Instance.GetGameItem("PowerMortar").Give(1);
-			UserSettingsSystem.CurrentSave.SetStoredValue(EEnvDict.E_ACCOUNT, "hasFinishTutoVisibilityAndDestructible", true);
+			Assert.Equal(typeof(TutoVisibilityAndDestructible), TutoOn("Map_03a"));
+			Assert.True(WaveManager.Instance.FirstWaveHasBeenLaunched);
+			Assert.Null(TutoOn("Map_03a"));
 			foreach (string map in new[] { "Map_03b", "Map_04b", "Map_05a", "Map_05b" })
 			{
 				TutoOn(map);
