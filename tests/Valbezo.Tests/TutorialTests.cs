@@ -88,25 +88,6 @@ namespace Valbezo.Tests
 			return done();
 		}
 
-		// What the program prints (standard output and errors) while run runs.
-		static string Printed(Action run)
-		{
-			TextWriter output = Console.Out, error = Console.Error;
-			StringWriter printed = new StringWriter();
-			Console.SetOut(printed);
-			Console.SetError(printed);
-			try
-			{
-				run();
-			}
-			finally
-			{
-				Console.SetOut(output);
-				Console.SetError(error);
-			}
-			return printed.ToString();
-		}
-
 		[Fact]
 		public void TheFirstTutorialRunsItsChainToTheResultSavesItsFlagAndLoadsTheSecond()
 		{
@@ -117,7 +98,7 @@ namespace Valbezo.Tests
 			HittableTarget[] targets = UnityEngine.Object.FindObjectOfType<TutoFirstMission>().GetComponentsInChildren<HittableTarget>(true);
 			// The first narrative text shows in the HUD once the first popup is closed.
 			Assert.True(Play(() => UnityEngine.Object.FindObjectOfType<NarrativeText>() != null, 10f));
-			string printed = Printed(() => Assert.True(Play(() => Commands.Find(Action) != null && Commands.Find(Action).GetComponent<UIButton>().isEnabled, 300f)));
+			string printed = World.Printed(() => Assert.True(Play(() => Commands.Find(Action) != null && Commands.Find(Action).GetComponent<UIButton>().isEnabled, 300f)));
 			// The practice ended with every target down, and the victory came after the last step.
 			Assert.Equal(3, targets.Count(target => !target.IsAlive));
 			Assert.DoesNotContain("[TutoFirstMission] Should not be here", printed);
