@@ -377,6 +377,8 @@ public abstract class AbstractWeapon : MonoBehaviour
 	/// </summary>
 	private void OnDestroy()
 	{
+		WaveManager.SceneIsReadyEvent -= EnableInputsAtSceneIsReady;
+
 		if(_registeredOnExitScene)
 		{
 			OnStartExitInGameScene();
