@@ -20,6 +20,7 @@ public class AfterDisableMessageSender : MonoBehaviour
         if (this.isEnable == true)
         {
             this.target.SendMessage(this.functionName);
+            this.isEnable = false;
         }
     }
 }
