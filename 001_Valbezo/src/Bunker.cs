@@ -37,6 +37,7 @@ public class Bunker : MonoBehaviour
         {
             OnStartExitScene();
         }
+        Crate.RewardHasBeenEarnedEvent -= HealBunker;
         _accessor.DismissAccessor();
         _accessor = null;
     }
