@@ -170,6 +170,7 @@ public class CameraController : MonoBehaviour, IShackableCameraController {
 				_advancement += Time.deltaTime * moveToCoefficient;
 			}
 			if (_advancement >= 1.0f) {
+				_baseCamPos = _destPos;
 				_useCustomMoveToCefficient = false;
 				_cameraControlState = ECameraControlState.E_INPUTS;
 				CallCallback();
@@ -256,7 +257,10 @@ public class CameraController : MonoBehaviour, IShackableCameraController {
 	}
 	
 	public void StopCutscene() {
-		animation.Stop();
+		Animation anim = (_animation == null? animation : _animation);
+		if (anim != null) {
+			anim.Stop();
+		}
 		_cameraControlState = ECameraControlState.E_INPUTS;
 		MoveCamera();
 		CallCallback();
