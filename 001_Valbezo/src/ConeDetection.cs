@@ -30,6 +30,7 @@ public class ConeDetection : MonoBehaviour
 		_currentDetector	= 0;
 		_rejectedsHittables.Clear();
 		_timer.TimerDuration = detectionInterval;
+		_timer.timerEndedEvent -= Detect;
 		_timer.timerEndedEvent += Detect;
 		_timer.Stop();
 		_timer.StartTimer();
