@@ -59,9 +59,8 @@ public class FacebookMenu : MonoBehaviour
 
             if (fbSystem.IsLoggedIn) {
                 OnFacebookLogin (true);
-            } else {
-                fbSystem.loginCompletedEvent += OnFacebookLogin;
             }
+            fbSystem.loginCompletedEvent += OnFacebookLogin;
 
             //event
             fbSystem.loggedOutEvent += OnFacebookLogout;
@@ -99,7 +98,7 @@ public class FacebookMenu : MonoBehaviour
             _isAskingLike = true;
             ValbezoDebug.Log ("OnEnable RequestLikes");
             FacebookSystem.Instance.LikesHelper.RequestLikes ((res) => {
-                _isAskingLike = false;
+                LikesConfirmation(res);
             }, new string[] { HOGID, AMAID, ValbezoID });
         }
         NavigationManager.Instance.AskForBannerChangeState(NavigationManager.EBanner.BottomBanner, false);
@@ -116,7 +115,7 @@ public class FacebookMenu : MonoBehaviour
                 FacebookSystem.Instance.LikesHelper.RequestLikes((res) =>
                 {
 
-                    _isAskingLike = false;
+                    LikesConfirmation(res);
                 }, new string[] { HOGID, AMAID, ValbezoID });
             }
         }
