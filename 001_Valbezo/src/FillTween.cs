@@ -14,6 +14,7 @@ public class FillTween : MonoBehaviour {
     }
     public void StartFilling (float fFrom, float fTo, float time){
         _sprite = GetComponent<UISprite>() as UISprite;
+        _sprite.fillAmount = fFrom;
 
         _speed = (fTo - fFrom)/time;
         _to = fTo;
