@@ -16,7 +16,8 @@ public class HUDInGameOnScreenIcons : MonoBehaviour
 		Camera gameCamera = cameraController.GetComponent<Camera>();
 		
 		_gameCamera = gameCamera;
-		_hudCamera = GameObject.Find("Camera_HUD").GetComponent<Camera>();
+		GameObject hudCameraObject = GameObject.Find("Camera_HUD");
+		_hudCamera = (hudCameraObject != null) ? hudCameraObject.GetComponent<Camera>() : null;
 		if(_hudCamera != null)
 		{
 			_baseHudCameraPosition = _hudCamera.transform.position;
@@ -55,6 +56,14 @@ public class HUDInGameOnScreenIcons : MonoBehaviour
 		_crateDollarsPool.Start( CrateManager.Instance.gameObject, Pool.DeactivateBasicFunction, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction );
 		_crateHealthPool.Start( CrateManager.Instance.gameObject, Pool.DeactivateBasicFunction, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction );
 		_crateWarGoodyPool.Start( CrateManager.Instance.gameObject, Pool.DeactivateBasicFunction, Pool.ActivateBasicFunction, Pool.DeactivateBasicFunction );
+	}
+	
+	/**
+	 * MonoBehaviour
+	 */
+	void OnDestroy()
+	{
+		Crate.RewardHasBeenEarnedEvent -= CrateRewardHasBeenEarned;
 	}
 	
 	/**
@@ -239,7 +248,7 @@ public class HUDInGameOnScreenIcons : MonoBehaviour
 					{
 						zValue = redIconZValue;
 						float timeSinceLastShot = character.controller.GetController<CharacterControllerShooting>().TimeSinceLastShot;
-						float tempCoef = (timeSinceLastShot >= _redDotBumbAnimation.length) ? 1f : 1f + _redDotBumbAnimation.Evaluate(timeSinceLastShot);
+						float tempCoef = (_redDotBumbAnimation.length == 0 || timeSinceLastShot >= _redDotBumbAnimation[_redDotBumbAnimation.length - 1].time) ? 1f : 1f + _redDotBumbAnimation.Evaluate(timeSinceLastShot);
 						scale = new Vector3( _redIconScale.x * tempCoef, _redIconScale.y * tempCoef, 1f );
 						
 						icon = _redIconPool[redCount];
