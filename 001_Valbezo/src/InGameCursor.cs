@@ -31,8 +31,8 @@ public class InGameCursor
 	public Vector2 CameraSpacePosition { get { return ScreenSpaceToCameraSpace(_screenSpacePosition); } }
 	public Vector2 CenteredScreenSpacePosition { get { return ScreenSpaceToCenteredScreenSpace(_screenSpacePosition); } }	
 	public Vector2 ScreenSpaceMove { get { return _screenSpaceMove; } }
-	public Vector2 CameraSpaceMove { get { return ScreenSpaceToCameraSpace(_screenSpaceMove); } }
-	public Vector2 CenteredScreenSpaceMove { get { return ScreenSpaceToCenteredScreenSpace(_screenSpaceMove); } }
+	public Vector2 CameraSpaceMove { get { return ScreenSpaceToCameraSpace(_screenSpaceMove) + Vector2.one; } }
+	public Vector2 CenteredScreenSpaceMove { get { return _screenSpaceMove; } }
 	
 	public bool WasOnHittableOnBeganGesture { get { return (_raycastedHittableOnBeganGesture != null); } }
 	public Hittable ClosestHittableOnBeganGesture { get { return _raycastedHittableOnBeganGesture; } }
