@@ -371,6 +371,7 @@ public class InGameInputController : MonoBehaviour {
 
 		case EInGameState.SIMPLE_DRAG_DOUBLE_LONG_PRESS:
 			InputStateMachine.Instance[InputStateMachine.EInputState.DRAG].leavingState -= OnLeavingDoubleLongPressSimpleDrag;
+			InputStateMachine.Instance[InputStateMachine.EInputState.LONG_PRESS_LOADING].leavingState -= OnLeavingSimpleLongPressLoadingOnContextualPower;
 			weaponDoubleLongPressEvents.End();
 			break;
 
