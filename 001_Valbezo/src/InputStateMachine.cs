@@ -462,7 +462,7 @@ public class InputStateMachine : MonoBehaviour, IEnumerable<InputStateMachine.In
 
 		public void TakeSnapshot ()
 		{
-			_mousePositionAtSnapshot = Input.mousePosition.XY();
+			_mousePositionAtSnapshot = Position;
 		}
 
 		public float MovementSinceLastSnapshot
