@@ -17,6 +17,7 @@ public class LeaderboardsScreen : MonoBehaviour {
 
     private int nextPageToLoad = 1; // -1 = No more pages to load
     private int iSize = 10;
+    private int _pendingLoads = 0;
 
     public void setTitle(ELeaderboardsBFF diff)
     {
@@ -92,10 +93,13 @@ public class LeaderboardsScreen : MonoBehaviour {
 
         showLoading(true);
 
+        int pageToLoad = nextPageToLoad;
+        ++_pendingLoads;
         UserGameCenter.Instance.ReadRankingPage(_difficulty.ToString(), new RankingReaderFilter(ERankingReaderPopulationFilter.E_FRIENDS), iSize,
             new System.Action<EUserGameCenterResult, RankingReaderPage>((EUserGameCenterResult result, RankingReaderPage page) =>
         {
-            ValbezoDebug.Log("[LeaderboardsScreen] Tried to load page " + nextPageToLoad + ": " + result);
+            --_pendingLoads;
+            ValbezoDebug.Log("[LeaderboardsScreen] Tried to load page " + pageToLoad + ": " + result);
 
             if (result == EUserGameCenterResult.E_SUCCESS)
             {
@@ -103,7 +107,7 @@ public class LeaderboardsScreen : MonoBehaviour {
                 {
                     RankingRow row = new RankingRow();
                     if (page.GetRow(i, out row))
-                        createLeaderboardItem(new Vector3(0, -(((nextPageToLoad - 1) * iSize + i) * 100), 0), row.username, row.rank.ToString(), row.rating);
+                        createLeaderboardItem(new Vector3(0, -(((pageToLoad - 1) * iSize + i) * 100), 0), row.username, row.rank.ToString(), row.rating);
                 }
 
                 _loading.transform.localPosition = new Vector3(0, -((_UIGrid.transform.childCount - 1) * 100), 0);
@@ -154,7 +158,7 @@ public class LeaderboardsScreen : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        if (nextPageToLoad != -1)
+        if (nextPageToLoad != -1 && _loading != null && _pendingLoads == 0)
         {
             UIScrollView sc = _SlidingPanel.GetComponent<UIScrollView>();
             double scrollValue = sc.bounds.size.y != 0 ? (_SlidingPanel.transform.localPosition.y / (sc.bounds.size.y)) : 1;
