@@ -81,7 +81,8 @@ public class Mine : MonoBehaviour
 
     void TriggerMine()
     {
-        _mineTriggering.StopTrigger();
+        if (_mineTriggering != null)
+            _mineTriggering.StopTrigger();
         _waitForEnemyToTriggerMine = false;
 
         if (_triggeredMineCallback != null)
