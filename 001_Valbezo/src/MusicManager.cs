@@ -20,6 +20,11 @@ public class MusicManager : MonoBehaviour
         _instance = null;
     }
 
+    void OnEnable()
+    {
+        _instance = this;
+    }
+
     private bool _waitSystemAudioInitialization;
 
     void Awake()
