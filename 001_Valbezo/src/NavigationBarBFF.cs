@@ -36,7 +36,10 @@ public class NavigationBarBFF : MonoBehaviour
     
     private void OnDestroy ()
     {
-        _instance = null;
+        if (_instance == this)
+        {
+            _instance = null;
+        }
     }
 
     private void OnStateChanged ()
