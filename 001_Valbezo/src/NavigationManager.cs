@@ -397,7 +397,7 @@ public class NavigationManager : MonoBehaviour {
 
                 if (_botBanner == null)
                 {
-                    TopBannerScreenEvents top = FindObjectOfType(typeof(NavigationBarBFF)) as TopBannerScreenEvents;
+                    NavigationBarBFF top = FindObjectOfType(typeof(NavigationBarBFF)) as NavigationBarBFF;
                     if (top != null)
                     {
                         _botBanner = top.GetComponent<UIPanel>();
