@@ -12,16 +12,17 @@ public class OBB3d
 
         _center = center;
 
-		_vertexes = new Vector3[6];
+		_vertexes = new Vector3[8];
 
         _axis = axis;
 
-		_vertexes[0] = center + extents.x * _axis[0];
-		_vertexes[1] = center - extents.x * _axis[0];
-		_vertexes[2] = center + extents.y * _axis[1];
-		_vertexes[3] = center - extents.y * _axis[1];
-		_vertexes[4] = center + extents.z * _axis[2];
-		_vertexes[5] = center - extents.z * _axis[2];
+		for(int i = 0; i < 8; ++i)
+		{
+			_vertexes[i] = center
+				+ ((i & 1) == 0 ? extents.x : -extents.x) * _axis[0]
+				+ ((i & 2) == 0 ? extents.y : -extents.y) * _axis[1]
+				+ ((i & 4) == 0 ? extents.z : -extents.z) * _axis[2];
+		}
 	}
 
 	public OBB3d( BoxCollider collider )
@@ -33,7 +34,7 @@ public class OBB3d
 
 		Transform trans = collider.transform;
 		
-		_vertexes = new Vector3[6];
+		_vertexes = new Vector3[8];
 		
 		_axis = new Vector3[3];
 
@@ -41,19 +42,20 @@ public class OBB3d
 		_axis[1] = Vector3.up;
 		_axis[2] = Vector3.forward;
 		
-		_vertexes[0] = center + extents.x * _axis[0];
-		_vertexes[1] = center - extents.x * _axis[0];
-		_vertexes[2] = center + extents.y * _axis[1];
-		_vertexes[3] = center - extents.y * _axis[1];
-		_vertexes[4] = center + extents.z * _axis[2];
-		_vertexes[5] = center - extents.z * _axis[2];
+		for(int i = 0; i < 8; ++i)
+		{
+			_vertexes[i] = center
+				+ ((i & 1) == 0 ? extents.x : -extents.x) * _axis[0]
+				+ ((i & 2) == 0 ? extents.y : -extents.y) * _axis[1]
+				+ ((i & 4) == 0 ? extents.z : -extents.z) * _axis[2];
+		}
 		
 		for(int i = 0, imax = 3; i < imax; ++i)
 		{
 			_axis[i] = trans.TransformDirection(_axis[i]);
 		}
 		
-		for(int i = 0, imax = 6; i < imax; ++i)
+		for(int i = 0, imax = 8; i < imax; ++i)
 		{
 			_vertexes[i] = trans.TransformPoint(_vertexes[i]);
 		}
@@ -64,7 +66,7 @@ public class OBB3d
 	{
 		min = max = Vector3.Dot( axis, o._vertexes[0] );
 		
-		for(int i = 1; i < 6; ++i)
+		for(int i = 1; i < o._vertexes.Length; ++i)
 		{
 			float dotValue = Vector3.Dot( axis, o._vertexes[i] );
 			min = Mathf.Min( min, dotValue );
@@ -95,6 +97,19 @@ public class OBB3d
 			
 			if(max1 < min2 || max2 < min1)
 				return false;
+		}
+
+		for(int i = 0; i < 3; ++i)
+		{
+			for(int j = 0; j < 3; ++j)
+			{
+				Vector3 axis = Vector3.Cross(o1._axis[i], o2._axis[j]);
+				GetInterval(o1, axis, ref min1, ref max1);
+				GetInterval(o2, axis, ref min2, ref max2);
+
+				if(max1 < min2 || max2 < min1)
+					return false;
+			}
 		}
 
 		return true;
