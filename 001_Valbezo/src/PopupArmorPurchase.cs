@@ -21,6 +21,11 @@ public class PopupArmorPurchase : AbstractValbezoPopup
     private void OnClickOK()
     {
         OnFinish();
+
+        if (_isInTuto)
+        {
+            Bunker.Instance.HitPointHasChanged -= CheckShieldHp;
+        }
         
         if (InGameScene.IsInGame && !_wasPausedBeforeShowPopup)
         {
