@@ -97,7 +97,7 @@ public class PowerProjectileDirectionnalWithRotation : AbstractProjectileFx
 
 		transform.position = _sourcePos;
 		
-		transform.LookAt(_direction, Vector3.up);
+		transform.LookAt(transform.position + _direction, Vector3.up);
 		transform.Rotate(_rotationAxis, -_rotationSpeed * duration, Space.World);
 
 		_currentRatio = 0.0f;
@@ -135,7 +135,7 @@ public class PowerProjectileDirectionnalWithRotation : AbstractProjectileFx
 				_moving = false;
 				// LookAt is applied again to remove the spin left over because the frame times do
 				// not add up exactly to the duration.
-				transform.LookAt(_direction, Vector3.up);
+				transform.LookAt(transform.position + _direction, Vector3.up);
 				OnEndFxEvent();
 			}
 		}
