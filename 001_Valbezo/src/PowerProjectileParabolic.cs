@@ -161,6 +161,13 @@ public class PowerProjectileParabolic : AbstractProjectileFx
 
 			if(_currentAbscissa >= _endAbscissa)
 			{
+				if(_currentAbscissa >= _hitAbscissa && !_hasHit)
+				{
+					Vector3 lastPosition = transform.position;
+					transform.position = _localFunction.GetPosition(_hitAbscissa);
+					OnHitFxEvent();
+					transform.position = lastPosition;
+				}
 				_hasHit = false;
 				_currentAbscissa = float.MinValue;
 				_previousPosition = Vector3.zero;
