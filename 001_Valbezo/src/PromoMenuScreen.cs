@@ -69,13 +69,11 @@ public class PromoMenuScreen : MonoBehaviour
 		PromoMenuShopItems.Sort((shopEntry1, shopEntry2) => { 
 			                                                  int shopIndex1 = 0;
                                                               int shopIndex2 = 0;
-			                                                  if (!Int32.TryParse(shopEntry1.GetTagValue("AppearInOffersMenu"), out shopIndex1))
+			                                                  bool valid1 = Int32.TryParse(shopEntry1.GetTagValue("AppearInOffersMenu"), out shopIndex1);
+			                                                  bool valid2 = Int32.TryParse(shopEntry2.GetTagValue("AppearInOffersMenu"), out shopIndex2);
+			                                                  if (!valid1 || !valid2)
 			                                                  {
-																  return 1;
-                                                              }
-			                                                  if (!Int32.TryParse(shopEntry2.GetTagValue("AppearInOffersMenu"), out shopIndex2))
-			                                                  {
-																  return -1;
+																  return valid1 == valid2 ? 0 : (valid1 ? -1 : 1);
                                                               }
 																
 			                                                  return shopIndex1 < shopIndex2 ? -1 : shopIndex1 == shopIndex2 ? 0 : 1;
