@@ -150,7 +150,7 @@ public class RangeFeedback : MonoBehaviour
     {
         if(_blinking && !InGameScene.Paused)
         {
-            _blinkingTime += Time.deltaTime * _blinkingInverseDuration;
+            _blinkingTime += Time.deltaTime;
             if(_blinkingTime >= _blinkingDuration)
             {
                 _blinkingTime = _blinkingDuration;
