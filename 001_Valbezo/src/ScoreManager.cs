@@ -188,6 +188,8 @@ public class ScoreManager : MonoBehaviour
     {
         bool victory;
 
+        eMission            = eMission == WaveManager.EMission.E_MISSION_TUTO ? WaveManager.EMission.E_MISSION_EASY : eMission;
+
         string key          = levelName + eMission;
         
         return Valbezo.UserSettingsSystem.CurrentSave.GetStoredValue(Valbezo.EEnvDict.E_SCOPE_CURRENT_ENV, key, out victory) && victory;
@@ -340,6 +342,8 @@ public class ScoreManager : MonoBehaviour
 		_registeredOnExitScene = false;
 
 		Character.SomethingHappenToAnyCharacter			-= HandleCharacterSomethingHappenToAnyCharacter;
+
+        WarGoodiesManager.WarGoodyHasBeenEarned         -= HandleWarGoodyHasBeenEarned;
 	}
 	
 	private void Update()
@@ -882,7 +886,7 @@ public class ScoreManager : MonoBehaviour
 
 	public static string CurrentMissionName()
 	{
-		return StaticGameData.mapInfos[CurrentMissionIndex()].mapName;
+		return StaticGameData.mapInfos[Mathf.Min(CurrentMissionIndex(), StaticGameData.mapInfos.Length - 1)].mapName;
 	}
 	
 	public static int CurrentMissionNumber()
