@@ -144,7 +144,7 @@ public class ShootProperties {
             return _currentStandAnimationName;
         }
         set {
-            Animation ch = _character.Child.animation;
+            Animation ch = _character != null ? _character.Child.animation : null;
             if (_character != null && _character.CharacterState == Character.ECharacterState.E_CHARACTER_STATE_STANDING) {
                 if (ch.IsPlaying(value)) {
                     ch.Rewind();
