@@ -66,6 +66,8 @@ public class TextCounter : MonoBehaviour {
 	private float _speed;
 	private int _threshold;
 	private IIntegerFormatter _formatter;
+	private Color _baseColor;
+	private bool _colored;
 
 	///<summary>
 	///Starts the number rolling.
@@ -115,6 +117,10 @@ public class TextCounter : MonoBehaviour {
 	public void StartCounting(int iFrom, int iTo, float time, int threshold, IIntegerFormatter formatter)
 	{
 		_formatter = formatter;
+		if (_colored) {
+			_counterLabel.color = _baseColor;
+			_colored = false;
+		}
 		_to = iTo;
 		_current = iFrom;
 		_roll = true;
@@ -136,6 +142,10 @@ public class TextCounter : MonoBehaviour {
 			_current += Time.deltaTime * _speed;
 			_counterLabel.text = (_formatter == null) ? Mathf.RoundToInt (_current).ToString () : _formatter.Format (Mathf.RoundToInt (_current));
 			if (_current > _threshold) {
+				if (!_colored) {
+					_baseColor = _counterLabel.color;
+					_colored = true;
+				}
 				_counterLabel.color = Color.green;
 			}
 			if (_current >= _to) {
