@@ -191,6 +191,7 @@ public class TopBannerScreenEvents : MonoBehaviour
 		
 		NotificationsManager.AllPopupAreFinished -= RelaunchAds;
 		NotificationsManager.AllFloatingTextAreFinished -= RelaunchAds;
+		Shop.Instance.moneyHasChangedEvent -= MoneyHasChanged;
 	}
 
 	public void MoveEnvelope() // Call from anywhere in order to move the envelope of Free $$
@@ -318,6 +319,7 @@ public class TopBannerScreenEvents : MonoBehaviour
 
         // The counter finishes only in a later Update, so subscribing after starting still catches
         // the end event.
+        _xpStats.GetComponent<TextCounter>().EndTextCounting -= EndXpUpdate;
         _xpStats.GetComponent<TextCounter>().EndTextCounting += EndXpUpdate;
     }
 
