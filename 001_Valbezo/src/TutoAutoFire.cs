@@ -42,6 +42,7 @@ public class TutoAutoFire : TutoManager
         
     override protected void ExtraDestroy()
     {
+        WaveManager.SceneIsReadyEvent -= SceneIsReady;
         // Runs the exit handler when the object is destroyed before the scene exit event, so the
         // subscription is removed and the flag cleared.
         if (_autoFireRegisteredOnExitScene)
