@@ -61,6 +61,9 @@ public class TutoCover : TutoManager
 	{
 		WaveManager.SceneIsReadyEvent -= SceneIsReady;
 
+		if (this == null)
+			return;
+
 		_theCharacter = WaveManager.Instance.GetACharacter(Character.ECharacterType.E_CHAR_TYPE_TROOPER).GetComponent<Character>();
 
 		_theCharacter.transform.position = _characterPosition;
