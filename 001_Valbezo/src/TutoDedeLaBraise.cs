@@ -154,6 +154,7 @@ public class TutoDedeLaBraise : TutoManager
 
     void OnStartExitScene()
     {
+        WaveManager.SceneIsReadyEvent -= SceneIsReady;
         WaveManager.Instance.notAnyoneLeft -= NotAnyoneLeft;
 
         InGameScene.StartExitInGameSceneEvent -= OnStartExitScene;
