@@ -224,6 +224,7 @@ public class TutoInstantiator : MonoBehaviour
 			{
 				ValbezoDebug.Log("[TutoInstantiator] Tuto Deactivated!");
 				WaveManager.Instance.LaunchWave();
+				return;
 			}
 
 			// Event tutos
