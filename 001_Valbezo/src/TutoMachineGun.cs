@@ -53,7 +53,7 @@ public class TutoMachineGun : TutoManager
 		_bernardLaGachette = !UserSettingsSystem.CurrentSave.GetStoredValue(EEnvDict.E_MISSION, "Map_03b"+WaveManager.EMission.E_MISSION_EASY, out hasBernardLaGachetteTuto) || !hasBernardLaGachetteTuto;
 		InGameScene.StartExitInGameSceneEvent += OnlyOnStartExitScene;
 		if (WaveManager.Instance != null && WaveManager.Instance.SceneIsReady) {
-			Wait (_timeBeforePopupTutoMachineGun, DisplayMachineGunPopup);
+			Wait (_timeBeforePopupBernarLaGachette, DisplayBernardLaGachettePopup);
 		} else {
 			WaveManager.SceneIsReadyEvent += SceneIsReady;
 		}
