@@ -96,6 +96,11 @@ public class TutoSecondMission : TutoManager
 	}
 	#endregion
 
+	protected override void ExtraDestroy(){
+		WaveManager.LateSceneIsReadyEvent -= SceneIsReady;
+		WaveManager.MissionHasReallyFinishedEvent -= HideNarrative;
+	}
+
 	private void HideNarrative(bool bVictory, WaveManager.MissionDescription missionDescription){
 		WaveManager.MissionHasReallyFinishedEvent -= HideNarrative;
 		HideNarrativeText();

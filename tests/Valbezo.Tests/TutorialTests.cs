@@ -131,6 +131,8 @@ namespace Valbezo.Tests
 			Commands.Click(Action);
 			Assert.True(World.RunUntil(() => UnityEngine.Object.FindObjectOfType<MapMenuScreenBFF>() != null, 20f));
 			Assert.Equal("MainMenu", LoadingSceneManager.CurrentLevelName);
+			// The tutorial left with its mission: the in-game scene's exit is over.
+			Assert.False(InGameScene.IsExitingInGame);
 			World.StartToTitle(folder);
 			Assert.False(TutoManager.ShouldLaunchTutoMission2);
 		}
