@@ -222,11 +222,11 @@ public class ValbezoGame : MonoBehaviour {
         if (BuildConfigVariables.Instance.ContainsVariable("com.valbezo.game.debug.moneyOnStart"))
         {
             int val = 100;
-            // TryParse sets val to 0 when parsing fails, replacing the default of 100.
             bool couldParse = int.TryParse(BuildConfigVariables.Instance["com.valbezo.game.debug.moneyOnStart"], out val);
             if (!couldParse)
             {
                 ValbezoDebug.Log("[ValbezoGame] Can't parse value of \"com.valbezo.game.debug.moneyOnStart\" build config variable, can't give money");
+                return;
             }
 
             bool isFirstTime;
