@@ -105,7 +105,7 @@ public class WarGoodiesManager : MonoBehaviour
             float cumul = 0.0f;
             int warGoodyIndex = -1;
 
-            while (cumul < randomProba)
+            while (cumul <= 0.0f || cumul < randomProba)
             {
                 warGoodyIndex++;
                 cumul += _warGoodies[warGoodyIndex].Probability;
@@ -204,7 +204,7 @@ public class WarGoodiesManager : MonoBehaviour
             float cumul = 0;
             int warGoodyIndex = -1;
 
-            while (cumul < randomProba)
+            while (cumul <= 0.0f || cumul < randomProba)
             {
                 ++warGoodyIndex;
                 cumul += _warGoodyCollections[warGoodyIndex].Probability;
@@ -288,6 +288,13 @@ public class WarGoodiesManager : MonoBehaviour
             {
                 Valbezo.UserSettingsSystem.CurrentSave.SetStoredValue(Valbezo.EEnvDict.E_ENV_DICT_DEFAULT, "WarGoodyCollection" + i, true);
             }
+        }
+
+        _totalProbability = 0.0f;
+
+        foreach (var collection in _warGoodyCollections)
+        {
+            _totalProbability += collection.Probability;
         }
     }
 
