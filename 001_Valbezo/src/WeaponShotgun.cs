@@ -106,7 +106,7 @@ public class WeaponShotgun : WeaponTapProjectile
 				;
 			float perpendicularDistanceBetweenCenterOfTargetAndTrajectory =
 				Mathf.Sqrt(
-				sqrDistance + 
+				sqrDistance - 
 				distanceBetweenCenterOfTargetAndTrajectory * distanceBetweenCenterOfTargetAndTrajectory);
 			
 			float linearCoeff = -2.0943952f * averageRadius;
@@ -114,7 +114,7 @@ public class WeaponShotgun : WeaponTapProjectile
 			
 			float target_zone_ratio = Mathf.Clamp(linearCoeff * perpendicularDistanceBetweenCenterOfTargetAndTrajectory + linearOffset,
 			                                      0f,
-			                                      volume < zoneSurface ? s : zoneSurface);
+			                                      s < zoneSurface ? s : zoneSurface);
 			
 			float proba = target_zone_ratio * zoneSurfaceReciprocal * _wideShotConfiguration.HitProbabilityMultiplier;
 			
