@@ -327,7 +327,7 @@ public abstract class WeaponSlideZone : AbstractWeapon
 			{
 				if(!_isDraggingPower && hasUpdgradeFireControl && _hittableDetector != null)
 				{
-					if(!_hittableDetector.HittableInArea())
+					if(_hittableDetector.HittableInArea())
 					{
 						ProcessAutoFireAuthorization(true);
 						

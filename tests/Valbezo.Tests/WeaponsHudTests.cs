@@ -158,6 +158,21 @@ namespace Valbezo.Tests
 			Assert.Equal(magazine.maxShells, magazine.currentNbShells);
 			Commands.Execute("release");
 		}
+
+		[Fact]
+		public void WithFireControlAZoneLeftOnEmptyGroundHoldsItsFire()
+		{
+			StartMission("PowerMachineGun", "PowerMachineGunAutoFire");
+			Character enemy = EnemyInShootZone();
+			MagazineProperties magazine = AbstractWeapon.GetInstance(AbstractWeapon.EWeapon.E_MACHINEGUN).Magazine.magazineProperties;
+			Vector3 empty = Camera.main.WorldToScreenPoint(enemy.transform.position + new Vector3(25f, 0f, 0f));
+			Commands.Execute(FormattableString.Invariant($"touch {empty.x:0},{empty.y:0} {empty.x + 10:0},{empty.y:0}"));
+			Commands.Wait(1.5f);
+			Commands.Execute("release");
+			int shells = magazine.currentNbShells;
+			Commands.Wait(3f);
+			Assert.Equal(shells, magazine.currentNbShells);
+		}
 	
 
 		[Fact]
