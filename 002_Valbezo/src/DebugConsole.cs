@@ -373,6 +373,7 @@ public class DebugConsole : MonoBehaviour
     //---------------------------
     private void UpdateDepth()
     {
+        this._choiceHighlightIndex = 0;
         this._minIndex = 0;
         this._maxIndex = this._maxRows * this._maxColumns;
 
@@ -540,7 +541,8 @@ public class DebugConsole : MonoBehaviour
                 this._choiceHighlightIndex++;
                 if (this._choiceHighlightIndex >= this._maxIndex)
                 {
-                    this.UpdateControlButtons();
+                    this._maxIndex += this._maxRows;
+                    this._minIndex += this._maxRows;
                 }
             }
         }
@@ -549,7 +551,8 @@ public class DebugConsole : MonoBehaviour
             this._choiceHighlightIndex--;
             if (this._choiceHighlightIndex < this._minIndex)
             {
-                this.UpdateControlButtons();
+                this._maxIndex -= this._maxRows;
+                this._minIndex -= this._maxRows;
             }
         }
     }
@@ -577,7 +580,7 @@ public class DebugConsole : MonoBehaviour
     private void ConsoleCancel()
     {
         this._cumulatedDeltaTime = 0f;
-        this._consoleCancelEvent = true;
+        this._consoleCancelEvent = this._depth > 0;
         this._choiceHighlightIndex = 0;
     }
 
