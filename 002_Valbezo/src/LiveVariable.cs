@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using MiniJSON;
 using UnityEngine;
 
@@ -29,8 +30,8 @@ public class LiveVariables : IEnumerable<KeyValuePair<string, object>>
     }
     public LiveVariables(LiveVariables copy)
     {
-        _categoriesNameByCategory = new Dictionary<string, List<string>>(copy._categoriesNameByCategory);
-        _variablesNameByCategory = new Dictionary<string, List<string>>(copy._variablesNameByCategory);
+        _categoriesNameByCategory = copy._categoriesNameByCategory.ToDictionary(p => p.Key, p => new List<string>(p.Value));
+        _variablesNameByCategory = copy._variablesNameByCategory.ToDictionary(p => p.Key, p => new List<string>(p.Value));
         _variableDictionary = new Dictionary<string, object>(copy._variableDictionary);
     }
     public LiveVariables()
