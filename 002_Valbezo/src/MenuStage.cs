@@ -61,7 +61,7 @@ public class MenuStage : AbstractStage
 
 		OnLeaveStageAfterTransition();
 
-		foreach(MenuStageComponent stageComponent in GetComponentsInChildren<MenuStageComponent>())
+		foreach(MenuStageComponent stageComponent in GetComponentsInChildren<MenuStageComponent>(true))
 		{
 			stageComponent.OnLeaveStageAfterTransition();
 		}
