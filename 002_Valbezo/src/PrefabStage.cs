@@ -68,7 +68,7 @@ public class PrefabStage : AbstractStage
 
 	protected override void OnEnterStage()
 	{
-		if(_instantiateOnEnterStage && _instantiatedStage == null)
+		if((_instantiateOnEnterStage || _destroyOnLeaveStage) && _instantiatedStage == null)
 		{
 			InstantiateStagePrefab();
 		}
