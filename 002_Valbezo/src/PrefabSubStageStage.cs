@@ -54,7 +54,7 @@ public class PrefabSubStageStage : SubStageInterface
 				// init instantiated stage
 				subStage.GatherInitializationList(this, ref gatheredStageToInit);
 				
-				_subStagesByName.Add(subStagePrefab.name, i);
+				_subStagesByName.Add(subStagePrefab.name, _subStagesInstantiated.Count);
 				_subStagesInstantiated.Add(subStage);
 			}
 		}	
