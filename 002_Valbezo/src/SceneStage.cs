@@ -44,6 +44,12 @@ public class SceneStage : SubStageStageByChildren
 
 	protected override void OnLeaveStage()
 	{
+		_bNeedToCallEnterStage = false;
+		if(_currentLoadingObj != null)
+		{
+			Destroy(_currentLoadingObj);
+			_currentLoadingObj = null;
+		}
 		base.OnLeaveStage();
 	}
 
