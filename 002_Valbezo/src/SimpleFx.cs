@@ -275,7 +275,7 @@ public class SimpleFx : AbstractStoppableFx
                 _audioSource.volume = _fadeIn ? 0.0f : _baseVolume;
 
                 _audioSource.clip = clipToPlay;
-                _audioSource.loop = loop;
+                _audioSource.loop = loop && _inheritLooping;
                 _audioSource.Play();
             }
 
