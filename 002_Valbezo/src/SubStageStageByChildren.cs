@@ -71,7 +71,8 @@ public class SubStageStageByChildren : SubStageInterface
             return;
         }
 
-        _currentStage.LeaveStage();
+        if (_currentStage != null)
+            _currentStage.LeaveStage();
 
         _currentStage = _stageList[_subStagesByName[name]];
         _currentStage.EnterStage();
