@@ -93,6 +93,7 @@ public class SystemsInitStage : ConcurentStages
                 AddNameInLoadingTimes("Initialize" + system.Name);
                 // The completion delegate clears _withinInitialization; the step counter itself
                 // moves on in a later Update.
+                _withinInitialization = true;
                 system.InitSystem(
                           delegate()
                           {
