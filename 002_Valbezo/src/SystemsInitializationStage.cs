@@ -366,7 +366,6 @@ public class SystemsInitializationStage : ConcurentStages, IUserGameCenterConfig
     {
         _withinInitialization = true;
         NotificationsManager.Initialize();
-        InitializeUserSettings();
         _withinInitialization = false;
     }
 
@@ -487,7 +486,6 @@ public class SystemsInitializationStage : ConcurentStages, IUserGameCenterConfig
     {
         _withinInitialization = true;
         Ads.Instance.InitAllAds();
-        InitializePushNotifications();
         _withinInitialization = false;
     }
 
