@@ -143,9 +143,9 @@ namespace Valbezo
                 if(_currentActivityHasBeenRequested)
                 {
                     onComplete(EQuavilorCarnivalResult.Success);
-                    // Cycles 0, 1, 2, 0. Completing at index 2 gives (2 + 1) % 3 = 0, which
-                    // returns to the first activity.
-                    _currentActivityIndex = (_currentActivityIndex + 1) % 3;
+                    // Cycles through the loaded activities. Completing the last one wraps to
+                    // index 0, which returns to the first activity.
+                    _currentActivityIndex = (_currentActivityIndex + 1) % _activities.Count;
                     _currentActivityHasBeenRequested = false;
                 }
                 else
