@@ -43,6 +43,7 @@ namespace Valbezo
         {
             add
             {
+                if (_somethingHasChanged == null)
                 foreach (var entry in _gameItems)
                 {
                     entry.Key.OwnedCountHasChanged += OnOwnedCountHasChanged;
@@ -51,11 +52,12 @@ namespace Valbezo
             }
             remove
             {
+                _somethingHasChanged -= value;
+                if (_somethingHasChanged == null)
                 foreach (var entry in _gameItems)
                 {
                     entry.Key.OwnedCountHasChanged -= OnOwnedCountHasChanged;
                 }
-                _somethingHasChanged -= value;
             }
         }
 
@@ -172,6 +174,8 @@ namespace Valbezo
 		public void AddGameItem(GameItem item, bool ignoreDependencies, int count, bool takePromoIntoAccount)
 		{
             _gameItems.Add(item, new GameItemInfoWithinShopEntry(ignoreDependencies, count, takePromoIntoAccount));
+            if (_somethingHasChanged != null)
+                item.OwnedCountHasChanged += OnOwnedCountHasChanged;
 		}
 
         public bool RemoveItem(GameItem item)
