@@ -231,11 +231,13 @@ namespace Valbezo
 				// resource fallback below.
 				try 
 				{
-					WWW toLoadFile = new WWW (graphConfigFilppath);
-					while (! toLoadFile.isDone)
+					using (WWW toLoadFile = new WWW (graphConfigFilppath))
 					{
+						while (! toLoadFile.isDone)
+						{
+						}
+						fileContent = toLoadFile.text;
 					}
-					fileContent = toLoadFile.text;
 				} 
 				catch (Exception) 
 				{
