@@ -483,7 +483,10 @@ namespace Valbezo
 
 				if (isClientUnlocked)
 				{
-					UnlockAchievements(localAchievementName);
+					if (_achievementWriter != null)
+					{
+						_achievementWriter.UnlockAchievement(GetAchievementId(localAchievementName));
+					}
 				}
 				else
 				{
