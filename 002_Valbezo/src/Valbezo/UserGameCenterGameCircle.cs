@@ -32,33 +32,48 @@ namespace Valbezo
 			EUserGameCenterResult result = EUserGameCenterResult.Success;
 			
 			AGSAchievementsClient.UpdateAchievementProgress(achievementId, 100);
-			AGSAchievementsClient.UpdateAchievementFailedEvent+= (string id, string error) => {ValbezoDebug.LogError("[UserGameCenterGameCircle] Could not update achievement id "+id+" due to the following error: "+error);};
+			AGSAchievementsClient.UpdateAchievementFailedEvent-= OnUpdateAchievementFailed;
+			AGSAchievementsClient.UpdateAchievementFailedEvent+= OnUpdateAchievementFailed;
 
 			return result;
 		}
 
+		private static void OnUpdateAchievementFailed(string id, string error)
+		{
+			ValbezoDebug.LogError("[UserGameCenterGameCircle] Could not update achievement id "+id+" due to the following error: "+error);
+		}
+
 		public void SubmitRanking(string leaderboardId, long score, ERankingAggregation rankingAggregation, System.Action<EUserGameCenterResult> completionCallback)
 		{
-			if(!GameCircleSingleton.Instance.IsInitialized && completionCallback != null)
+			if(!GameCircleSingleton.Instance.IsInitialized)
 			{
+				if(completionCallback != null)
 				completionCallback(EUserGameCenterResult.ErrorUnknown);
 				return;
 			}			
 
 			AGSLeaderboardsClient.SubmitScore(leaderboardId, (long)score);
-			AGSLeaderboardsClient.SubmitScoreFailedEvent += delegate(string id, string error) {
+			System.Action<string, string> failedHandler = null;
+			System.Action<string> succeededHandler = null;
+			failedHandler = delegate(string id, string error) {
+				AGSLeaderboardsClient.SubmitScoreFailedEvent -= failedHandler;
+				AGSLeaderboardsClient.SubmitScoreSucceededEvent -= succeededHandler;
 				ValbezoDebug.LogError("[UserGameCenterGameCircle]Could not submit score: "+error);	
 				if(completionCallback != null)
 				{
 					completionCallback(EUserGameCenterResult.ErrorUnknown);
 				}
 			};
-			AGSLeaderboardsClient.SubmitScoreSucceededEvent += delegate(string id) {
+			succeededHandler = delegate(string id) {
+				AGSLeaderboardsClient.SubmitScoreFailedEvent -= failedHandler;
+				AGSLeaderboardsClient.SubmitScoreSucceededEvent -= succeededHandler;
 				if(completionCallback != null)
 				{
 					completionCallback(EUserGameCenterResult.Success);
 				}
 			};
+			AGSLeaderboardsClient.SubmitScoreFailedEvent += failedHandler;
+			AGSLeaderboardsClient.SubmitScoreSucceededEvent += succeededHandler;
 		}
 		#region External UI
 		public void ShowGameCenterUI()
