@@ -102,6 +102,11 @@ namespace Valbezo
                 ValbezoDebug.Log("[UserGameCenterGooglePlay] JNI call signIn");
                 this._javaInstance.Call("signIn");
             }
+            else if (completionCallback != null)
+            {
+                ValbezoGooglePlayServiceAndroidManager._callbackOnSignIn = null;
+                completionCallback(EUserGameCenterResult.ErrorAborted);
+            }
         }
 
         public void SignOut()
@@ -286,6 +291,7 @@ namespace Valbezo
 
             private int _totalSize = 0;
             private List<RankingRow> _rows = null;
+            private bool _initFailed = false;
             public GooglePlayRankingReaderPage(UserGameCenterGooglePlayServiceAndroid driver, int requestId, System.Action<EUserGameCenterResult, RankingReaderPage> callbackOnReadRanking)
             {
                 this._driver = driver;
@@ -339,12 +345,18 @@ namespace Valbezo
                 catch (Exception e)
                 {
                     ValbezoDebug.LogError("[UserGameCenter] An error occurred while initialiazing GooglePlayRankingReaderPage. Exception: " + e);
+                    this._initFailed = true;
                 }
             }
 
             public void FireCompletionCallback(EUserGameCenterResult result)
             {
                 this.InitPageData();
+
+                if (this._initFailed && (result == EUserGameCenterResult.Success || result == EUserGameCenterResult.WarningUsingCachedData))
+                {
+                    result = EUserGameCenterResult.ErrorUnknown;
+                }
 
                 if (this._callbackOnReadRanking != null)
                 {
