@@ -121,6 +121,14 @@ namespace Valbezo
 			}
 			string jsonString = JsonFileData.text;
 			List<object> listObj = Json.Deserialize(jsonString) as List<object>;
+			if(listObj == null)
+			{
+				if(!_listLanguagesDisplayed.Contains(SystemLanguage.English))
+				{
+					_listLanguagesDisplayed.Add(SystemLanguage.English);
+				}
+				return;
+			}
 			foreach(string item in listObj)
 			{
 				string sAvLanguage = null;
@@ -129,9 +137,9 @@ namespace Valbezo
 				{
 					SystemLanguage lang = GetLanguageFromSuffix(sAvLanguage);
 					
-					if( !_availableLanguage.ContainsKey(lang) )
+					if( !_availableLanguage.ContainsKey(lang) || sAvLanguage.Equals("eng") )
 					{
-						_availableLanguage.Add(lang,sAvLanguage);
+						_availableLanguage[lang] = sAvLanguage;
 					}
 
 					if(!_listLanguagesDisplayed.Contains(lang))
@@ -217,6 +225,10 @@ namespace Valbezo
 			if(file == null) 
 			{
 				ValbezoDebug.LogError("Could not parse localization!");
+				if(_locMap == null)
+				{
+					_locMap = new Dictionary< string , Dictionary<string, string> >();
+				}
 				return;
 			}
 			string jsonString = file.text;
@@ -248,8 +260,9 @@ namespace Valbezo
 					ValbezoDebug.LogWarning("[Loc] The default language is set to " + SystemLanguage.English.ToString() );
 					return "eng";
 				}
-				ValbezoDebug.LogWarning("[Loc] The default language is set to " + _availableLanguage[SystemLanguage.Afrikaans].ToString() );
-				return _availableLanguage[SystemLanguage.Afrikaans].ToLower();
+				string sDefaultSuffix = new List<string>(_availableLanguage.Values)[0];
+				ValbezoDebug.LogWarning("[Loc] The default language is set to " + sDefaultSuffix );
+				return sDefaultSuffix.ToLower();
 			}
 			else 
 			{
