@@ -3,7 +3,7 @@
  * DistantUserSettingsResult objects for the single waiting request.
  * DistantUserSettingsProviderGooglePlay creates this component on a persistent GameObject, fills
  * the static _javaInstance and _driver fields, and stores each request's callback in _onComplete.
- * Each handler calls that callback once and then clears it, so a later signal without a new
+ * Each handler clears that callback and then calls it once, so a later signal without a new
  * request is only logged. A conflict reads the remote save from the plugin and returns it with its
  * version token, and a retrieval with status 0 reloads the latest state.
  */
@@ -42,9 +42,10 @@ public class ValbezoDistantSaveCloudAndroidManager : MonoBehaviour
 
             result.distantSave = new UserSettings(distantData);
 
-            _onComplete(result);
-            // Cleared after the call so each request is answered only once.
+            Action<DistantUserSettingsResult> onComplete = _onComplete;
+            // Cleared before the call so each request is answered only once.
             _onComplete = null;
+            onComplete(result);
         }
         else
         {
@@ -82,8 +83,9 @@ public class ValbezoDistantSaveCloudAndroidManager : MonoBehaviour
 
             result.distantSave = distantSave;
 
-            _onComplete(result);
+            Action<DistantUserSettingsResult> onComplete = _onComplete;
             _onComplete = null;
+            onComplete(result);
         }
         else
         {
