@@ -65,15 +65,15 @@ public class ValbezoGlobalTimeManager : MonoBehaviour
 				_nTimerCount -= _nTimeEventDelay;
 			}
 
-			foreach(var item in _TimerList)
+			foreach(var item in _TimerList.ToArray())
 			{
+				if(!_TimerList.Contains(item)) continue;
 				item.Counter -= fDeltaTime;
 				if( item.Counter <= 0)
 				{
 					if(item.CallBack!= null )
 						item.CallBack(item);
 					_TimerList.Remove(item);
-					break;
 				}
 			}
 		}
