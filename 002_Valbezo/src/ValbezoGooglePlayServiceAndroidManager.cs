@@ -25,8 +25,9 @@ public class ValbezoGooglePlayServiceAndroidManager : MonoBehaviour
 				newStatus = Valbezo.EUserGameCenterResult.ErrorNotSignedIn;	
 			}
 
-			_callbackOnSignIn(newStatus);
+			var localCopy = _callbackOnSignIn; // unhook delegate then call it, in case it hooks a new one.
 			_callbackOnSignIn = null;
+			localCopy(newStatus);
 		}
 	}
 
