@@ -119,6 +119,13 @@ public class TutoFirstMission : TutoManager
         }
     }
 
+    protected override void ExtraDestroy()
+    {
+        WaveManager.SceneIsReadyEvent -= SceneIsReady;
+        WaveManager.MissionHasFinishedEvent -= HandleMissionHasFinished;
+        WaveManager.MissionHasReallyFinishedEvent -= HideNarrativeVictory;
+    }
+
     void SceneIsReady()
     {
         WaveManager.SceneIsReadyEvent -= SceneIsReady;

@@ -27,6 +27,11 @@ public class TutoGoodBy : TutoManager
 		}
 	}
 	
+	protected override void ExtraDestroy ()
+	{
+		WaveManager.SceneIsReadyEvent -= SceneIsReady;
+	}
+
 	void SceneIsReady(){
 		WaveManager.SceneIsReadyEvent -= SceneIsReady;
 		DisplayNarrativeGoobBy ();

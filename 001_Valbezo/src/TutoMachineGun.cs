@@ -59,6 +59,11 @@ public class TutoMachineGun : TutoManager
 		}
 	}
 	
+	protected override void ExtraDestroy ()
+	{
+		WaveManager.SceneIsReadyEvent -= SceneIsReady;
+	}
+
 	void SceneIsReady(){
 		WaveManager.SceneIsReadyEvent -= SceneIsReady;
 		Wait (_timeBeforePopupBernarLaGachette, DisplayBernardLaGachettePopup);

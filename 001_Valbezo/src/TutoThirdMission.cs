@@ -38,6 +38,7 @@ public class TutoThirdMission : TutoManager
 	protected override void ExtraDestroy ()
 	{
 		WaveManager.MissionHasReallyFinishedEvent -= MissionHasReallyFinished;
+		WaveManager.SceneIsReadyEvent -= SceneIsReady;
 	}
 
 	void SceneIsReady(){

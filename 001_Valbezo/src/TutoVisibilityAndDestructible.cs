@@ -32,6 +32,11 @@ public class TutoVisibilityAndDestructible : TutoManager
 		}
 	}
 
+	protected override void ExtraDestroy ()
+	{
+		WaveManager.SceneIsReadyEvent -= SceneIsReady;
+	}
+
 	void SceneIsReady(){
 		WaveManager.SceneIsReadyEvent -= SceneIsReady;
 		DisplayNarrativeVisibilityAndDestructible ();
