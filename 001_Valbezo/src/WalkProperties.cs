@@ -79,7 +79,7 @@ public class WalkProperties {
             return _currentWalkAnimationName;
         }
         set {
-			Animation ch = _character.Child.animation;
+			Animation ch = _character != null ? _character.Child.animation : null;
             if (_character != null && _character.CharacterState == Character.ECharacterState.E_CHARACTER_STATE_WALKING) {
 	            if (ch.IsPlaying(value)) {
 	                ch.Rewind();
