@@ -21,9 +21,8 @@ public class OdnoklassnikiMenu : MonoBehaviour
 
             if (ok.IsLoggedIn) {
                 OnLogin(true);
-            } else {
-                ok.loginCompletedEvent += OnLogin;
             }
+            ok.loginCompletedEvent += OnLogin;
 
             ok.loggedOutEvent += OnLogout;
         }
