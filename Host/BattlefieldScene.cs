@@ -1,4 +1,4 @@
-// The battlefield: one small blank scene registered under every map name (DESIGN §4). Enemies spawn at a spawn point,
+// The battlefield: one small blank scene registered under every map name. Enemies spawn at a spawn point,
 // walk one path to the shoot zones in front of the bunker and fire at it; the managers a mission reads, a camera, the
 // props (MissionProps), and the HUD only as far as a mission needs it (armour gauge, the rescue team's continue, result
 // screen back to the menu). The wave patterns are data under Resources/Waves/WavePatterns, imported here as the assets

@@ -1,4 +1,4 @@
-// The props of the battlefield (DESIGN §4): an explosive barrel and a big building by the road, a mine, a chicken, a
+// The props of the battlefield: an explosive barrel and a big building by the road, a mine, a chicken, a
 // hill of the terrain, the victory flag and a no-stop shoot zone, each with the serialized fields its code reads (blank
 // art). Built inside the scene's build, so their Awake runs once the fields are set, as in a loaded scene.
 using System.Linq;
