@@ -90,8 +90,7 @@ namespace Valbezo.Tests
 		[Fact]
 		public void AWinOnARaterMapOffersTheRaterWhoseYesOpensTheStorePageAndIsSaved()
 		{
-			string folder = World.Fresh();
-			World.StartToTitle(folder);
+			World.StartToTitle();
 			Win("Map_06a");
 			Assert.True(World.RunUntil(() =>
 			{
