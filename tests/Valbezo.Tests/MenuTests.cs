@@ -146,6 +146,8 @@ namespace Valbezo.Tests
 			UILabel[] ranks = Commands.Find(Camera + "Panel_Leaderboards/Panel_Sliding/Grid").GetComponentsInChildren<UILabel>().Where(l => l.name == "Label_Rank").ToArray();
 			Assert.Equal(10, ranks.Length);
 			Assert.Equal(ranks.Length, ranks.Select(r => r.text).Distinct().Count());
+			// The friends page is centred on the player's own row.
+			Assert.Contains(Commands.Find(Camera + "Panel_Leaderboards/Panel_Sliding/Grid").GetComponentsInChildren<UILabel>(), l => l.name == "Label_Gamer" && l.text == "Me");
 		}
 
 		[Fact]

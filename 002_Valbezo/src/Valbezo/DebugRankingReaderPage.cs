@@ -45,7 +45,7 @@ namespace Valbezo
 				uint tempRank = 0;
 				foreach (UserGameCenterFakeRankings.User user in ranking.LeaderboardScores)
 				{
-					if (user.type == EUserLinkType.Friend || user.type == EUserLinkType.Unknown)
+					if (user.type == EUserLinkType.Friend || user.type == EUserLinkType.Me || user.type == EUserLinkType.Unknown)
 					{
 						RankingRow row = new RankingRow();
 						row.rank						= tempRank + 1;
