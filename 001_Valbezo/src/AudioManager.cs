@@ -151,8 +151,8 @@ public class AudioManager : MonoBehaviour
 
         if (Instance != null)
         {
-            Instance.SetVolumeInternal(newVal);
             Instance._soundVolume = newVal;
+            Instance.SetVolumeInternal(newVal);
         }
     }
 
