@@ -50,7 +50,10 @@ public class TutoCover : TutoManager
     
     override protected void ExtraStart()
     {
-        WaveManager.SceneIsReadyEvent += SceneIsReady;
+        if (WaveManager.Instance != null && WaveManager.Instance.SceneIsReady)
+            SceneIsReady();
+        else
+            WaveManager.SceneIsReadyEvent += SceneIsReady;
 
 		// The downlight added here is later fetched by MoveToCharacter and RemoveHighlight, which
 		// expect it to exist.
