@@ -75,12 +75,13 @@ namespace Valbezo
 
         public void Initialize(Action callback)
         {
-            // Repeated calls do nothing once _isInit is set.
+            // The callback runs whether or not a driver exists, so the start-up sequence is not
+            // held here.
             if ((_driver != null) && !_isInit)
             {
                 _isInit = true;
-                if (callback != null) callback();
             }
+            if (callback != null) callback();
         }
 
         public bool IsEnable
